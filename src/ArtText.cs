@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ArabicSupport;
+using UnityEngine.TextCore;
+
+
+public class ArtText : CRArtText
+{
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+/// <summary>
+/// Pairs a name with a sprite.
+/// </summary>
+public class CellSpriteData
+{
+    public string name;
+
+    public Sprite image;
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Test button that opens the mailbox.
+/// </summary>
+public class FBMailbox : MonoBehaviour {
+	public Button btFB;
+	
+	// Use this for initialization
+	void Start () {
+		if(null == btFB) {
+			btFB = GetComponent<Button> ();
+		}
+		if (null != btFB) {
+			btFB.onClick.RemoveListener(onClickFB);
+			btFB.onClick.AddListener(onClickFB);
+		}
+	}
+	
+	public void onClickFB() {
+		SaFBUIMgr.Current.ShowMailBox ();
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Thin component wrapper over CRGLeaf for use on prefabs.
+/// </summary>
+public class GLeaf : CRGLeaf
+{
+}

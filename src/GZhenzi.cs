@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Thin component wrapper over CRGZhenzi for use on prefabs.
+/// </summary>
+public class GZhenzi : CRGZhenzi
+{
+}

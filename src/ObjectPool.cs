@@ -1,0 +1,10 @@
+using UnityEngine;
+using EventCoroutine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+
+public class ObjectPool : CRObjectPool
+{
+
+}

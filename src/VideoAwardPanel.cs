@@ -1,0 +1,64 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Panel after a loss. On exit it calls either the give-up or the play-on callback.
+/// </summary>
+public class VideoAwardPanel : MonoBehaviour
+{
+    private bool isSelectQuit;
+
+
+    public Callback failedGiveupCallback;
+    public Callback failedPlayOnCallback;
+
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+
+    }
+
+	public void Close()
+    {
+		BgAnimation bgAnimation = (BgAnimation)transform.Find("Bg").GetComponent("BgAnimation");
+		bgAnimation.finishCall = new AnimationFinish(OnExitFinished);
+		bgAnimation.PalyEixtAnimation();
+    }
+
+    /// <summary>
+    /// isSelectQuit is never set in this class, so it stays false and Claim and Close always run
+    /// the play-on callback.
+    /// </summary>
+    void OnExitFinished()
+    {
+        if (isSelectQuit)
+        {
+            if (null != failedGiveupCallback)
+            {
+                failedGiveupCallback();
+            }
+        }
+        else//is select play over
+        {
+            if (null != failedPlayOnCallback)
+            {
+                failedPlayOnCallback();
+            }
+        }
+        Destroy(this.gameObject);
+    }
+
+    /// <summary>
+    /// Claim only closes the panel. The play-on callback runs once the exit animation finishes.
+    /// </summary>
+    public void Claim()
+    {
+        Close();
+    }
+
+    public delegate void Callback();
+}
