@@ -16,6 +16,9 @@ public enum BombType
     Rainbow,
     ActHor,
     ActVer,
+    None = Not,
+    CRBombH = ActHor,
+    CRBombV = ActVer,
 }
 
 public enum ArtTextAlign

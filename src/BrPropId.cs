@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameEnums.cs, with the members and values the callers use
 // 游戏道具ID
 public enum BrPropId {
   Hammer = 1,
@@ -49,6 +50,7 @@ public enum BrPropId {
   InfiBombArea2 = 9997,
   InfiBombColors = 9996,
 }
+#endif
 
 public static class BrPropIdExt {
 
@@ -56,7 +58,7 @@ public static class BrPropIdExt {
   static List<BrPropId> allEventProps = null;
   /// <summary>
   /// sLastId is never reassigned here, so this branch always runs. Enum.GetValues orders members by
-  /// value, so the result is the largest member, InfiLife.
+  /// value, so the result is the largest member.
   /// </summary>
   public static BrPropId Last () {
     if (sLastId == BrPropId.InfiLife) {

@@ -2,7 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void BuyIAPNewPlayerCallBack();
+#endif
 /// <summary>
 /// Starter-pack panel: shows the tools and price, starts the purchase and closes itself when the
 /// purchase succeeds.

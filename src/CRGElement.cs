@@ -659,7 +659,7 @@ public class CRGElement : GIElement
             // The swap pair is recorded and bombs are handled before the exchange; vanishing
             // starts last.
             moveBombProcess(cElement, etouch);
-            ChangeElemProcess(cElement, etouch, true, dir);
+            ChangeElemProcess(cElement, etouch, true, dir, false);
 
             CRMgrGame.Instance.BeginVanish();
         }

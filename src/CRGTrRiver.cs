@@ -149,7 +149,7 @@ public class CRGTrRiver : GITransfer
 					if ((nextIndex == 0 && !isRing) || distanceCount >= 3) {
 						element.transform.position = CRMgrGame.Instance.seats [nextRow] [nextCol].position;
 					} else {
-						element.MoveToProcess (nextRow, nextCol, time);
+						element.MoveToProcess (nextRow, nextCol, time, true);
 					}
 							
 					if ((nextIndex == 0 && !isRing) || distanceCount >= 3) {
@@ -160,7 +160,7 @@ public class CRGTrRiver : GITransfer
 					} else {
 						for (int k = 0; k < curTransElements.Count; k++) {
 							GIElement element2 = curTransElements [k];
-							element2.MoveToProcess (nextRow, nextCol, time);
+							element2.MoveToProcess (nextRow, nextCol, time, true);
 						}
 					}
 					IsTransed = true;

@@ -5,8 +5,10 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using DG;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void DelayFunc();
 public delegate void OnDoTransfer();
+#endif
 
 /// <summary>
 /// Drives one level: owns the board grid, the vanish and transfer queues, touch and booster input,
@@ -130,7 +132,7 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
     public bool bannerPreShow = false;
 
     [HideInInspector]
-    public BrLevelData brLevelData = null;
+    public BrLevelData brLevelData = default;
     [HideInInspector]
     public CRLevelData lData = null;
     [HideInInspector]

@@ -30,6 +30,8 @@ public class DGSta
         Spread = 5,
     }
 
+    public static class AdScenes { public const int RefreshCouponCenter = 35; }
+
     public enum ActivityOp
     {
         Enter = 1,
@@ -53,6 +55,7 @@ public class DGSta
         ClassicOpen = 13,
         Chest7Days = 14,
         DrawCard = 15,
+        NORMAL_ACTIVITY = 16,
     }
 
     /// <summary>

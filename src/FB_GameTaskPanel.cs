@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using DragonU3DSDK.Storage;
 using LitJson;
 using DG.Tweening;
-using Platform;
 using SA.SDK.Billing;
 using Spine.Unity;
 using DragonU3DSDK.Network.API.ILProtocol;
@@ -185,7 +184,7 @@ public class FB_GameTaskPanel : SaDialog
     void OnQueryNotificatonSetting(bool result)
     {
         // A one-shot handler that removes itself on the first result.
-        UnityMessenger.eventQueryNotificatonSetting -= OnQueryNotificatonSetting;
+        Platform.UnityMessenger.eventQueryNotificatonSetting -= OnQueryNotificatonSetting;
 
         JsonData optionData = new JsonData();
         optionData["notification"] = result;
@@ -196,9 +195,9 @@ public class FB_GameTaskPanel : SaDialog
     {
         // Removes every event handler so none calls back into the destroyed dialog.
         Ixberex.TSingleton<Ixberex.EventSystem>.S.Send<eUILevelMapMessage>(eUILevelMapMessage.SHOW_SIDE_MENU);
-        UnityMessenger.eventQueryNotificatonSetting -= OnQueryNotificatonSetting;
-        UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
-        UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
+        Platform.UnityMessenger.eventQueryNotificatonSetting -= OnQueryNotificatonSetting;
+        Platform.UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
+        Platform.UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
         base.OnDestroy();
     }
 
@@ -564,10 +563,10 @@ public class FB_GameTaskPanel : SaDialog
         {
             // Removing before adding keeps a single subscription even if this runs more than once,
             // so OnFullDismiss starts the game only once.
-            UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
-            UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
-            UnityMessenger.eventInterstitialDismissed += OnFullDismiss;
-            UnityMessenger.eventNativeXDismissed += OnFullDismiss;
+            Platform.UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
+            Platform.UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
+            Platform.UnityMessenger.eventInterstitialDismissed += OnFullDismiss;
+            Platform.UnityMessenger.eventNativeXDismissed += OnFullDismiss;
         }
         else
         {
@@ -583,8 +582,8 @@ public class FB_GameTaskPanel : SaDialog
     void OnFullDismiss(string message)
     {
         // Unsubscribes from both events, because only one of them fires for a given ad.
-        UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
-        UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
+        Platform.UnityMessenger.eventInterstitialDismissed -= OnFullDismiss;
+        Platform.UnityMessenger.eventNativeXDismissed -= OnFullDismiss;
         GoToGame();
     }
 

@@ -14,6 +14,7 @@ public enum BombVanishType
     Rainbow1 = 8,
     Rainbow2 = 9,
     Plane = 10,
+    Basic = 11,
 }
 
 public enum BoxAndDonutType
@@ -260,6 +261,7 @@ public enum GuideType
     yuansudai = 7,
     shuiguodai = 8,
     paopao = 9,
+    guideSpine = 10,
 }
 
 /// <summary>
@@ -271,6 +273,7 @@ public enum IsSelect
     NotSelect = 1,
 }
 
+#if DUPLICATE_DECLARATION // the built copy is in CRGTrGravity.cs, beside its only user
 /// <summary>
 /// Null is the default value and stays separate from the explicit Not.
 /// </summary>
@@ -280,6 +283,7 @@ public enum JudgeTransType
     Not = 1,
     Can = 2,
 }
+#endif
 
 public enum LeaderboardStatus
 {
@@ -325,7 +329,7 @@ public enum MeadowBoxDir
 
 public enum MeadowType
 {
-    Common = 0,
+    Normal = 0,
     Color = 1,
     Question = 2,
 }
@@ -354,6 +358,8 @@ public enum SaAdType
     Interstitial = 1,
     RewardedVideo = 2,
     Native = 3,
+    Invalid = -1,
+    SelfAd = 4,
 }
 
 public enum SaAnchorPos
@@ -486,7 +492,7 @@ public enum SetLifeType
 
 public enum SpawnType
 {
-    Flower = 0,
+    Leaf = 0,
     BlackBean = 1,
     Bomb = 2,
     Egg = 3,
@@ -504,6 +510,7 @@ public enum TutorialStyle
     TutorialStyleOrder = 0,
     TutorialStyleClone = 1,
     TutorialStyleProp = 2,
+    TutorialStyleGame = 3,
 }
 
 /// <summary>
@@ -522,6 +529,7 @@ public enum UITaskItem
     Stars = 1009,
     TaskLife = 1008,
     WinningStreakMotorbike = 1010,
+    ITEM_NONE = 0,
 }
 
 public enum WoodBoxColor

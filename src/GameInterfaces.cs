@@ -59,7 +59,7 @@ public interface IBridgeSpine
     void SG_AddComplete(UnityEngine.Component comp, SpineCompleteDelegate complete);
     void SA_SetSkin(UnityEngine.Component comp, string skinName);
     void SA_SetAnimation(UnityEngine.Component comp, int trackIndex, string animationName, bool loop);
-    void SA_AddAnimation(UnityEngine.Component comp, int trackIndex, string animationName, bool loop, float delay);
+    void SA_AddAnimation(UnityEngine.Component comp, int trackIndex, string animationName, bool loop, float delay = 0f);
     void SA_ClearTracks(UnityEngine.Component comp);
     void SA_SetToSetupPose(UnityEngine.Component comp);
     void SA_AddComplete(UnityEngine.Component comp, SpineCompleteDelegate complete);

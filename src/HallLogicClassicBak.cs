@@ -2,8 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using System.Collections.Generic;
+using DG;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void ButtonOnClickCallBack();
+#endif
 /// <summary>
 /// Hall Logic.
 /// The core file for off all hall function

@@ -2,7 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void BuyIAPNewPlayerCallBack();
+#endif
 
 /// <summary>
 /// Reward reveal shown after a purchase. SetIAPData must be called before Start runs, since Start

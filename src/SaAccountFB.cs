@@ -267,7 +267,7 @@ public class SaAccountFB : SaAccount, SaIPlatformAcc
 		SaveOnLocal();
 	}
 	//SaAccount
-	public new JsonData ToJsonData (bool extra, bool local)
+	public new JsonData ToJsonData (bool extra = false, bool local = false)
 	{
 		JsonData ret= base.ToJsonData(extra, local);
 		ret["uid"]= userId;

@@ -11,12 +11,12 @@ public class SaDialog : DG.UIDialog
     public bool hideAD = false;
     DDBannerData bannerData;
 
-    protected void Awake()
+    protected override void Awake()
     {
         base.Awake();
     }
 
-	protected void Start ()
+	protected override void Start ()
     {
         base.Start();
 
@@ -26,14 +26,14 @@ public class SaDialog : DG.UIDialog
         }
     }
 
-    protected void OnEnable()
+    protected override void OnEnable()
     {
         base.OnEnable();
 
         _HideAD();
     }
 
-    protected void OnDisable()
+    protected override void OnDisable()
     {
         base.OnDisable();
 
@@ -45,7 +45,7 @@ public class SaDialog : DG.UIDialog
         }
     }
 
-    protected void OnDestroy()
+    protected override void OnDestroy()
     {
         base.OnDestroy();
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DG.Network;
+using static DG.Network;
 using LitJson;
 
 public class SaGameConfig {

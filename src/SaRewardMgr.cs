@@ -2,7 +2,9 @@ using System;
 using DG;
 using LitJson;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void OnRewardData(SaReward[] datas);
+#endif
 
 /// <summary>
 /// Keeps the reward list in memory and mirrors it to PlayerPrefs, so the list survives restarts

@@ -2,8 +2,11 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Ixberex;
 
+#if DUPLICATE_DECLARATION // the built copy is in GameDelegates.cs
 public delegate void SupremeBuyCompeleteCallback();
+#endif
 
 public delegate void SalePanelCallBack();
 

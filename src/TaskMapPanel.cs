@@ -329,7 +329,7 @@ public class TaskMapPanel : MonoBehaviour, UITableViewDataSource, UITableViewDel
 	/// for curlevel.
 	/// </summary>
 	public void SetButtonTool(bool isLevelUp, int curlevel) {
-		BrLevelData nextToolData = null;
+		BrLevelData nextToolData = default;
 		if (isLevelUp)
 			nextToolData = BridgeMgr.Instance.UIBridgeImp.GetLevelData(curlevel - 1);
 		else

@@ -6,6 +6,7 @@ using UnityEngine;
 public class UIDatasMgr
 {
     private static UIDatasMgr instance;
+    public const string kWaitingComment = "";
 
     private List<GameCategoryModel> allGameCategories;
 

@@ -13,7 +13,7 @@ public class UITask
 {
     public enum ProcessType
     {
-        AppLaunch,
+        OnAppLaunch,
 
         BackToMapProgress,
         BackToMapNotification,

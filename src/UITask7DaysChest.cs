@@ -21,6 +21,7 @@ public class UITask7DaysChest : UICoinsTask
         CanOpen = 1,
         Open,
         Lock,
+        End,
     }
     public class UITask7DaysBoxInfo
     {

@@ -15,6 +15,7 @@ using I2.Loc;
 /// </summary>
 public class UITaskCardDaysChest : UICoinsTask
 {
+    public enum TaskStep { Default = 0, Show = 1, Finish = 3, Hide = 6 }
 
     public class UITaskCardDaysCardInfo
     {

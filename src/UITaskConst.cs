@@ -32,6 +32,8 @@ public class UITaskConst
         Bonus = 800,
         IAP = 700,
         Message = 600,
+        FacebookRequest = 600,
+        IapBubble = 710,
         DailyTaskOpen = 400,
         CoinsTaskOpen = 301,
         TermlyTaskOpen = 300,

@@ -141,7 +141,7 @@ public class UITaskInfPropsOfLevel : UIDailyTask
 
     public virtual BrPropId GetBonusId()
     {
-        return BrPropId.Hammer;
+        return BrPropId.GHammer;
     }
 
     public virtual List<BrProp> GetBonus()

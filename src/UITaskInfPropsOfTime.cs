@@ -37,7 +37,7 @@ public class UITaskInfPropsOfTime : UIDailyTask
 
     public virtual BrPropId GetBonusId()
     {
-        return BrPropId.Hammer;
+        return BrPropId.GHammer;
     }
 
     public virtual BrProp GetBonus()

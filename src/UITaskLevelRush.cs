@@ -116,7 +116,7 @@ public class UITaskLevelRush : UIDailyTask
         SaAppMgr.SavePrefs();
     }
 
-    public override void SetConfig(int time, int chances, List<int> arg1 = null, List<int> arg2 = null)
+    public override void SetConfig(int time, int chances = 0, List<int> arg1 = null, List<int> arg2 = null)
     {
         base.SetConfig(time, chances, arg1, arg2);
         PlayerPrefs.SetInt("Task_" + this.taskId + "_Time", time);
@@ -159,7 +159,7 @@ public class UITaskLevelRush : UIDailyTask
 
     public virtual BrPropId GetPropIdOfRecord(int record)
     {
-        return BrPropId.Hammer;
+        return BrPropId.GHammer;
     }
 
 

@@ -18,6 +18,7 @@ namespace DG
         Begin = 0,
         Failure = 1,
         Done = 2,
+        None = 3,
     }
 
     public interface IABDownloader

@@ -1,0 +1,10 @@
+/// <summary>
+/// Ids under which tasks are reported to analytics.
+/// </summary>
+public class DGTop
+{
+    public enum Taskid
+    {
+        StarsRanking = 201,
+    }
+}

@@ -1,0 +1,218 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Finds same-colour runs on the board. DoAnalysis(3 or more) collects every horizontal and
+/// vertical run of three or more and merges runs that share a piece into one group;
+/// DoAnalysis(2) collects runs of exactly two or more for the hint search. Results are read with
+/// GetVanishElementByNum. Reads the board held by CRMgrGame.Instance.
+/// </summary>
+public class GMapAnalysis
+{
+    public static GMapAnalysis Instance = new GMapAnalysis();
+
+    private List<List<GIElement>> groups = new List<List<GIElement>>();
+    private List<List<GIElement>> pairs = new List<List<GIElement>>();
+    // Per group: its longest straight run and whether it has both a row and a column run.
+    private Dictionary<List<GIElement>, int> groupLongest = new Dictionary<List<GIElement>, int>();
+    private Dictionary<List<GIElement>, bool> groupCross = new Dictionary<List<GIElement>, bool>();
+
+    /// <summary>
+    /// The piece at the top of a cell that can take part in a line, or null. Only plain pieces and
+    /// coloured passive bombs match, and never while they move.
+    /// </summary>
+    public static GIElement GetMatchElement(int row, int column)
+    {
+        if (row < 0 || row >= GData.ROWS || column < 0 || column >= GData.COLS)
+        {
+            return null;
+        }
+        List<GIElement> list = CRMgrGame.Instance.elements[row][column];
+        if (list == null || list.Count == 0 || list[0] == null)
+        {
+            return null;
+        }
+        GIElement elem = list[0].GetVanishElement();
+        if (elem == null || elem.gElement == null || elem.isLogicLock || elem.isBrokenFrozen)
+        {
+            return null;
+        }
+        if (elem.IsActiveBomb() || elem.IsCountBomb() || elem.gElement.typeIndex < 0 || elem.gElement.typeIndex > 6)
+        {
+            return null;
+        }
+        return elem;
+    }
+
+    public void DoAnalysis(int num)
+    {
+        if (num < 3)
+        {
+            pairs = FindRuns(num);
+            return;
+        }
+        groups.Clear();
+        groupLongest.Clear();
+        groupCross.Clear();
+        List<List<GIElement>> runs = FindRuns(3);
+        List<bool> runIsRow = lastRunIsRow;
+        for (int i = 0; i < runs.Count; i++)
+        {
+            List<GIElement> run = runs[i];
+            List<GIElement> target = null;
+            for (int g = 0; g < groups.Count && target == null; g++)
+            {
+                for (int k = 0; k < run.Count; k++)
+                {
+                    if (groups[g].Contains(run[k]))
+                    {
+                        target = groups[g];
+                        break;
+                    }
+                }
+            }
+            if (target == null)
+            {
+                target = new List<GIElement>();
+                groups.Add(target);
+                groupLongest[target] = 0;
+                groupCross[target] = false;
+            }
+            else if (groupRowFlag.ContainsKey(target) && groupRowFlag[target] != runIsRow[i])
+            {
+                groupCross[target] = true;
+            }
+            groupRowFlag[target] = runIsRow[i];
+            for (int k = 0; k < run.Count; k++)
+            {
+                if (!target.Contains(run[k]))
+                {
+                    target.Add(run[k]);
+                }
+            }
+            if (run.Count > groupLongest[target])
+            {
+                groupLongest[target] = run.Count;
+                groupRowLongest[target] = runIsRow[i];
+            }
+        }
+        groupRowFlag.Clear();
+        CRMgrGame.Instance.needToAnalysis = false;
+    }
+
+    private List<bool> lastRunIsRow = new List<bool>();
+    private Dictionary<List<GIElement>, bool> groupRowFlag = new Dictionary<List<GIElement>, bool>();
+    private Dictionary<List<GIElement>, bool> groupRowLongest = new Dictionary<List<GIElement>, bool>();
+
+    /// <summary>
+    /// Every maximal row or column run of one colour that is at least min long.
+    /// </summary>
+    private List<List<GIElement>> FindRuns(int min)
+    {
+        List<List<GIElement>> runs = new List<List<GIElement>>();
+        lastRunIsRow = new List<bool>();
+        for (int dir = 0; dir < 2; dir++)
+        {
+            int outer = dir == 0 ? GData.ROWS : GData.COLS;
+            int inner = dir == 0 ? GData.COLS : GData.ROWS;
+            for (int a = 0; a < outer; a++)
+            {
+                List<GIElement> run = new List<GIElement>();
+                int runType = -1;
+                for (int b = 0; b <= inner; b++)
+                {
+                    GIElement elem = null;
+                    if (b < inner)
+                    {
+                        elem = dir == 0 ? GetMatchElement(a, b) : GetMatchElement(b, a);
+                    }
+                    int type = elem != null ? elem.gElement.typeIndex : -1;
+                    if (elem != null && type == runType && run.Count > 0 && IsLinked(run[run.Count - 1], elem))
+                    {
+                        run.Add(elem);
+                        continue;
+                    }
+                    if (run.Count >= min)
+                    {
+                        runs.Add(run);
+                        lastRunIsRow.Add(dir == 0);
+                    }
+                    run = new List<GIElement>();
+                    runType = type;
+                    if (elem != null)
+                    {
+                        run.Add(elem);
+                    }
+                }
+            }
+        }
+        return runs;
+    }
+
+    /// <summary>
+    /// Two neighbouring pieces only join a run when no wall stands between their cells.
+    /// </summary>
+    private bool IsLinked(GIElement a, GIElement b)
+    {
+        GSeatPass dir;
+        return GUtils.GetWallInPath(a.row, a.column, b.row, b.column, out dir) == null;
+    }
+
+    /// <summary>
+    /// For num of 3 or more: the groups holding at least num pieces. For num below 3: the runs of
+    /// two or more found by DoAnalysis(2).
+    /// </summary>
+    public List<List<GIElement>> GetVanishElementByNum(int num)
+    {
+        List<List<GIElement>> reList = new List<List<GIElement>>();
+        if (num < 3)
+        {
+            for (int i = 0; i < pairs.Count; i++)
+            {
+                reList.Add(new List<GIElement>(pairs[i]));
+            }
+            return reList;
+        }
+        for (int i = 0; i < groups.Count; i++)
+        {
+            List<GIElement> group = groups[i];
+            bool alive = true;
+            for (int k = 0; k < group.Count; k++)
+            {
+                if (group[k] == null)
+                {
+                    alive = false;
+                    break;
+                }
+            }
+            if (alive && group.Count >= num)
+            {
+                reList.Add(group);
+            }
+        }
+        return reList;
+    }
+
+    /// <summary>
+    /// The bomb a matched group leaves: five in a line a rainbow, a row and a column crossing an
+    /// area bomb, four in a row a row bomb and four in a column a column bomb.
+    /// </summary>
+    public BombType GetGroupBombType(List<GIElement> group)
+    {
+        int longest = groupLongest.ContainsKey(group) ? groupLongest[group] : group.Count;
+        bool cross = groupCross.ContainsKey(group) && groupCross[group];
+        if (longest >= 5)
+        {
+            return BombType.Rainbow;
+        }
+        if (cross)
+        {
+            return BombType.Area;
+        }
+        if (longest == 4)
+        {
+            bool isRow = groupRowLongest.ContainsKey(group) && groupRowLongest[group];
+            return isRow ? BombType.Hor : BombType.Ver;
+        }
+        return BombType.Not;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// A pet item category with the level that unlocks it.
+/// </summary>
+public class GameCategoryLock
+{
+    public int egoryId;
+    public int lockLevel;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// A robot avatar shown on a map level.
+/// </summary>
+public class MapRobot
+{
+    public int levelId;
+    public string picture;
+    public MapRobotType type;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Ad ids (DGSta.GetToken) named by feature.
+/// </summary>
+public static class TokenName
+{
+    public const int DailyBonus = 33;
+}

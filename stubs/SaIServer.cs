@@ -1,0 +1,368 @@
+// Stand-in for the game server (SaIServer: login, user saves, level saves, leaderboards, ranks, referral rewards, mail, time): a local in-process server keeping its data in a JSON file under Application.persistentDataPath. No network; the only player it knows is the local one.
+using System;
+using System.IO;
+using LitJson;
+using UnityEngine;
+
+/// <summary>
+/// Every request answers through its event on a later frame with (result, error, postData), where
+/// postData is the request body. The answers are computed from the saved data: the player's own
+/// levels and profile, so every leaderboard holds the local player alone.
+/// </summary>
+public class SaIServer
+{
+    public delegate void OnResponse(JsonData result, string error, JsonData postData);
+
+    public event OnResponse eventLogin;
+    public event OnResponse eventUserSaveData;
+    public event OnResponse eventLevelData;
+    public event OnResponse eventSaveLevelData;
+    public event OnResponse eventSaveLevelsData;
+    public event OnResponse eventLevelLeaderboard;
+    public event OnResponse eventChapterLeaderboard;
+    public event OnResponse eventFridendLeaderboard;
+    public event OnResponse eventUserRank;
+    public event OnResponse eventReferral;
+    public event OnResponse eventRemotePush;
+    public event OnResponse eventRewardData;
+    public event OnResponse eventGetRewards;
+    public event OnResponse eventReadMail;
+    public event OnResponse eventGetTime;
+
+    private const string kFileName = "game_server.json";
+
+    private static SaIServer sCurrent = null;
+
+    public static SaIServer Current
+    {
+        get
+        {
+            if (sCurrent == null && !CRUnityMessenger.applicationIsQuitting)
+            {
+                sCurrent = new SaIServer();
+            }
+            return sCurrent;
+        }
+    }
+
+    // { user: {...}, levels: { "<level>": {level, star, score, first_win} }, referrals: [inviter uids],
+    //   rewards: [[id, [{id, num}]]], mails: [] }
+    private JsonData store;
+
+    private SaIServer()
+    {
+        string path = FilePath();
+        if (File.Exists(path))
+        {
+            store = JsonMapper.ToObject(File.ReadAllText(path));
+        }
+        if (null == store || !store.IsObject)
+        {
+            store = new JsonData();
+            store.SetJsonType(JsonType.Object);
+        }
+        Section("user", JsonType.Object);
+        Section("levels", JsonType.Object);
+        Section("referrals", JsonType.Array);
+        Section("rewards", JsonType.Array);
+        Section("mails", JsonType.Array);
+    }
+
+    #region requests
+
+    public void Login(string userId)
+    {
+        JsonData post = NewObject();
+        post["fb_id"] = userId;
+        store["user"]["fb_id"] = userId;
+        Save();
+        Answer(() => eventLogin, User(), null, post);
+    }
+
+    public void SaveUserData(JsonData data)
+    {
+        JsonData user = NewObject();
+        foreach (string key in data.Keys)
+        {
+            user[key] = data[key];
+        }
+        if (store["user"].ContainsKey("fb_id") && !user.ContainsKey("fb_id"))
+        {
+            user["fb_id"] = store["user"]["fb_id"];
+        }
+        store["user"] = user;
+        Save();
+        Answer(() => eventUserSaveData, User(), null, data);
+    }
+
+    public void UpdateUserData(JsonData data)
+    {
+        foreach (string key in data.Keys)
+        {
+            store["user"][key] = data[key];
+        }
+        Save();
+        Answer(() => eventUserSaveData, User(), null, data);
+    }
+
+    public void ReadLevelData(int level)
+    {
+        JsonData post = NewObject();
+        post["level"] = level;
+        JsonData levels = store["levels"];
+        string key = level.ToString();
+        JsonData result = levels.ContainsKey(key) ? levels[key] : null;
+        Answer(() => eventLevelData, result, null, post);
+    }
+
+    public void SaveLevelData(int level, int star, int score, bool firstWin)
+    {
+        JsonData post = new SaGameLevel(level, star, score, firstWin).ToJsonData();
+        KeepBest(post);
+        Save();
+        Answer(() => eventSaveLevelData, store["levels"][level.ToString()], null, post);
+    }
+
+    public void SaveLevelsData(JsonData levels)
+    {
+        JsonData post = NewObject();
+        post["levels"] = levels;
+        for (int i = 0; i < levels.Count; i++)
+        {
+            KeepBest(levels[i]);
+        }
+        Save();
+        Answer(() => eventSaveLevelsData, NewObject(), null, post);
+    }
+
+    /// <summary>
+    /// Scores of the level: the player's best, if the player has played it.
+    /// </summary>
+    public void LevelLeaderboard(int level)
+    {
+        JsonData post = NewObject();
+        post["level"] = level;
+        JsonData result = NewArray();
+        string key = level.ToString();
+        if (store["levels"].ContainsKey(key))
+        {
+            result.Add(Row("fb_id", JsonHelper.GetInt(store["levels"][key], "score")));
+        }
+        Answer(() => eventLevelLeaderboard, result, null, post);
+    }
+
+    /// <summary>
+    /// Chapter board by total stars of the player's levels.
+    /// </summary>
+    public void ChapterLeaderboard(int chapterId)
+    {
+        JsonData post = NewObject();
+        post["cid"] = chapterId;
+        JsonData result = NewArray();
+        result.Add(Row("uid", TotalStars()));
+        Answer(() => eventChapterLeaderboard, result, null, post);
+    }
+
+    /// <summary>
+    /// Friends by level reached; the server knows no friends, so only the player is listed.
+    /// </summary>
+    public void FriendLeaderboard()
+    {
+        JsonData result = NewArray();
+        JsonData row = Row("fb_id", 0);
+        row["level"] = store["levels"].Count + 1;
+        result.Add(row);
+        Answer(() => eventFridendLeaderboard, result, null, NewObject());
+    }
+
+    public void UserRanks(int level, int chapter)
+    {
+        JsonData post = NewObject();
+        post["level"] = level;
+        post["cid"] = chapter;
+        JsonData result = NewObject();
+        result["chapter"] = 1;
+        result["friend"] = 1;
+        Answer(() => eventUserRank, result, null, post);
+    }
+
+    /// <summary>
+    /// Each inviter rewards the player once. A null uid is the reward for sharing.
+    /// </summary>
+    public void RewardReferral(string inviterUid)
+    {
+        JsonData post = NewObject();
+        string key = "share";
+        if (null != inviterUid)
+        {
+            post["inviter_uid"] = inviterUid;
+            key = inviterUid;
+        }
+        JsonData referrals = store["referrals"];
+        for (int i = 0; i < referrals.Count; i++)
+        {
+            if (key == (string)referrals[i])
+            {
+                Answer(() => eventReferral, null, "referral already rewarded", post);
+                return;
+            }
+        }
+        referrals.Add(key);
+        Save();
+        Answer(() => eventReferral, NewObject(), null, post);
+    }
+
+    /// <summary>
+    /// Pushes go to other players, and this server has none.
+    /// </summary>
+    public void RemotePush(JsonData data)
+    {
+        Answer(() => eventRemotePush, null, "unknown user " + JsonHelper.GetString(data, "target_fb_id"), data);
+    }
+
+    public void QueryRewards()
+    {
+        Answer(() => eventRewardData, store["rewards"], null, NewObject());
+    }
+
+    public void GetRewards(int rewardId)
+    {
+        JsonData post = NewObject();
+        post["id"] = rewardId;
+        JsonData rewards = store["rewards"];
+        JsonData left = NewArray();
+        bool found = false;
+        for (int i = 0; i < rewards.Count; i++)
+        {
+            if ((int)rewards[i][0] == rewardId)
+            {
+                found = true;
+            }
+            else
+            {
+                left.Add(rewards[i]);
+            }
+        }
+        if (!found)
+        {
+            Answer(() => eventGetRewards, null, "no reward " + rewardId, post);
+            return;
+        }
+        store["rewards"] = left;
+        Save();
+        Answer(() => eventGetRewards, NewObject(), null, post);
+    }
+
+    public void ReadMail()
+    {
+        Answer(() => eventReadMail, store["mails"], null, NewObject());
+    }
+
+    public void GetTime()
+    {
+        JsonData result = NewObject();
+        result["time"] = (double)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Answer(() => eventGetTime, result, null, NewObject());
+    }
+
+    #endregion
+
+    #region data
+
+    /// <summary>
+    /// The event is read when the answer is delivered, so handlers added right after the request
+    /// are called.
+    /// </summary>
+    private void Answer(Func<OnResponse> channel, JsonData result, string error, JsonData post)
+    {
+        SaServerQueue.Post(delegate ()
+        {
+            OnResponse handler = channel();
+            if (null != handler)
+            {
+                handler(result, error, post);
+            }
+        });
+    }
+
+    private void KeepBest(JsonData level)
+    {
+        SaGameLevel gl = SaGameLevel.Build(level);
+        string key = gl.level.ToString();
+        JsonData levels = store["levels"];
+        if (levels.ContainsKey(key))
+        {
+            SaGameLevel old = SaGameLevel.Build(levels[key]);
+            gl.star = Math.Max(gl.star, old.star);
+            gl.score = Math.Max(gl.score, old.score);
+            gl.firstWin = gl.firstWin || old.firstWin;
+        }
+        levels[key] = gl.ToJsonData();
+    }
+
+    private int TotalStars()
+    {
+        int total = 0;
+        foreach (string key in store["levels"].Keys)
+        {
+            total += JsonHelper.GetInt(store["levels"][key], "star");
+        }
+        return total;
+    }
+
+    private JsonData User()
+    {
+        return store["user"];
+    }
+
+    /// <summary>
+    /// The player's leaderboard row, named by the saved profile.
+    /// </summary>
+    private JsonData Row(string uidKey, long score)
+    {
+        JsonData user = store["user"];
+        JsonData row = NewObject();
+        row["rank"] = 1;
+        row[uidKey] = JsonHelper.GetString(user, uidKey);
+        row["name"] = JsonHelper.GetString(user, "name");
+        row["picture"] = JsonHelper.GetString(user, "picture");
+        row["score"] = score;
+        return row;
+    }
+
+    private void Section(string key, JsonType type)
+    {
+        if (!store.ContainsKey(key) || store[key] == null || store[key].GetJsonType() != type)
+        {
+            JsonData section = new JsonData();
+            section.SetJsonType(type);
+            store[key] = section;
+        }
+    }
+
+    private void Save()
+    {
+        File.WriteAllText(FilePath(), store.ToJson());
+    }
+
+    private static string FilePath()
+    {
+        return Path.Combine(Application.persistentDataPath, kFileName);
+    }
+
+    private static JsonData NewObject()
+    {
+        JsonData data = new JsonData();
+        data.SetJsonType(JsonType.Object);
+        return data;
+    }
+
+    private static JsonData NewArray()
+    {
+        JsonData data = new JsonData();
+        data.SetJsonType(JsonType.Array);
+        return data;
+    }
+
+    #endregion
+}

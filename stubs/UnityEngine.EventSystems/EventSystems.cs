@@ -1,0 +1,90 @@
+// Stand-in for Unity's UI event system (UnityEngine.EventSystems): UIBehaviour, EventSystem, event data and handler interfaces; no raycasting.
+using UnityEngine;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+
+        public bool IsDestroyed() { return this == null; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        GameObject m_CurrentSelected;
+
+        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            m_CurrentSelected = selected;
+        }
+
+        // Nothing is drawn, so no pointer is ever over a UI object.
+        public bool IsPointerOverGameObject() { return false; }
+
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
+
+        protected override void OnEnable()
+        {
+            if (current == null)
+                current = this;
+        }
+
+        protected override void OnDisable()
+        {
+            if (current == this)
+                current = null;
+        }
+    }
+
+    public class BaseEventData
+    {
+        readonly EventSystem m_EventSystem;
+
+        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+
+        public bool used { get; private set; }
+
+        public void Use() { used = true; }
+
+        public GameObject selectedObject
+        {
+            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value); }
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public InputButton button { get; set; }
+        public GameObject pointerPress { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public int clickCount { get; set; }
+        public int pointerId { get; set; }
+    }
+
+    public interface IEventSystemHandler { }
+
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+}

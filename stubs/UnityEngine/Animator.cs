@@ -1,0 +1,156 @@
+// Stand-in for the Unity engine (UnityEngine.Animator, AnimatorStateInfo): keeps the controller, parameters and the current
+// state with its play time on the game clock; no state machine runs and nothing is posed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal string m_Name;
+        internal float m_NormalizedTime;
+        internal float m_Length;
+        internal float m_Speed;
+        internal bool m_Loop;
+
+        public float normalizedTime { get { return m_NormalizedTime; } }
+        public float length { get { return m_Length; } }
+        public float speed { get { return m_Speed; } }
+        public bool loop { get { return m_Loop; } }
+        public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
+
+        public bool IsName(string name)
+        {
+            return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        RuntimeAnimatorController m_Controller;
+        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
+        readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
+        readonly HashSet<string> m_Triggers = new HashSet<string>();
+        string m_State;
+        float m_StateStart;      // game time the current normalized time was taken
+        float m_StateNormalized; // normalized time at m_StateStart
+        float m_Speed = 1f;
+
+        public bool applyRootMotion { get; set; }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Controller; }
+            set
+            {
+                m_Controller = value;
+                Rebind();
+            }
+        }
+
+        public float speed
+        {
+            get { return m_Speed; }
+            set
+            {
+                Rebase();
+                m_Speed = value;
+            }
+        }
+
+        public static int StringToHash(string name)
+        {
+            // A stable value per name (FNV-1a here; Unity uses a CRC).
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name) h = (h ^ c) * 16777619;
+                return h;
+            }
+        }
+
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+
+        // A normalizedTime of -Infinity restarts the state unless it is already playing, as in Unity.
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            if (float.IsNegativeInfinity(normalizedTime))
+            {
+                if (m_State == stateName) return;
+                normalizedTime = 0f;
+            }
+            m_State = stateName;
+            m_StateStart = Time.time;
+            m_StateNormalized = normalizedTime;
+        }
+
+        // Advances the current state by deltaTime, like a manual Animator.Update.
+        public void Update(float deltaTime)
+        {
+            Rebase();
+            m_StateNormalized += deltaTime * m_Speed / CurrentLength();
+        }
+
+        public void Rebind()
+        {
+            m_State = null;
+            m_StateNormalized = 0f;
+            m_StateStart = Time.time;
+            m_Floats.Clear();
+            m_Ints.Clear();
+            m_Bools.Clear();
+            m_Triggers.Clear();
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            AnimationClip clip = CurrentClip();
+            AnimatorStateInfo info = new AnimatorStateInfo();
+            info.m_Name = m_State;
+            info.m_Length = CurrentLength();
+            info.m_Speed = m_Speed;
+            info.m_Loop = clip != null && clip.isLooping;
+            info.m_NormalizedTime = CurrentNormalized();
+            return info;
+        }
+
+        public void SetTrigger(string name) { m_Triggers.Add(name); }
+        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
+        public void SetBool(string name, bool value) { m_Bools[name] = value; }
+        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
+        public void SetInteger(string name, int value) { m_Ints[name] = value; }
+        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
+        public void SetFloat(string name, float value) { m_Floats[name] = value; }
+        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
+
+        void Rebase()
+        {
+            m_StateNormalized = CurrentNormalized();
+            m_StateStart = Time.time;
+        }
+
+        float CurrentNormalized()
+        {
+            if (m_State == null) return m_StateNormalized;
+            return m_StateNormalized + (Time.time - m_StateStart) * m_Speed / CurrentLength();
+        }
+
+        // The clip named like the state gives the length; otherwise a state lasts one second.
+        AnimationClip CurrentClip()
+        {
+            if (m_Controller == null || m_State == null) return null;
+            foreach (AnimationClip clip in m_Controller.animationClips)
+            {
+                if (clip != null && clip.name == m_State) return clip;
+            }
+            return null;
+        }
+
+        float CurrentLength()
+        {
+            AnimationClip clip = CurrentClip();
+            return clip != null && clip.length > 0f ? clip.length : 1f;
+        }
+    }
+}

@@ -1,0 +1,233 @@
+// Stand-in for the Unity engine (UnityEngine.Networking: UnityWebRequest and its handlers): no network is ever reached. A sent
+// request finishes on the next frame with a connection error, except file:// URLs, which read the local file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result
+        {
+            InProgress = 0,
+            Success = 1,
+            ConnectionError = 2,
+            ProtocolError = 3,
+            DataProcessingError = 4
+        }
+
+        public const string kHttpVerbGET = "GET";
+        public const string kHttpVerbHEAD = "HEAD";
+        public const string kHttpVerbPOST = "POST";
+        public const string kHttpVerbPUT = "PUT";
+        public const string kHttpVerbCREATE = "CREATE";
+        public const string kHttpVerbDELETE = "DELETE";
+
+        const string kUnreachable = "network unreachable in stand-in";
+
+        readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>();
+        readonly Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
+        UnityWebRequestAsyncOperation m_Operation;
+
+        public UnityWebRequest() { method = kHttpVerbGET; }
+        public UnityWebRequest(string url) : this() { this.url = url; }
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        {
+            this.url = url;
+            this.method = method;
+            this.downloadHandler = downloadHandler;
+            this.uploadHandler = uploadHandler;
+        }
+
+        public string url { get; set; }
+        public string method { get; set; }
+        public int timeout { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
+        public bool disposeUploadHandlerOnDispose { get; set; } = true;
+
+        public Result result { get; private set; }
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone { get; private set; }
+        public ulong downloadedBytes { get; private set; }
+        public float downloadProgress { get { return isDone ? 1f : 0f; } }
+        public float uploadProgress { get { return isDone ? 1f : 0f; } }
+        public bool isNetworkError { get { return result == Result.ConnectionError || result == Result.DataProcessingError; } }
+        public bool isHttpError { get { return result == Result.ProtocolError; } }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+        }
+
+        public static UnityWebRequest Post(string uri, string postData)
+        {
+            byte[] data = string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData));
+            UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(data));
+            request.uploadHandler.contentType = "application/x-www-form-urlencoded";
+            return request;
+        }
+
+        public void SetRequestHeader(string name, string value) { m_RequestHeaders[name] = value; }
+
+        public string GetRequestHeader(string name)
+        {
+            string v;
+            return m_RequestHeaders.TryGetValue(name, out v) ? v : null;
+        }
+
+        public string GetResponseHeader(string name)
+        {
+            string v;
+            return m_ResponseHeaders.TryGetValue(name, out v) ? v : null;
+        }
+
+        public Dictionary<string, string> GetResponseHeaders()
+        {
+            return isDone && result == Result.Success ? new Dictionary<string, string>(m_ResponseHeaders) : null;
+        }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            m_Operation = new UnityWebRequestAsyncOperation();
+            m_Operation.webRequest = this;
+            result = Result.InProgress;
+            Engine.Schedule(m_Operation, Finish);
+            return m_Operation;
+        }
+
+        public void Abort()
+        {
+            if (isDone) return;
+            Fail(Result.ConnectionError, "Request aborted", 0);
+        }
+
+        void Finish()
+        {
+            if (isDone) return;
+            Uri uri;
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
+            {
+                if (!File.Exists(uri.LocalPath))
+                {
+                    Fail(Result.ConnectionError, "Cannot connect to destination host", 0);
+                    return;
+                }
+                byte[] bytes = File.ReadAllBytes(uri.LocalPath);
+                if (downloadHandler != null) downloadHandler.Receive(bytes);
+                downloadedBytes = (ulong)bytes.Length;
+                m_ResponseHeaders["Content-Length"] = bytes.Length.ToString();
+                responseCode = 200;
+                result = Result.Success;
+                isDone = true;
+                return;
+            }
+            Fail(Result.ConnectionError, kUnreachable, 0);
+        }
+
+        void Fail(Result failure, string message, long code)
+        {
+            result = failure;
+            error = message;
+            responseCode = code;
+            isDone = true;
+        }
+
+        public void Dispose()
+        {
+            if (disposeDownloadHandlerOnDispose && downloadHandler != null) downloadHandler.Dispose();
+            if (disposeUploadHandlerOnDispose && uploadHandler != null) uploadHandler.Dispose();
+        }
+    }
+
+    public class UploadHandler : IDisposable
+    {
+        internal byte[] m_Data;
+
+        public byte[] data { get { return m_Data; } }
+        public string contentType { get; set; }
+
+        public void Dispose() { m_Data = null; }
+    }
+
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            m_Data = data;
+            contentType = "application/octet-stream";
+        }
+    }
+
+    public class DownloadHandler : IDisposable
+    {
+        byte[] m_Data;
+
+        public bool isDone { get; private set; }
+        public byte[] data { get { return GetData(); } }
+        public string text { get { return GetText(); } }
+
+        protected virtual byte[] GetData() { return m_Data; }
+
+        protected virtual string GetText()
+        {
+            byte[] bytes = GetData();
+            return bytes == null ? null : Encoding.UTF8.GetString(bytes);
+        }
+
+        protected virtual void CompleteContent() { }
+
+        internal void Receive(byte[] bytes)
+        {
+            m_Data = bytes;
+            isDone = true;
+            CompleteContent();
+        }
+
+        public virtual void Dispose() { m_Data = null; }
+    }
+
+    public sealed class DownloadHandlerBuffer : DownloadHandler
+    {
+        public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
+    }
+
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        Texture2D m_Texture;
+
+        public DownloadHandlerTexture() { }
+        public DownloadHandlerTexture(bool readable) { }
+
+        public Texture2D texture { get { return m_Texture; } }
+
+        protected override void CompleteContent()
+        {
+            m_Texture = new Texture2D(2, 2);
+            m_Texture.LoadImage(GetData());
+        }
+
+        public static Texture2D GetContent(UnityWebRequest www) { return ((DownloadHandlerTexture)www.downloadHandler).texture; }
+    }
+
+    public static class UnityWebRequestTexture
+    {
+        public static UnityWebRequest GetTexture(string uri) { return GetTexture(uri, false); }
+
+        public static UnityWebRequest GetTexture(string uri, bool nonReadable)
+        {
+            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
+        }
+    }
+}
