@@ -141,10 +141,13 @@ static class Program
 
     static string FindAssets()
     {
-        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {
-            string a = Path.Combine(d.FullName, "Assets");
-            if (Directory.Exists(a)) return a;
+            for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+            {
+                string a = Path.Combine(d.FullName, "Assets");
+                if (File.Exists(Path.Combine(a, "FORMAT.md"))) return a;
+            }
         }
         return Path.GetFullPath("Assets");
     }
