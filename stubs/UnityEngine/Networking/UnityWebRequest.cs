@@ -183,7 +183,7 @@ namespace UnityEngine.Networking
         protected virtual string GetText()
         {
             byte[] bytes = GetData();
-            return bytes == null ? null : Encoding.UTF8.GetString(bytes);
+            return bytes != null && bytes.Length > 0 ? Encoding.UTF8.GetString(bytes) : "";
         }
 
         protected virtual void CompleteContent() { }
