@@ -4,8 +4,10 @@
 //   dotnet run --project host                 commands are read from standard input, one a line
 //   dotnet run --project host -- "wait 3; tap Canvas/Play; screen"
 //
-// Commands: tap <object path> | swipe <x1> <y1> <x2> <y2> (screen pixels) | key back |
-//           wait <seconds> | screen | quit
+// Commands: tap <object path> | tap <row> <col> (a board cell) |
+//           swipe <x1> <y1> <x2> <y2> (screen pixels) | swipe <row> <col> <up|down|left|right> (board cells) |
+//           key back | wait <seconds> | screen | quit
+// While a level runs, the screen print ends with the board: one cell a column, row 0 at the top.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,12 +62,31 @@ static class Program
             case "screen":
                 break;
             case "tap":
-                Tap(string.Join(" ", w.Skip(1)));
+                int row, col;
+                if (w.Length == 3 && int.TryParse(w[1], out row) && int.TryParse(w[2], out col))
+                {
+                    Input.SimulateTap(CellPoint(row, col));
+                }
+                else
+                {
+                    Tap(string.Join(" ", w.Skip(1)));
+                }
                 Engine.Run(1f);
                 break;
             case "swipe":
-                float[] p = w.Skip(1).Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+                if (w.Length == 4)
+                {
+                    int r = int.Parse(w[1]), c = int.Parse(w[2]);
+                    int dr = w[3] == "up" ? -1 : w[3] == "down" ? 1 : 0;
+                    int dc = w[3] == "left" ? -1 : w[3] == "right" ? 1 : 0;
+                    if (dr == 0 && dc == 0) throw new ArgumentException("direction: up, down, left or right");
+                    Swipe(CellPoint(r, c), CellPoint(r + dr, c + dc));
+                }
+                else
+                {
+                    float[] p = w.Skip(1).Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+                }
                 Engine.Run(1.5f);
                 break;
             case "key":
@@ -82,13 +103,43 @@ static class Program
 
     static void Tap(string path)
     {
-        GameObject go = Engine.FindByPath(path);
+        GameObject go = Find(path);
         if (go == null || !go.activeInHierarchy) throw new ArgumentException("no active object " + path);
         var button = go.GetComponent<UnityEngine.UI.Button>();
         var toggle = go.GetComponent<UnityEngine.UI.Toggle>();
         if (button != null && button.interactable) button.onClick.Invoke();
         else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
         else throw new ArgumentException(path + " is not a button");
+    }
+
+    /// <summary>An object by the path the screen prints: names from a root, "#n" picks the n-th of same-named siblings.</summary>
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/');
+        IEnumerable<Transform> level = Engine.RootObjects().Select(g => g.transform);
+        Transform found = null;
+        foreach (string part in parts)
+        {
+            string name = part;
+            int nth = 1, hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out nth)) name = part.Substring(0, hash);
+            found = level.Where(t => t.name == name).Skip(nth - 1).FirstOrDefault();
+            if (found == null) return null;
+            level = Children(found);
+        }
+        return found.gameObject;
+    }
+
+    static IEnumerable<Transform> Children(Transform t)
+    {
+        for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
+    }
+
+    /// <summary>The screen point of a board cell's centre in the running level.</summary>
+    static Vector2 CellPoint(int row, int col)
+    {
+        if (CRMgrGame.Instance == null) throw new ArgumentException("no level is running");
+        return Camera.main.WorldToScreenPoint(CRMgrGame.Instance.basePostion[row, col]);
     }
 
     /// <summary>A finger down at a, moved in five frames to b, lifted there.</summary>
@@ -109,28 +160,71 @@ static class Program
     {
         var sb = new StringBuilder();
         sb.AppendLine("== " + SceneManager.GetActiveScene().name + " ==");
-        foreach (GameObject root in Engine.RootObjects())
-        {
-            if (root.activeSelf) Print(root.transform, root.name, sb);
-        }
+        Print(Engine.RootObjects().Select(g => g.transform), "", sb);
+        if (CRMgrGame.Instance != null && CRMgrGame.Instance.lData != null) PrintBoard(CRMgrGame.Instance, sb);
         return sb.ToString();
     }
 
-    static void Print(Transform t, string path, StringBuilder sb)
+    /// <summary>
+    /// The level's cells from top to bottom: the colour of a piece (0-6), with its bomb kind
+    /// (H row, V column, A area, R rainbow...); other pieces by the first letter of their class
+    /// after "CRG" (CRGWoodIceSoil: W); '.' an empty cell, ' ' no cell.
+    /// </summary>
+    static void PrintBoard(CRMgrGame game, StringBuilder sb)
     {
-        var text = t.GetComponent<UnityEngine.UI.Text>();
-        bool button = t.GetComponent<UnityEngine.UI.Button>() != null || t.GetComponent<UnityEngine.UI.Toggle>() != null;
-        if (button || (text != null && text.enabled && !string.IsNullOrEmpty(text.text)))
+        sb.AppendLine("board:");
+        for (int r = 0; r < GData.ROWS; r++)
         {
-            sb.Append(button ? "[" + path + "]" : path);
-            if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"" + text.text.Replace("\n", " ") + "\"");
-            sb.AppendLine();
+            var line = new StringBuilder();
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                List<GIElement> cell = game.seats[r][c] != null ? game.elements[r][c] : null;
+                string s = cell == null ? "" : cell.Count == 0 || cell[0] == null ? "." : CellText(cell[0]);
+                line.Append(s.PadRight(3));
+            }
+            if (line.ToString().Trim().Length > 0) sb.AppendLine(r + " " + line.ToString().TrimEnd());
         }
-        for (int i = 0; i < t.childCount; i++)
+    }
+
+    static string CellText(GIElement e)
+    {
+        CRGElement piece = e.gElement;
+        string name = e.GetType().Name;
+        if (piece == null) return name.StartsWith("CRG") ? name.Substring(3, 1) : name.Substring(0, 1);
+        string kind = piece.bombType == BombType.Not ? "" : piece.bombType.ToString().Substring(0, 1);
+        return piece.typeIndex + kind;
+    }
+
+    static void Print(IEnumerable<Transform> level, string parent, StringBuilder sb)
+    {
+        var seen = new Dictionary<string, int>();
+        foreach (Transform t in level)
         {
-            Transform c = t.GetChild(i);
-            if (c.gameObject.activeSelf) Print(c, path + "/" + c.name, sb);
+            seen[t.name] = seen.TryGetValue(t.name, out int n) ? n + 1 : 1;
+            if (!t.gameObject.activeSelf) continue;
+            string path = parent + t.name + (seen[t.name] > 1 ? "#" + seen[t.name] : "");
+            bool button = t.GetComponent<UnityEngine.UI.Button>() != null || t.GetComponent<UnityEngine.UI.Toggle>() != null;
+            string text = Text(t);
+            if (button || text != null)
+            {
+                sb.Append(button ? "[" + path + "]" : path);
+                if (text != null) sb.Append(" \"" + text.Replace("\n", " ") + "\"");
+                sb.AppendLine();
+            }
+            Print(Children(t), path + "/", sb);
         }
+    }
+
+    /// <summary>The text an enabled component of the object shows (Text, the game's sprite-digit texts...), if any.</summary>
+    static string Text(Transform t)
+    {
+        foreach (Behaviour b in t.GetComponents<Behaviour>())
+        {
+            var p = b.enabled ? b.GetType().GetProperty("text", typeof(string)) : null;
+            string s = p != null && p.CanRead ? p.GetValue(b) as string : null;
+            if (!string.IsNullOrEmpty(s)) return s;
+        }
+        return null;
     }
 
     static IEnumerable<string> ReadLines(TextReader r)

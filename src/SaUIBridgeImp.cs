@@ -238,6 +238,12 @@ public class SaUIBridgeImp : IBridgeUI
             ShowQuit();
             return;
         }
+        if (gEvent == BrGameEvent.ProcessProps)
+        {
+            // The chosen start boosters go onto the board, then play begins.
+            CRMgrGame.Instance.shouldSetPotion = true;
+            return;
+        }
         if (gEvent != BrGameEvent.StateChanged)
         {
             return;

@@ -241,7 +241,8 @@ public class SaUIMgr : MonoBehaviour
     #region game
     public void ShowGameTargetPannel(Close closeCall)
     {
-        OpenPanel<GameStartTargetPanel>("GameStartTargetPanel").closeCall = closeCall;
+        // Not a dialog (no destroy event), so it is opened without pausing the game.
+        OpenPanel(SaConst.kAssetBundlePublicUI, "GameStartTargetPanel", false).GetComponent<GameStartTargetPanel>().closeCall = closeCall;
     }
 
     public void showPausePanel(ResumeCallback resume, RestartCallback restart, EndGameCallback endGame)
@@ -268,7 +269,8 @@ public class SaUIMgr : MonoBehaviour
 
     public void SetContinueSuccedPanel(Succeed replay, VoidCallBack close)
     {
-        ContinueGamePanel panel = OpenPanel<ContinueGamePanel>("ContinueGamePanel");
+        // Not a dialog (no destroy event), so it is opened without pausing the game.
+        ContinueGamePanel panel = OpenPanel(SaConst.kAssetBundlePublicUI, "ContinueGamePanel", false).GetComponent<ContinueGamePanel>();
         panel.replayCallback = replay;
         panel.closeCall = close;
     }

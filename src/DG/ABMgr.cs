@@ -11,8 +11,8 @@ namespace DG
     /// Path scheme: the folder of the path, lower-cased with '/' turned into '_', names the bundle
     /// ("datas", "guanka_pack1", "prefabs_gui") and the last part names the asset in it
     /// ("LevelBaseData", "guanka1", "maskBlock"). A bundle is Application.streamingAssetsPath/bundle,
-    /// opened with AssetBundle.LoadFromFile on first use. When that bundle is not shipped the asset
-    /// is read with Resources.Load(path), i.e. from Assets/Resources/path.
+    /// opened with AssetBundle.LoadFromFile on first use. When that bundle is not shipped or does not
+    /// hold the asset, it is read with Resources.Load(path), i.e. from Assets/Resources/path.
     /// infos (inspector) gives bundles their scope and the preload/reserved flags; a bundle not
     /// listed there is Global and is never unloaded by scope.
     /// </summary>
@@ -137,7 +137,11 @@ namespace DG
             if (bundle != null)
             {
                 int slash = path.LastIndexOf('/');
-                return bundle.LoadAsset(path.Substring(slash + 1), type);
+                Object asset = bundle.LoadAsset(path.Substring(slash + 1), type);
+                if (asset != null)
+                {
+                    return asset;
+                }
             }
             return Resources.Load(path, type);
         }
@@ -147,7 +151,9 @@ namespace DG
             AssetBundle bundle;
             if (!bundles.TryGetValue(name, out bundle))
             {
-                bundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, name));
+                // "datas" is opened by UIDatasMgr (its text tables); a bundle can be loaded only once.
+                bundle = name == "datas" ? UIDatasMgr.GetInstance().assetBundle
+                    : AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, name));
                 bundles[name] = bundle;
             }
             return bundle;

@@ -61,7 +61,15 @@ public static class DDJni_Android
     public static void SetNotification(string body, string title, int seconds, int nid) { }
     public static void CancelNotification(int nid) { }
 
-    public static void OnBackPressed() { }
+    // The native side answers the back key with the exit prompt (without an exit ad): the game's
+    // AndroidExitPanel, once.
+    public static void OnBackPressed()
+    {
+        if (AndroidExitPanel.Current == null)
+        {
+            DG.UIDialog.NewInstance(SaResourcesLoader.GetInstance().LoadAsset<GameObject>(SaConst.kAssetBundlePublicUI, "AndroidExitPanel"));
+        }
+    }
     public static bool IsChargingBoostOpen() { return false; }
     public static void ShowChargingBoostAlert() { }
     public static void OpenChargingBoostDirectly() { }

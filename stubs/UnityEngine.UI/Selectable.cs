@@ -78,6 +78,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
@@ -105,6 +106,7 @@ namespace UnityEngine.UI
     {
         public enum ToggleTransition { None = 0, Fade = 1 }
 
+        [System.Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         bool m_IsOn;

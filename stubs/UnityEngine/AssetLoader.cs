@@ -142,6 +142,7 @@ namespace UnityEngine
             {
                 o = (Object)Activator.CreateInstance(type);
                 o.name = assetName;
+                if (file != null && o is RuntimeAnimatorController) Animator.Describe((RuntimeAnimatorController)o, File.ReadAllText(file));
                 cache[key] = o;
             }
             return o;

@@ -153,6 +153,7 @@ namespace UnityEngine
                 {
                     if (b.m_Started && Runnable(b)) CallMagic(b, Magic.Update);
                 }
+                Animator.FireEvents();
                 RunCoroutines(false);
                 RunInvokes();
                 foreach (MonoBehaviour b in list)

@@ -211,7 +211,12 @@ namespace UnityEngine
             foreach (Component c in m_Components.ToArray())
             {
                 if (c.m_Destroyed || !(c is MonoBehaviour)) continue;
-                MethodInfo m = Engine.FindMethod(c.GetType(), methodName, 1) ?? Engine.FindMethod(c.GetType(), methodName, 0);
+                MethodInfo m = Engine.FindMethod(c.GetType(), methodName, 1);
+                // Of overloads (AlphaChage(bool) and AlphaChage(float)), the one taking the value is called, as in Unity.
+                if (m != null && value != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+                    m = Array.Find(c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
+                        x => x.Name == methodName && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(value)) ?? m;
+                m = m ?? Engine.FindMethod(c.GetType(), methodName, 0);
                 if (m == null) continue;
                 received = true;
                 Engine.Call(m, c, m.GetParameters().Length == 1 ? new object[] { value } : null);

@@ -22,6 +22,8 @@ public static class GameRun
     /// <summary>Boots from SaInit and runs until the map scene is up.</summary>
     public static void Boot(float seconds = 5f)
     {
+        // Ends the previous test's game first: its scripts' OnDestroy take them out of the game's statics.
+        Engine.Quit();
         string data = Path.Combine(Path.GetTempPath(), "match3-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         Engine.Start(Assets, data);

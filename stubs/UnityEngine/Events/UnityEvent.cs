@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent listener lists (runtime listeners only).
+// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent listener lists (runtime listeners and the inspector's persistent calls).
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,8 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         readonly List<Delegate> m_Calls = new List<Delegate>();
+        // The inspector's calls (target object and method name), saved with the scene or prefab and copied by Instantiate.
+        List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         protected void AddCall(Delegate call)
         {
@@ -27,9 +29,29 @@ namespace UnityEngine.Events
         // Listeners added or removed while the event runs take effect from the next Invoke, as in Unity.
         protected List<Delegate> Calls() { return new List<Delegate>(m_Calls); }
 
+        // Persistent calls run before the runtime listeners, as in Unity; a method without parameters gets none.
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall c in new List<PersistentCall>(m_PersistentCalls))
+            {
+                if (c.m_Target == null) continue;
+                System.Reflection.MethodInfo m = c.m_Target.GetType().GetMethod(c.m_MethodName,
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (m == null) continue;
+                m.Invoke(c.m_Target, m.GetParameters().Length == 0 ? null : args);
+            }
+        }
+
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
-        public int GetPersistentEventCount() { return 0; }
+        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
     }
 
     [Serializable]
@@ -40,6 +62,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Calls()) ((UnityAction)d)();
         }
     }
@@ -52,6 +75,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0);
         }
     }
@@ -64,6 +88,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(arg0, arg1);
             foreach (Delegate d in Calls()) ((UnityAction<T0, T1>)d)(arg0, arg1);
         }
     }

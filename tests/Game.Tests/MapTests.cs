@@ -1,0 +1,109 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The map scene: choosing a level (job 5), pop-ups (job 45) and the back key (job 46).</summary>
+public class MapTests
+{
+    static GameObject Dialogs => Engine.FindByPath("Canvas/Dialogs");
+
+    static void BootToMap()
+    {
+        GameRun.Boot();
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>The level buttons on the map, by level.</summary>
+    static TaskButtonSet[] LevelButtons()
+    {
+        Transform layer = Engine.FindByPath("Canvas/Content/ButtonLayer").transform;
+        return Enumerable.Range(0, layer.childCount).Select(i => layer.GetChild(i).GetComponent<TaskButtonSet>())
+            .Where(b => b.gameObject.activeInHierarchy).OrderBy(b => b.buttonId).ToArray();
+    }
+
+    static T Dialog<T>() where T : Component
+    {
+        return Dialogs.GetComponentsInChildren<T>().FirstOrDefault();
+    }
+
+    // Missing bundles are logged as errors before their Resources fallback; thrown exceptions are faults.
+    static void NoScriptExceptions()
+    {
+        Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+    }
+
+    static void Tap(GameObject go, float seconds = 1f)
+    {
+        Assert.True(go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Button>().interactable, "not tappable: " + go.name);
+        go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Run(seconds);
+    }
+
+    [Fact]
+    public void TheCurrentLevelOpensItsStartPanelAndClosingReturnsToTheMap()
+    {
+        BootToMap();
+
+        // A new player: level 1 is open and the player stands on it; the levels above are shown locked.
+        TaskButtonSet[] buttons = LevelButtons();
+        Assert.True(buttons.Length > 3);
+        Assert.Equal(Enumerable.Range(1, buttons.Length), buttons.Select(b => b.buttonId));
+        Assert.Equal(new Vector3(0, -400, 0), buttons[0].transform.localPosition);
+        Assert.True(buttons[0].GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.All(buttons.Skip(1), b => Assert.False(b.GetComponent<UnityEngine.UI.Button>().interactable));
+        Assert.Equal(1, Engine.FindByPath("Canvas/Content/PlayerLayer/Player").GetComponent<PlayerMoveAni>().myLocationId);
+
+        Tap(buttons[0].gameObject);
+        FB_GameTaskPanel panel = Dialog<FB_GameTaskPanel>();
+        Assert.NotNull(panel);
+        Assert.Equal("1", panel.levelNumText.text);
+        Assert.Equal("HARD", panel.hardInfoText.text);
+        Assert.True(panel.startButton.activeInHierarchy);
+
+        Tap(panel.closeButton);
+        Assert.Null(Dialog<FB_GameTaskPanel>());
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheLastLevelShowsTheNoUpdatePopUpThatClosesOnItsButton()
+    {
+        BootToMap();
+
+        // What the level button of the last level (996) sends when tapped.
+        Ixberex.EventSystem.S.Send(eUILevelMapMessage.CLICK_LEVEL, 996);
+        Engine.Run(1f);
+        ShowNewElementPanel popUp = Dialog<ShowNewElementPanel>();
+        Assert.NotNull(popUp);
+        Assert.Equal("More Levels Soon", popUp.titleTextObj.GetComponent<UnityEngine.UI.Text>().text);
+        Assert.NotNull(popUp.GetComponentInChildren<FeatureShowAni>());
+        Assert.Null(Dialog<FB_GameTaskPanel>());
+
+        Tap(popUp.button);
+        Assert.Null(Dialog<ShowNewElementPanel>());
+        NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheBackKeyAsksBeforeExitingOnce()
+    {
+        BootToMap();
+
+        Input.SimulateKeyPress(KeyCode.Escape);
+        Engine.Run(1f);
+        Input.SimulateKeyPress(KeyCode.Escape);
+        Engine.Run(1f);
+        Assert.Single(Dialogs.GetComponentsInChildren<AndroidExitPanel>());
+
+        Tap(AndroidExitPanel.Current.transform.Find("Continue").gameObject);
+        Assert.Null(AndroidExitPanel.Current);
+        Assert.False(Engine.QuitRequested);
+
+        Input.SimulateKeyPress(KeyCode.Escape);
+        Engine.Run(1f);
+        Tap(AndroidExitPanel.Current.transform.Find("Exit").gameObject);
+        Assert.True(Engine.QuitRequested);
+    }
+}
