@@ -1,15 +1,19 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Beam of a rainbow bomb (bombEffectPools slot 3): a LineRenderer from the bomb to one target
 /// piece, with the target glow (slot 4) placed on that piece. The bomb's maxDis keeps the longest
-/// beam.
+/// beam. A beam reaches its piece after its length / speed seconds and breaks it; the longest beam
+/// (the bomb's lineCtrl) then lets the bomb itself vanish, whose vanish end clears magicBreakTrans.
 /// </summary>
 public class CRLineControl : MonoBehaviour
 {
     [HideInInspector]
     public GIElement linkElement;
+    public float speed = 10f;
     private LineRenderer line;
+    private CRGBombs bomb;
 
     public void InitLine(Vector3 targetPos, GameObject light, CRGBombs bomb)
     {
@@ -30,7 +34,30 @@ public class CRLineControl : MonoBehaviour
         {
             light.transform.position = targetPos;
         }
-        bomb.maxDis = Mathf.Max(bomb.maxDis, Vector3.Distance(from, targetPos));
-        bomb.lineCtrl = this;
+        float dis = Vector3.Distance(from, targetPos);
+        if (bomb.lineCtrl == null || dis > bomb.maxDis)
+        {
+            bomb.lineCtrl = this;
+        }
+        bomb.maxDis = Mathf.Max(bomb.maxDis, dis);
+        this.bomb = bomb;
+        Invoke("Reach", dis / speed);
+    }
+
+    void Reach()
+    {
+        if (linkElement != null)
+        {
+            CRMgrGame.Instance.VanishWithDelay(0f, new List<GIElement> { linkElement });
+        }
+        if (bomb != null && bomb.lineCtrl == this)
+        {
+            bomb.lineCtrl = null;
+            bomb.DeleteElement();
+            bomb.animatorCtrl.PlayAnimation("vanish", "animation/candy");
+        }
+        linkElement = null;
+        bomb = null;
+        CRMgrGame.Instance.bombEffectPools.PutObject(gameObject, 3);
     }
 }

@@ -1150,8 +1150,9 @@ public class UIDatasMgr
 
                         if (i == rankIndex - 1)
                         {
-                            // Fields are written straight onto the array slot, not onto a copy
-                            // from RobotInfo. An empty account name is shown as "Me".
+                            // The player's own entry fills this slot. An empty account name is
+                            // shown as "Me".
+                            RobotInfoFinal[i] = new SaRank();
                             RobotInfoFinal[i].score = selfScore;
                             RobotInfoFinal[i].uid = SaFBData.Current.Account.UserId;
                             RobotInfoFinal[i].name = string.IsNullOrEmpty(SaFBData.Current.Account.name) ? "Me" : SaFBData.Current.Account.name;
@@ -1189,6 +1190,7 @@ public class UIDatasMgr
                             RobotInfoFinal[i] = RobotInfo[i];
                         }
                     }
+                    RobotInfoFinal[10] = new SaRank();
                     RobotInfoFinal[10].score = selfScore;
                     RobotInfoFinal[10].uid = SaFBData.Current.Account.UserId;
                     RobotInfoFinal[10].name = string.IsNullOrEmpty(SaFBData.Current.Account.name) ? "Me" : SaFBData.Current.Account.name;

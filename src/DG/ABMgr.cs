@@ -11,8 +11,9 @@ namespace DG
     /// Path scheme: the folder of the path, lower-cased with '/' turned into '_', names the bundle
     /// ("datas", "guanka_pack1", "prefabs_gui") and the last part names the asset in it
     /// ("LevelBaseData", "guanka1", "maskBlock"). A bundle is Application.streamingAssetsPath/bundle,
-    /// opened with AssetBundle.LoadFromFile on first use. When that bundle is not shipped or does not
-    /// hold the asset, it is read with Resources.Load(path), i.e. from Assets/Resources/path.
+    /// opened with AssetBundle.LoadFromFile on first use. When that bundle is not shipped (not in the
+    /// version list ABVers, read from ABLauncher.Config) or does not hold the asset, it is read with
+    /// Resources.Load(path), i.e. from Assets/Resources/path.
     /// infos (inspector) gives bundles their scope and the preload/reserved flags; a bundle not
     /// listed there is Global and is never unloaded by scope.
     /// </summary>
@@ -153,6 +154,7 @@ namespace DG
             {
                 // "datas" is opened by UIDatasMgr (its text tables); a bundle can be loaded only once.
                 bundle = name == "datas" ? UIDatasMgr.GetInstance().assetBundle
+                    : ABVers.Instance.Index(name) < 0 ? null
                     : AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, name));
                 bundles[name] = bundle;
             }

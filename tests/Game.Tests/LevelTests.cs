@@ -1,0 +1,258 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Playing a level: start, swaps, bombs, boosters, pause, win and lose (jobs 6 to 12).</summary>
+public class LevelTests
+{
+    const string Ui = "Canvas/UIContent/";
+
+    [Fact]
+    public void PlayOnTheStartPanelEntersTheLevel()
+    {
+        GameRun.Boot();
+        // Level 1 on the map opens its start panel.
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
+
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("LV.1", Text("Top/LevelBg/Level"));
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+        Assert.Equal(20, CRMrgGameTask.Instance.totleCount);
+        Assert.All(Cells(), e => Assert.NotNull(e));
+    }
+
+    [Fact]
+    public void AMatchVanishesRefillsAndSpendsAMoveAndAMissSwapsBack()
+    {
+        Level.Start(1);
+        int[] miss = Level.FindSwap(0, 2);
+        int before = Level.Colour(miss[0], miss[1]);
+        Level.Swipe(miss[0], miss[1], miss[2], miss[3]);
+        Assert.Equal(before, Level.Colour(miss[0], miss[1]));
+        Assert.Equal("20", Text("Top/Moves"));
+
+        int[] hit = Level.FindSwap(3, 3);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Assert.Equal("19", Text("Top/Moves"));
+        Assert.True(CRMgrGame.Instance.gameScore > 0);
+        Assert.All(Cells(), e => Assert.NotNull(e));
+        Assert.True(CRMgrGame.Instance.bPaused);
+    }
+
+    [Fact]
+    public void FourInARowMakesALineBombThatClearsItsLine()
+    {
+        Level.Start(1);
+        int[] four = Level.FindSwap(4, 4);
+        Level.Swipe(four[0], four[1], four[2], four[3]);
+        CRGElement bomb = Cells().Select(e => e?.gElement).First(g => g != null && (g.bombType == BombType.Hor || g.bombType == BombType.Ver));
+        int score = CRMgrGame.Instance.gameScore;
+
+        // Set off with the hammer.
+        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
+        GameRun.Tap(Ui + "Props/Hammer");
+        Input.SimulateTap(Level.Point(bomb.row, bomb.column));
+        Engine.Run(5f);
+        Assert.False(((CRGBombs)bomb).isbombing);
+        Assert.True(CRMgrGame.Instance.gameScore >= score + 200);
+        Assert.All(Cells(), e => Assert.NotNull(e));
+    }
+
+    [Fact]
+    public void TheHammerIsBoughtWithCoinsAndBreaksThePieceItHits()
+    {
+        Level.Start(1);
+        UIUserDatasMgr.SetCoin(1000, true, true);
+        GameRun.Tap(Ui + "Props/Hammer");
+        GameRun.Tap(Ui + "BuyToolPanel(Clone)/Bg/Buy");
+        GameRun.Tap(Ui + "BuyToolPanel(Clone)/Bg/Close");
+        Assert.Equal(810, UIUserDatasMgr.GetInstance().Coins);
+        GIElement hit = CRMgrGame.Instance.elements[5][4][0];
+
+        Input.SimulateTap(Level.Point(5, 4));
+        Engine.Run(3f);
+        Assert.NotSame(hit, CRMgrGame.Instance.elements[5][4][0]);
+        Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(BrPropId.GHammer));
+        Assert.Equal("20", Text("Top/Moves"));
+    }
+
+    [Fact]
+    public void ThePausePanelResumesAndQuits()
+    {
+        Level.Start(1);
+        GameRun.Tap(Ui + "Top/Setting");
+        Assert.True(CRMgrGame.Instance.isGamePause);
+        GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Resume");
+        Assert.False(CRMgrGame.Instance.isGamePause);
+
+        GameRun.Tap(Ui + "Top/Setting");
+        GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Quit");
+        GameRun.Tap(Ui + "LoadOutPanel(Clone)/Bg/EndGame");
+        GameRun.Tap(Ui + "FB_GameRetryPanel(Clone)/Bg/Close", 4f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void MeetingTheGoalWinsAndOpensTheNextLevel()
+    {
+        Level.Start(1);
+        // The goal (ten pieces of colour 0) is met but for what the next match brings.
+        CRMrgGameTask.Instance.getTaskElementNumFlag[0] = 10;
+        CRMrgGameTask.Instance.getTaskElementNum[0] = 10;
+        int[] hit = Level.FindSwap(3, 3);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Engine.Run(10f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 4f);
+
+        Assert.Equal(Object.FindObjectOfType<GameAccountAdPanel>().myScoreCount.ToString(), Text("GameAccountAdPanel(Clone)/Bg/Score"));
+        Assert.True(UIUserDatasMgr.GetStarByStageLevel(1) >= 1);
+        Assert.Equal(2, UIUserDatasMgr.getMaxStageLevel());
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Buttons/Next", 5f);
+        Assert.Equal("LV.2", Text("Top/LevelBg/Level"));
+    }
+
+    [Fact]
+    public void OutOfMovesOffersAContinueForCoinsOrEndsWithALifeLess()
+    {
+        int hearts = Level.Start(1);
+        UIUserDatasMgr.SetCoin(1000, true, true);
+        Level.SpendLastMove();
+        GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/PlayOn");
+        Assert.Equal(5, CRMrgGameTask.Instance.totleCount);
+        Assert.Equal(100, UIUserDatasMgr.GetInstance().Coins);
+
+        Level.SpendLastMove();
+        GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/End", 2f);
+        if (Engine.FindByPath("Canvas/UIContent/ExitConfirmPanel(Clone)") != null)
+        {
+            GameRun.Tap(Ui + "ExitConfirmPanel(Clone)/Bg/Close", 2f);
+        }
+        Assert.NotNull(Engine.FindByPath(Ui + "FB_GameRetryPanel(Clone)"));
+        Assert.Equal(hearts - 1, SaGameData.ShareInstance.Hearts);
+    }
+
+    static string Text(string path)
+    {
+        return Engine.FindByPath(Ui + path).GetComponent<Text>().text;
+    }
+
+    static System.Collections.Generic.IEnumerable<GIElement> Cells()
+    {
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                if (CRMgrGame.Instance.seats[r][c] != null) yield return CRMgrGame.Instance.elements[r][c].FirstOrDefault();
+            }
+        }
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}
+
+/// <summary>Enters a level straight from the boot and plays it through the screen, as a finger does.</summary>
+public static class Level
+{
+    /// <summary>Boots, opens the level's game scene, closes the goal panel; the lives before it began.</summary>
+    public static int Start(int level)
+    {
+        GameRun.Boot();
+        int hearts = SaGameData.ShareInstance.Hearts;
+        UIUserDatasMgr.SetCurrentStageLevel(level);
+        // The same board every run.
+        Random.InitState(1);
+        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
+        Engine.Run(3f);
+        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage");
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+        return hearts;
+    }
+
+    public static Vector2 Point(int row, int col)
+    {
+        return Camera.main.WorldToScreenPoint(CRMgrGame.Instance.basePostion[row, col]);
+    }
+
+    public static void Swipe(int row, int col, int row2, int col2)
+    {
+        Vector2 a = Point(row, col), b = Point(row2, col2);
+        Input.SimulateTouch(a, TouchPhase.Began);
+        Engine.Step(1f / 30f);
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.SimulateTouch(Vector2.Lerp(a, b, i / 5f), TouchPhase.Moved);
+            Engine.Step(1f / 30f);
+        }
+        Input.SimulateTouch(b, TouchPhase.Ended);
+        Engine.Run(3f);
+    }
+
+    /// <summary>Plays the last move (a plain match) with the goal unmet, so the moves run out.</summary>
+    public static void SpendLastMove()
+    {
+        CRMrgGameTask.Instance.totleCount = 1;
+        int[] hit = FindSwap(3, 3);
+        Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Engine.Run(2f);
+    }
+
+    public static int Colour(int row, int col)
+    {
+        var cell = CRMgrGame.Instance.elements[row][col];
+        CRGElement e = cell != null && cell.Count > 0 ? cell[0].gElement : null;
+        return e != null && e.bombType == BombType.Not ? e.typeIndex : -1;
+    }
+
+    /// <summary>A swap of two plain neighbours whose longest run afterwards is within [min, max] (max 2: no match).</summary>
+    public static int[] FindSwap(int min, int max)
+    {
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
+                {
+                    int r2 = r + d[0], c2 = c + d[1];
+                    if (r2 >= GData.ROWS || c2 >= GData.COLS || Colour(r, c) < 0 || Colour(r2, c2) < 0) continue;
+                    int[,] b = Board();
+                    int t = b[r, c]; b[r, c] = b[r2, c2]; b[r2, c2] = t;
+                    int run = System.Math.Max(Run(b, r, c), Run(b, r2, c2));
+                    if (run >= min && run <= max) return new[] { r, c, r2, c2 };
+                }
+            }
+        }
+        Assert.Fail("no swap making a run of " + min + " to " + max);
+        return null;
+    }
+
+    static int[,] Board()
+    {
+        int[,] b = new int[GData.ROWS, GData.COLS];
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++) b[r, c] = Colour(r, c);
+        }
+        return b;
+    }
+
+    static int Run(int[,] b, int r, int c)
+    {
+        int best = 0;
+        foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
+        {
+            int n = 1;
+            for (int k = 1; r + d[0] * k < GData.ROWS && c + d[1] * k < GData.COLS && b[r + d[0] * k, c + d[1] * k] == b[r, c]; k++) n++;
+            for (int k = 1; r - d[0] * k >= 0 && c - d[1] * k >= 0 && b[r - d[0] * k, c - d[1] * k] == b[r, c]; k++) n++;
+            best = System.Math.Max(best, n);
+        }
+        return b[r, c] < 0 ? 0 : best;
+    }
+}
