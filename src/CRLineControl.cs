@@ -6,6 +6,8 @@ using UnityEngine;
 /// piece, with the target glow (slot 4) placed on that piece. The bomb's maxDis keeps the longest
 /// beam. A beam reaches its piece after its length / speed seconds and breaks it; the longest beam
 /// (the bomb's lineCtrl) then lets the bomb itself vanish, whose vanish end clears magicBreakTrans.
+/// A rainbow swapped with a bomb holds the board (CRGBombs.BombProcess raises breakTransNum) until
+/// that longest beam ends.
 /// </summary>
 public class CRLineControl : MonoBehaviour
 {
@@ -14,6 +16,7 @@ public class CRLineControl : MonoBehaviour
     public float speed = 10f;
     private LineRenderer line;
     private CRGBombs bomb;
+    private bool holdsBoard;
 
     public void InitLine(Vector3 targetPos, GameObject light, CRGBombs bomb)
     {
@@ -41,6 +44,7 @@ public class CRLineControl : MonoBehaviour
         }
         bomb.maxDis = Mathf.Max(bomb.maxDis, dis);
         this.bomb = bomb;
+        holdsBoard = bomb.changeEle != null && bomb.changeEle.IsBomb();
         Invoke("Reach", dis / speed);
     }
 
@@ -55,6 +59,10 @@ public class CRLineControl : MonoBehaviour
             bomb.lineCtrl = null;
             bomb.DeleteElement();
             bomb.animatorCtrl.PlayAnimation("vanish", "animation/candy");
+            if (holdsBoard)
+            {
+                CRMgrGame.Instance.SubBreakTransNum();
+            }
         }
         linkElement = null;
         bomb = null;

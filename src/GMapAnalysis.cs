@@ -18,7 +18,8 @@ public class GMapAnalysis
 
     /// <summary>
     /// The piece at the top of a cell that can take part in a line, or null. Only plain pieces and
-    /// coloured passive bombs match, and never while they move.
+    /// coloured passive bombs match, and never while they move; pieces flying to their cells in a
+    /// shuffle (isBrokenFrozen) already count there, so the shuffle can test its swaps.
     /// </summary>
     public static GIElement GetMatchElement(int row, int column)
     {
@@ -32,7 +33,7 @@ public class GMapAnalysis
             return null;
         }
         GIElement elem = list[0].GetVanishElement();
-        if (elem == null || elem.gElement == null || elem.isLogicLock || elem.isBrokenFrozen)
+        if (elem == null || elem.gElement == null || elem.isLogicLock)
         {
             return null;
         }
@@ -59,16 +60,27 @@ public class GMapAnalysis
         {
             List<GIElement> run = runs[i];
             List<GIElement> target = null;
-            for (int g = 0; g < groups.Count && target == null; g++)
+            for (int g = 0; g < groups.Count; g++)
             {
-                for (int k = 0; k < run.Count; k++)
+                if (!groups[g].Exists(e => run.Contains(e)))
                 {
-                    if (groups[g].Contains(run[k]))
-                    {
-                        target = groups[g];
-                        break;
-                    }
+                    continue;
                 }
+                if (target == null)
+                {
+                    target = groups[g];
+                    continue;
+                }
+                // A run that joins two groups makes them one.
+                List<GIElement> other = groups[g];
+                target.AddRange(other.FindAll(e => !target.Contains(e)));
+                if (groupLongest[other] > groupLongest[target])
+                {
+                    groupLongest[target] = groupLongest[other];
+                    groupRowLongest[target] = groupRowLongest[other];
+                }
+                groupCross[target] = groupCross[target] || groupCross[other] || groupRowFlag[other] != groupRowFlag[target];
+                groups.RemoveAt(g--);
             }
             if (target == null)
             {

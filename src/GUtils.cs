@@ -191,8 +191,9 @@ public static class GUtils
     }
 
     /// <summary>
-    /// The pieces of a cell that move together (fall, ride a river, pass a door); empty when the
-    /// cell is blocked by something fixed such as a chain, a leaf or fixed wood.
+    /// The pieces of a cell that move together (fall, ride a river, pass a door). A cell blocked by
+    /// something fixed such as a chain, a leaf or a biscuit gives that piece first, so callers see
+    /// the cell is taken (not empty) and that its first piece cannot move (transed false).
     /// </summary>
     public static List<GIElement> getTransedElements(int row, int column)
     {
@@ -215,7 +216,7 @@ public static class GUtils
             }
             if (!elem.transed && !IsFloorElement(elem))
             {
-                reList.Clear();
+                reList.Insert(0, elem);
                 return reList;
             }
             if (elem.transed)

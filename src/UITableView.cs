@@ -143,9 +143,19 @@ public class UITableView : MonoBehaviour
         return ScrollRect.content.anchoredPosition;
     }
 
+    /// <summary>
+    /// From the data source's heights, so it holds before the first reload too: the map asks for
+    /// it when it sets itself as the data source, before the table's Start has reloaded.
+    /// </summary>
     public Vector2 MaxOffset()
     {
-        return new Vector2(0f, Mathf.Max(0f, contentHeight - RectTransform.rect.height));
+        float height = 0f;
+        int count = Datasource != null ? (int)Datasource.NumberOfCells(this) : 0;
+        for (int i = 0; i < count; i++)
+        {
+            height += Delegate != null ? Delegate.HeightForIndex(this, i) : 0f;
+        }
+        return new Vector2(0f, Mathf.Max(0f, height - RectTransform.rect.height));
     }
 
     public Vector2 OffsetAtIndex(int index)

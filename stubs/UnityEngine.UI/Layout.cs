@@ -272,13 +272,10 @@ namespace UnityEngine.UI
             RectTransform rt = transform as RectTransform;
             if (rt == null)
                 return;
-            Vector2 sd = rt.sizeDelta;
             if (horizontalFit != FitMode.Unconstrained)
-                sd.x = LayoutGroup.PreferredSize(rt, 0);
+                rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, LayoutGroup.PreferredSize(rt, 0));
             if (verticalFit != FitMode.Unconstrained)
-                sd.y = LayoutGroup.PreferredSize(rt, 1);
-            if (sd != rt.sizeDelta)
-                rt.sizeDelta = sd;
+                rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutGroup.PreferredSize(rt, 1));
         }
 
         protected override void OnEnable() { SetLayout(); }

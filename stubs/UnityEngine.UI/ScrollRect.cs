@@ -64,7 +64,7 @@ namespace UnityEngine.UI
             return v;
         }
 
-        // Content corners in the viewport's space, from its anchors in the viewport (its parent); the content is taken as unrotated.
+        // Content corners in the viewport's space; the content is taken as unrotated.
         protected void UpdateBounds()
         {
             m_ViewBounds = viewRect.rect;
@@ -75,17 +75,7 @@ namespace UnityEngine.UI
             }
             Rect r = m_Content.rect;
             Vector3 s = m_Content.localScale;
-            Vector2 pivotPos;
-            if (m_Content.parent == viewRect)
-            {
-                Vector2 size = m_ViewBounds.size, anchorMin = m_Content.anchorMin, sd = m_Content.sizeDelta, pivot = m_Content.pivot;
-                pivotPos = m_ViewBounds.min + new Vector2(size.x * anchorMin.x, size.y * anchorMin.y) + m_Content.anchoredPosition
-                    + new Vector2((r.width - sd.x) * pivot.x, (r.height - sd.y) * pivot.y);
-            }
-            else
-            {
-                pivotPos = viewRect.InverseTransformPoint(m_Content.position);
-            }
+            Vector2 pivotPos = viewRect.InverseTransformPoint(m_Content.position);
             m_ContentBounds = new Rect(pivotPos.x + r.x * s.x, pivotPos.y + r.y * s.y, r.width * s.x, r.height * s.y);
         }
 

@@ -92,7 +92,7 @@ namespace UnityEngine
             }
             else
             {
-                t.m_LocalPosition = src.position; t.m_LocalRotation = src.rotation;
+                t.LocalPos = src.position; t.m_LocalRotation = src.rotation;
             }
             t.m_LocalScale = src.m_LocalScale;
 

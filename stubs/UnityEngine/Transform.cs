@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Transform, RectTransform): hierarchy, local/world positions, rect values; no rendering or layout.
+// Stand-in for the Unity engine (UnityEngine.Transform, RectTransform): hierarchy, local/world positions, anchored rects; no rendering.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -140,7 +140,10 @@ namespace UnityEngine
 
         // ---- Local values ----
 
-        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+        // The local position the parent chain uses; a RectTransform works it out from its anchored layout.
+        internal virtual Vector3 LocalPos { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+
+        public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
@@ -149,8 +152,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-            set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            get { return m_Parent == null ? LocalPos : m_Parent.TransformPoint(LocalPos); }
+            set { LocalPos = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
@@ -169,14 +172,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            Vector3 v = m_LocalPosition + m_LocalRotation * Mul(m_LocalScale, p);
+            Vector3 v = LocalPos + m_LocalRotation * Mul(m_LocalScale, p);
             return m_Parent == null ? v : m_Parent.TransformPoint(v);
         }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
-            return Div(Quaternion.Inverse(m_LocalRotation) * (v - m_LocalPosition), m_LocalScale);
+            return Div(Quaternion.Inverse(m_LocalRotation) * (v - LocalPos), m_LocalScale);
         }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -212,8 +215,10 @@ namespace UnityEngine
         }
     }
 
-    // anchoredPosition is the local x/y position (anchors and pivot don't offset it); the rect size follows the
-    // anchors and the parent's rect size like Unity's.
+    // Unity's layout relations: anchoredPosition is the pivot's offset from the anchor reference point (the anchors
+    // lerped by the pivot) in the parent's rect, so localPosition follows the parent's rect as it changes; the rect
+    // size is the anchors' span of the parent's size plus sizeDelta. Without a RectTransform parent the reference
+    // point is the parent's origin.
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
@@ -222,16 +227,39 @@ namespace UnityEngine
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        Vector2 m_AnchoredPosition;
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 
-        public Vector2 anchoredPosition
+        Vector2 AnchorReference
         {
-            get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
-            set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
+            get
+            {
+                RectTransform p = m_Parent as RectTransform;
+                if (p == null) return new Vector2(0f, 0f);
+                Rect r = p.rect;
+                return new Vector2(r.x + r.width * Mathf.LerpUnclamped(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x),
+                    r.y + r.height * Mathf.LerpUnclamped(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+            }
+        }
+
+        internal override Vector3 LocalPos
+        {
+            get
+            {
+                Vector2 a = AnchorReference;
+                return new Vector3(a.x + m_AnchoredPosition.x, a.y + m_AnchoredPosition.y, m_LocalPosition.z);
+            }
+            set
+            {
+                Vector2 a = AnchorReference;
+                m_AnchoredPosition = new Vector2(value.x - a.x, value.y - a.y);
+                m_LocalPosition = new Vector3(0f, 0f, value.z);
+            }
         }
 
         Vector2 ParentSize
@@ -308,11 +336,16 @@ namespace UnityEngine
         {
             base.CopyLocalFrom(o);
             RectTransform r = o as RectTransform;
-            if (r == null) return;
+            if (r == null)
+            {
+                m_AnchoredPosition = new Vector2(o.m_LocalPosition.x, o.m_LocalPosition.y);
+                return;
+            }
             m_AnchorMin = r.m_AnchorMin;
             m_AnchorMax = r.m_AnchorMax;
             m_Pivot = r.m_Pivot;
             m_SizeDelta = r.m_SizeDelta;
+            m_AnchoredPosition = r.m_AnchoredPosition;
         }
     }
 }

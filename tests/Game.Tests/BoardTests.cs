@@ -47,6 +47,8 @@ public class BoardTests
         Assert.Equal(BombType.Ver, ShapeBomb(2, 3, 3, 3, 4, 3, 5, 3));
         Assert.Equal(BombType.Rainbow, ShapeBomb(4, 1, 4, 2, 4, 3, 4, 4, 4, 5));
         Assert.Equal(BombType.Area, ShapeBomb(4, 2, 4, 3, 4, 4, 5, 4, 6, 4));
+        // A column run joining two row runs makes them one group with one bomb.
+        Assert.Equal(BombType.Area, ShapeBomb(4, 2, 4, 3, 4, 4, 5, 2, 6, 2, 6, 3, 6, 4));
     }
 
     [Fact]
@@ -75,6 +77,58 @@ public class BoardTests
     }
 
     [Fact]
+    public void AMatchBesideBiscuitsBreaksThemForTheGoalAndNothingFallsOntoTheOthers()
+    {
+        // Level 3: biscuits on row 6, columns 2 to 6; the second goal is five biscuits.
+        Level.Start(3);
+        Paint(5, 3, 1); Paint(5, 4, 1); Paint(5, 5, 1);
+        Settle();
+        // Each biscuit cell holds the biscuit alone or, once it broke, a piece; the broken ones count.
+        int broken = 0;
+        for (int c = 2; c <= 6; c++)
+        {
+            GIElement e = Assert.Single(CRMgrGame.Instance.elements[6][c]);
+            if (e.GetComponent<CRGWoodIceSoil>() == null) broken++;
+        }
+        Assert.InRange(broken, 3, 5);
+        Assert.Equal(broken, CRMrgGameTask.Instance.getTaskElementNum[1]);
+    }
+
+    [Fact]
+    public void ABoardWithNoMoveIsShuffledIntoOneWithAMoveAndNoLine()
+    {
+        Level.Start(1);
+        // Four colours in two-by-two tiles: no swap makes a line.
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                if (Level.Colour(r, c) >= 0) Paint(r, c, r % 2 * 2 + c % 2);
+            }
+        }
+        Assert.True(CRMgrGame.Instance.CheckFrozen(true));
+        int[] before = ColourCounts();
+        Settle();
+        Assert.Equal(before, ColourCounts());
+        GMapAnalysis.Instance.DoAnalysis(3);
+        Assert.Empty(GMapAnalysis.Instance.GetVanishElementByNum(3));
+        Assert.False(CRMgrGame.Instance.CheckFrozen(true));
+    }
+
+    static int[] ColourCounts()
+    {
+        int[] n = new int[4];
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                if (Level.Colour(r, c) >= 0) n[Level.Colour(r, c)]++;
+            }
+        }
+        return n;
+    }
+
+    [Fact]
     public void TwoLineBombsSwappedClearARowAndAColumn()
     {
         Checkerboard();
@@ -86,6 +140,21 @@ public class BoardTests
 
         Assert.Equal(4, CRMrgGameTask.Instance.getTaskElementNum[0]);
         Assert.Equal("19", CRMrgGameTask.Instance.countText.GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void ARainbowSwappedWithALineBombFiresItsColourAsLineBombsAndHandsTheBoardBack()
+    {
+        Checkerboard();
+        Bomb(5, 4, BombType.Rainbow);
+        Bomb(4, 4, BombType.Hor);
+        Paint(1, 1, 3); Paint(8, 7, 3);
+        Level.Swipe(5, 4, 4, 4);
+        Engine.Run(12f);
+
+        Assert.True(CRMgrGame.Instance.bPaused);
+        Assert.Equal(0, CRMgrGame.Instance.breakTransNum);
+        Assert.All(Enumerable.Range(1, 8).SelectMany(r => Enumerable.Range(1, 7).Select(c => CRMgrGame.Instance.elements[r][c])), cell => Assert.Single(cell));
     }
 
     /// <summary>Puts a bomb of colour 3 in place of the piece at (row, col).</summary>

@@ -19,7 +19,7 @@ public class BootTests
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
         Assert.NotNull(GameObject.Find("GameLogic").GetComponent<TaskMapLogic>());
         Assert.False(Engine.FindByPath("LoadingTransition/Background").activeSelf);
-        Assert.Empty(Engine.Errors);
+        Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,13 +23,34 @@ public static class GameRun
     /// <summary>Boots from SaInit and runs until the map scene is up.</summary>
     public static void Boot(float seconds = 5f)
     {
-        // Ends the previous test's game first: its scripts' OnDestroy take them out of the game's statics.
+        // Ends the previous test's game first (its scripts' OnDestroy take them out of the game's statics),
+        // then starts the game's static state anew, as a new process would.
         Engine.Quit();
+        ResetStatics();
         string data = Path.Combine(Path.GetTempPath(), "match3-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         Engine.Start(Assets, data);
         SceneManager.LoadScene("Init");
         Engine.Run(seconds);
+    }
+
+    /// <summary>
+    /// The game's lazily made plain singletons (a class's static "instance", "sInstance" or "sCurrent" of its
+    /// own type, not an engine object) are dropped to be made anew, and its once-a-process flags cleared.
+    /// </summary>
+    static void ResetStatics()
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (Type type in typeof(SaInit).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters || typeof(UnityEngine.Object).IsAssignableFrom(type)) continue;
+            foreach (FieldInfo f in type.GetFields(statics))
+            {
+                if (f.FieldType == type && (f.Name == "instance" || f.Name == "sInstance" || f.Name == "sCurrent")) f.SetValue(null, null);
+            }
+        }
+        CRUnityMessenger.applicationIsQuitting = false;
+        Platform.isInited = false;
     }
 
     /// <summary>Taps a button by its object path, as the host does, and lets a second pass.</summary>

@@ -49,7 +49,7 @@ public class MapTests
         TaskButtonSet[] buttons = LevelButtons();
         Assert.True(buttons.Length > 3);
         Assert.Equal(Enumerable.Range(1, buttons.Length), buttons.Select(b => b.buttonId));
-        Assert.Equal(new Vector3(0, -400, 0), buttons[0].transform.localPosition);
+        Assert.Equal(new Vector3(0, -131010, 0), buttons[0].transform.localPosition);
         Assert.True(buttons[0].GetComponent<UnityEngine.UI.Button>().interactable);
         Assert.All(buttons.Skip(1), b => Assert.False(b.GetComponent<UnityEngine.UI.Button>().interactable));
         Assert.Equal(1, Engine.FindByPath("Canvas/Content/PlayerLayer/Player").GetComponent<PlayerMoveAni>().myLocationId);
@@ -105,5 +105,47 @@ public class MapTests
         Engine.Run(1f);
         Tap(AndroidExitPanel.Current.transform.Find("Exit").gameObject);
         Assert.True(Engine.QuitRequested);
+    }
+
+    /// <summary>The task buttons of a side bar (Canvas/LeftBar or Canvas/RightBar), by name.</summary>
+    static string[] SideButtons(string bar)
+    {
+        Transform t = Engine.FindByPath(bar).transform;
+        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject)
+            .Where(g => g.activeInHierarchy && g.GetComponent<UnityEngine.UI.Button>() != null)
+            .Select(g => g.name.Replace("(Clone)", "")).OrderBy(n => n).ToArray();
+    }
+
+    [Fact]
+    public void ThePlayersRunningTasksShowTheirButtonsBesideTheLevels()
+    {
+        BootToMap();
+        Assert.Equal(new[] { "CollectCrowns" }, SideButtons("Canvas/LeftBar"));
+
+        // Levels 1 to 11 cleared (as the settings cheat saves them), the termly rotation on (as once the
+        // star tournament is over), and the notices of the free coins, the star tournament, the termly and
+        // the coins task seen. The level-up accepts the tasks of level 12; the shop's top offer starts
+        // on its tick.
+        for (int level = 1; level < 12; level++)
+        {
+            UIUserDatasMgr.SaveGameLevelData(level, 3, 100, true);
+        }
+        UITasksMgr tasks = UITasksMgr.GetInstance();
+        tasks.SetTermlyTaskIsActive();
+        tasks.OnLevelUp();
+        foreach (UITask task in new UITask[] { UITaskWatchVideo.Current, UITaskStarsRanking.Current, tasks.GetUserTermlyTask(), tasks.GetUserCoinsTask() })
+        {
+            tasks.SetStartNotificationShowed(task.taskId, true);
+        }
+        SaLoadingTransition.GetInstance().TransitionSceneAsync("TaskMap");
+        Engine.Run(5f);
+
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        TaskButtonSet[] buttons = LevelButtons();
+        Assert.NotEmpty(buttons);
+        Assert.All(buttons, b => Assert.Equal(b.buttonId <= 12, b.GetComponent<UnityEngine.UI.Button>().interactable));
+        Assert.Equal(new[] { "BombsRanking", "CollectCrowns", "StarsRanking", "UITaskCardDays" }, SideButtons("Canvas/LeftBar"));
+        Assert.Equal(new[] { "IAPShop", "SafeBox", "WatchVideo" }, SideButtons("Canvas/RightBar"));
+        NoScriptExceptions();
     }
 }
