@@ -83,7 +83,29 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             m_Components.Add(c);
+            SerializedDefaults(c);
             return c;
+        }
+
+        // Unity's serializer never leaves a script's serialized field null: an array or List<T> starts empty, a
+        // string "", a [Serializable] class as a new instance.
+        static void SerializedDefaults(Component c)
+        {
+            for (Type k = c.GetType(); k != null && (k.Namespace == null || k.Namespace == "DG"); k = k.BaseType)
+            {
+                foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type t = f.FieldType;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null
+                        || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t == typeof(string)) f.SetValue(c, "");
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
+                        || t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
+                           && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(c, Activator.CreateInstance(t));
+                }
+            }
         }
 
         internal void ReplaceTransform(Transform n)
