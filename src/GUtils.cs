@@ -1449,6 +1449,11 @@ public static class GUtils
     /// </summary>
     public static void RefreshProps()
     {
+        // A dialog closing while the game scene unloads finds the goal bar already gone.
+        if (CRMrgGameTask.Instance == null)
+        {
+            return;
+        }
         BrPropId[] ids = { BrPropId.GHammer, BrPropId.GTrain, BrPropId.GRocket, BrPropId.GBombColors, BrPropId.GBombArea };
         GameObject[] objs = CRMrgGameTask.Instance.PropObj;
         for (int i = 0; i < ids.Length && i < objs.Length; i++)
