@@ -23,20 +23,14 @@ namespace Spine
     {
         internal Animation animation;
         internal TrackEntry next;
-        internal int trackIndex;
         internal bool loop;
         internal float delay, trackTime, trackLast, nextTrackLast, trackEnd, timeScale = 1f;
         internal float animationStart, animationEnd, animationLast, nextAnimationLast;
 
-        public int TrackIndex { get { return trackIndex; } }
         public Animation Animation { get { return animation; } }
         public bool Loop { get { return loop; } set { loop = value; } }
         public float Delay { get { return delay; } set { delay = value; } }
-        public float TrackTime { get { return trackTime; } set { trackTime = value; } }
-        public float TrackEnd { get { return trackEnd; } set { trackEnd = value; } }
-        public float AnimationStart { get { return animationStart; } set { animationStart = value; } }
         public float AnimationEnd { get { return animationEnd; } set { animationEnd = value; } }
-        public float AnimationLast { get { return animationLast; } set { animationLast = value; nextAnimationLast = value; } }
         public float TimeScale { get { return timeScale; } set { timeScale = value; } }
         public TrackEntry Next { get { return next; } }
 
@@ -53,8 +47,6 @@ namespace Spine
                 return Math.Min(trackTime + animationStart, animationEnd);
             }
         }
-
-        public bool IsComplete { get { return trackTime >= animationEnd - animationStart; } }
 
         public event AnimationState.TrackEntryDelegate Start, Interrupt, End, Dispose, Complete;
         public event AnimationState.TrackEntryEventDelegate Event;
@@ -301,7 +293,6 @@ namespace Spine
         {
             return new TrackEntry
             {
-                trackIndex = trackIndex,
                 animation = animation,
                 loop = loop,
                 animationEnd = animation.duration,

@@ -9,9 +9,6 @@ namespace Spine
     public class AtlasPage
     {
         public string name;
-        public TextureWrap uWrap;
-        public TextureWrap vWrap;
-        public object rendererObject;
         public int width;
         public int height;
     }
@@ -31,8 +28,6 @@ namespace Spine
         }
 
         public string Name { get { return name; } }
-
-        public float Duration { get { return duration; } set { duration = value; } }
 
         public override string ToString() { return name; }
 
@@ -173,7 +168,6 @@ namespace Spine
         internal string name;
         internal List<BoneData> bones = new List<BoneData>();
         internal List<Skin> skins = new List<Skin>();
-        internal Skin defaultSkin;
         internal List<EventData> events = new List<EventData>();
         internal List<Animation> animations = new List<Animation>();
         // Data with no skeleton file behind it: every animation, skin and bone asked for exists,
@@ -183,7 +177,6 @@ namespace Spine
         public string Name { get { return name; } set { name = value; } }
         public List<BoneData> Bones { get { return bones; } }
         public List<Skin> Skins { get { return skins; } }
-        public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
         public List<EventData> Events { get { return events; } }
         public List<Animation> Animations { get { return animations; } }
 
@@ -319,7 +312,6 @@ namespace Spine
                     else
                         foreach (JsonProperty s in e.EnumerateObject())
                             data.skins.Add(new Skin(s.Name));
-                    data.defaultSkin = data.skins.Find(s => s.name == "default");
                 }
                 if (root.TryGetProperty("events", out e))
                 {

@@ -19,8 +19,6 @@ namespace Spine.Unity
         SkeletonData skeletonData;
         AnimationStateData stateData;
 
-        public bool IsLoaded { get { return skeletonData != null; } }
-
         public void Clear()
         {
             skeletonData = null;
@@ -39,7 +37,6 @@ namespace Spine.Unity
             else
             {
                 skeletonData = new SkeletonData { placeholder = true };
-                skeletonData.defaultSkin = skeletonData.FindSkin("default");
             }
             skeletonData.name = name;
             stateData = new AnimationStateData(skeletonData) { DefaultMix = defaultMix };

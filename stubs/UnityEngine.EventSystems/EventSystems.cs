@@ -12,22 +12,11 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return isActiveAndEnabled; }
-
-        public bool IsDestroyed() { return this == null; }
     }
 
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-
-        GameObject m_CurrentSelected;
-
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            m_CurrentSelected = selected;
-        }
 
         // Nothing is drawn, so no pointer is ever over a UI object.
         public bool IsPointerOverGameObject() { return false; }
@@ -49,19 +38,11 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
 
         public bool used { get; private set; }
 
         public void Use() { used = true; }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value); }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -71,10 +52,8 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
         public int pointerId { get; set; }
     }
 

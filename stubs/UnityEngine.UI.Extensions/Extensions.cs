@@ -11,7 +11,6 @@ namespace UnityEngine.UI.Extensions
 
     public class ScrollSnapBase : MonoBehaviour
     {
-        public class SelectionChangeStartEvent : UnityEvent { }
         public class SelectionPageChangedEvent : UnityEvent<int> { }
         public class SelectionChangeEndEvent : UnityEvent<int> { }
 
@@ -20,7 +19,6 @@ namespace UnityEngine.UI.Extensions
         internal bool _lerp;
 
         public int StartingScreen = 0;
-        public SelectionChangeStartEvent OnSelectionChangeStartEvent = new SelectionChangeStartEvent();
         public SelectionPageChangedEvent OnSelectionPageChangedEvent = new SelectionPageChangedEvent();
         public SelectionChangeEndEvent OnSelectionChangeEndEvent = new SelectionChangeEndEvent();
 

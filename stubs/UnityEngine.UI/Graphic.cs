@@ -27,9 +27,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        bool m_Maskable = true;
-
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Text : MaskableGraphic
@@ -47,16 +44,6 @@ namespace UnityEngine.UI
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
-
-        public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
-
-        public bool supportRichText { get; set; } = true;
-
-        public bool resizeTextForBestFit { get; set; }
-
-        public int resizeTextMinSize { get; set; } = 10;
-
-        public int resizeTextMaxSize { get; set; } = 40;
 
         // No font rasterizer: a glyph is taken as half the font size wide and a line as 1.15 font sizes high.
         public virtual float preferredWidth
@@ -82,8 +69,6 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
 
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         Sprite m_Sprite;
         Sprite m_OverrideSprite;
         float m_FillAmount = 1f;
@@ -94,15 +79,7 @@ namespace UnityEngine.UI
 
         public Type type { get; set; }
 
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-
-        public bool fillClockwise { get; set; } = true;
-
-        public int fillOrigin { get; set; }
-
-        public bool preserveAspect { get; set; }
 
         public override Texture mainTexture { get { return overrideSprite != null ? overrideSprite.texture : null; } }
 
@@ -122,8 +99,6 @@ namespace UnityEngine.UI
         Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
 
         public override Texture mainTexture { get { return m_Texture; } }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI layout (UnityEngine.UI.LayoutGroup and its kinds, LayoutElement, ContentSizeFitter, LayoutRebuilder; UnityEngine.RectOffset): places children from their sizes, no text measuring.
+// Stand-in for Unity UI layout (UnityEngine.UI.LayoutGroup and its kinds, LayoutElement, ContentSizeFitter; UnityEngine.RectOffset): places children from their sizes, no text measuring.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -26,12 +26,8 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1f;
-        public float minHeight { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
         public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -281,22 +277,5 @@ namespace UnityEngine.UI
         protected override void OnEnable() { SetLayout(); }
 
         protected virtual void LateUpdate() { SetLayout(); }
-    }
-
-    public static class LayoutRebuilder
-    {
-        // Fits sizes from the deepest object up, then lays out groups from the root down.
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null)
-                return;
-            ContentSizeFitter[] fitters = layoutRoot.GetComponentsInChildren<ContentSizeFitter>();
-            for (int i = fitters.Length - 1; i >= 0; i--)
-                fitters[i].SetLayout();
-            foreach (LayoutGroup g in layoutRoot.GetComponentsInChildren<LayoutGroup>())
-                g.Arrange();
-        }
-
-        public static void MarkLayoutForRebuild(RectTransform rect) { ForceRebuildLayoutImmediate(rect); }
     }
 }

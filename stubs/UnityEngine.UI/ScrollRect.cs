@@ -25,14 +25,11 @@ namespace UnityEngine.UI
         public float elasticity = 0.1f;
         public bool inertia = true;
         public float decelerationRate = 0.135f;
-        public float scrollSensitivity = 1f;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
         protected RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -26,8 +25,6 @@ namespace UnityEngine.UI
         public Transition transition { get; set; } = Transition.ColorTint;
 
         public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; UpdateState(); } }
-
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
@@ -104,15 +101,12 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None = 0, Fade = 1 }
-
         [System.Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         bool m_IsOn;
         ToggleGroup m_Group;
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -223,24 +217,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-
-        public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-
-        public Toggle GetFirstActiveToggle() { return ActiveToggles().FirstOrDefault(); }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool oldAllowSwitchOff = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                if (sendCallback)
-                    t.isOn = false;
-                else
-                    t.SetIsOnWithoutNotify(false);
-            }
-            allowSwitchOff = oldAllowSwitchOff;
-        }
     }
 
     public class Slider : Selectable
@@ -268,8 +244,6 @@ namespace UnityEngine.UI
             get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
             set { this.value = Mathf.Lerp(minValue, maxValue, value); }
         }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected override void OnEnable()
         {
@@ -311,16 +285,12 @@ namespace UnityEngine.UI
 
         public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
 
-        public class SubmitEvent : UnityEvent<string> { }
-
         public class OnChangeEvent : UnityEvent<string> { }
 
         protected string m_Text = string.Empty;
-        bool m_Focused;
 
         public Text textComponent;
         public Graphic placeholder;
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public int characterLimit { get; set; }
@@ -335,11 +305,7 @@ namespace UnityEngine.UI
 
         public int caretPosition { get; set; }
 
-        public bool isFocused { get { return m_Focused; } }
-
         public string text { get { return m_Text; } set { SetText(value, true); } }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string value, bool sendCallback)
         {
@@ -372,21 +338,5 @@ namespace UnityEngine.UI
         }
 
         public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
-
-        public void MoveTextStart(bool shift) { caretPosition = 0; }
-
-        public void ActivateInputField()
-        {
-            if (IsActive() && IsInteractable())
-                m_Focused = true;
-        }
-
-        public void DeactivateInputField()
-        {
-            if (!m_Focused)
-                return;
-            m_Focused = false;
-            onEndEdit.Invoke(m_Text);
-        }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
         public bool loop { get { return m_Loop; } }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
 
         public bool IsName(string name)
         {
@@ -33,9 +32,7 @@ namespace UnityEngine
     {
         RuntimeAnimatorController m_Controller;
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-        readonly HashSet<string> m_Triggers = new HashSet<string>();
         string m_State;
         float m_StateStart;      // game time the current normalized time was taken
         float m_StateNormalized; // normalized time at m_StateStart
@@ -64,17 +61,6 @@ namespace UnityEngine
             {
                 Rebase();
                 m_Speed = value;
-            }
-        }
-
-        public static int StringToHash(string name)
-        {
-            // A stable value per name (FNV-1a here; Unity uses a CRC).
-            unchecked
-            {
-                int h = (int)2166136261;
-                foreach (char c in name) h = (h ^ c) * 16777619;
-                return h;
             }
         }
 
@@ -191,9 +177,7 @@ namespace UnityEngine
             m_StateNormalized = 0f;
             m_StateStart = Time.time;
             m_Floats.Clear();
-            m_Ints.Clear();
             m_Bools.Clear();
-            m_Triggers.Clear();
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -208,12 +192,8 @@ namespace UnityEngine
             return info;
         }
 
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
         public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
-        public void SetInteger(string name, int value) { m_Ints[name] = value; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 

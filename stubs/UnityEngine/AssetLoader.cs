@@ -79,6 +79,7 @@ namespace UnityEngine
             if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return IsPrefabFile(file);
             if (type == typeof(TextAsset)) return IsTextFile(file);
             if (type == typeof(Object)) return IsPrefabFile(file) || IsTextFile(file);
+            if (type == typeof(Spine.Unity.SkeletonDataAsset)) return !IsPrefabFile(file);
             return !IsPrefabFile(file) && !IsTextFile(file);
         }
 
@@ -143,6 +144,7 @@ namespace UnityEngine
                 o = (Object)Activator.CreateInstance(type);
                 o.name = assetName;
                 if (file != null && o is RuntimeAnimatorController) Animator.Describe((RuntimeAnimatorController)o, File.ReadAllText(file));
+                if (file != null && o is Spine.Unity.SkeletonDataAsset) ((Spine.Unity.SkeletonDataAsset)o).skeletonJSON = new TextAsset(File.ReadAllText(file), File.ReadAllBytes(file));
                 cache[key] = o;
             }
             return o;

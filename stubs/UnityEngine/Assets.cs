@@ -27,7 +27,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 
         public Material(Shader shader) { this.shader = shader; }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
             foreach (var kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
             foreach (var kv in source.m_Colors) m_Colors[kv.Key] = kv.Value;
             foreach (var kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
-            foreach (var kv in source.m_Vectors) m_Vectors[kv.Key] = kv.Value;
         }
 
         public Shader shader { get; set; }
@@ -48,28 +46,14 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public bool HasProperty(string name)
-        {
-            return m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name) || m_Vectors.ContainsKey(name);
-        }
-
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetInt(string name, int value) { m_Floats[name] = value; }
         public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
         public Color GetColor(string name) { Color v; return m_Colors.TryGetValue(name, out v) ? v : new Color(0f, 0f, 0f, 0f); }
-        public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
-        public Vector4 GetVector(string name) { Vector4 v; return m_Vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
         public Texture GetTexture(string name) { Texture v; return m_Textures.TryGetValue(name, out v) ? v : null; }
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
     }
 
     public enum TextureWrapMode
@@ -97,7 +81,6 @@ namespace UnityEngine
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -113,61 +96,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-
-        internal void SetSize(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-        }
-    }
-
-    public static class ImageConversion
-    {
-        // Reads the image size from PNG or JPEG data; the pixels are not decoded. Unreadable data gives
-        // Unity's 8x8 error texture and false.
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
-        {
-            int w, h;
-            if (data != null && (ReadPngSize(data, out w, out h) || ReadJpegSize(data, out w, out h)))
-            {
-                tex.SetSize(w, h);
-                return true;
-            }
-            tex.SetSize(8, 8);
-            return false;
-        }
-
-        public static bool LoadImage(this Texture2D tex, byte[] data) { return LoadImage(tex, data, false); }
-
-        static bool ReadPngSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d.Length < 24 || d[0] != 0x89 || d[1] != 'P' || d[2] != 'N' || d[3] != 'G') return false;
-            w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
-            h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
-            return true;
-        }
-
-        static bool ReadJpegSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8) return false;
-            int i = 2;
-            while (i + 9 < d.Length)
-            {
-                if (d[i] != 0xFF) { i++; continue; }
-                byte marker = d[i + 1];
-                int len = (d[i + 2] << 8) | d[i + 3];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = (d[i + 5] << 8) | d[i + 6];
-                    w = (d[i + 7] << 8) | d[i + 8];
-                    return true;
-                }
-                i += 2 + len;
-            }
-            return false;
-        }
     }
 
     public sealed class Sprite : Object
@@ -177,7 +105,6 @@ namespace UnityEngine
 
         public Texture2D texture { get; internal set; }
         public Rect rect { get; internal set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; internal set; }
         public float pixelsPerUnit { get; internal set; } = 100f;
 
@@ -216,7 +143,6 @@ namespace UnityEngine
         // Length in seconds of the placeholder clip, as described by the asset.
         public float length { get; internal set; }
         public int frequency { get; internal set; } = 44100;
-        public int channels { get; internal set; } = 2;
         public int samples { get { return (int)(length * frequency); } }
     }
 
@@ -227,7 +153,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         public float length { get; internal set; } = 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool isLooping { get { return wrapMode == WrapMode.Loop; } }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
@@ -237,9 +162,6 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
     }
 
     public enum WrapMode

@@ -65,13 +65,6 @@ namespace UnityEngine
             m_Paused = true;
         }
 
-        public void UnPause()
-        {
-            if (!m_Paused) return;
-            m_Paused = false;
-            m_ResumeTime = Time.unscaledTime;
-        }
-
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Caching, Handheld): the bundle download cache and the device's vibrator and spinner.
+// Stand-in for the Unity engine (UnityEngine.Caching, Handheld): the bundle download cache and the device's activity spinner.
 namespace UnityEngine
 {
     // The asset bundle download cache. Bundles are read from local files
@@ -9,11 +9,9 @@ namespace UnityEngine
         public static bool ClearAllCachedVersions(string assetBundleName) { return true; }
     }
 
-    // Device vibration and the native activity spinner; no device here.
+    // The native activity spinner; no device here.
     public static class Handheld
     {
-        public static void Vibrate() { }
-        public static void StartActivityIndicator() { }
         public static void StopActivityIndicator() { }
     }
 }

@@ -17,7 +17,7 @@
 //   Engine.OpenedUrls      URLs passed to Application.OpenURL.   Engine.QuitRequested  Application.Quit() was called.
 //   Engine.Reachability    what Application.internetReachability answers.
 // SceneManager.LoadScene called outside a frame (from the host) loads at once; inside a frame it loads at its end.
-// Input for the next frames is queued with Input.SimulateTouch/SimulateTap/SimulateKeyDown/SimulateKeyUp/SimulateKeyPress.
+// Input for the next frames is queued with Input.SimulateTouch/SimulateTap/SimulateKeyUp/SimulateKeyPress.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,7 +83,6 @@ namespace UnityEngine
             set { s_Active = value; }
         }
         internal static SceneData DontDestroySceneData { get { return s_DontDestroy; } }
-        internal static bool InStep { get { return s_InStep; } }
 
         public static void Start(string assetsRoot, string persistentDataPath)
         {

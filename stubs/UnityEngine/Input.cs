@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
@@ -31,13 +30,11 @@ namespace UnityEngine
         class Frame
         {
             public readonly List<Touch> touches = new List<Touch>();
-            public readonly List<KeyCode> down = new List<KeyCode>();
             public readonly List<KeyCode> up = new List<KeyCode>();
         }
 
         static readonly List<Frame> s_Queue = new List<Frame>();
         static Frame s_Current = new Frame();
-        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static Vector3 s_MousePosition;
 
         static Frame Upcoming(int index)
@@ -57,12 +54,10 @@ namespace UnityEngine
             Upcoming(1).touches.Add(new Touch { position = position, phase = TouchPhase.Ended, tapCount = 1 });
         }
 
-        public static void SimulateKeyDown(KeyCode key) { Upcoming(0).down.Add(key); }
         public static void SimulateKeyUp(KeyCode key) { Upcoming(0).up.Add(key); }
 
         public static void SimulateKeyPress(KeyCode key)
         {
-            Upcoming(0).down.Add(key);
             Upcoming(1).up.Add(key);
         }
 
@@ -70,7 +65,6 @@ namespace UnityEngine
         {
             s_Queue.Clear();
             s_Current = new Frame();
-            s_Held.Clear();
             s_MousePosition = new Vector3(0f, 0f, 0f);
         }
 
@@ -82,8 +76,6 @@ namespace UnityEngine
                 s_Queue.RemoveAt(0);
             }
             else s_Current = new Frame();
-            foreach (KeyCode k in s_Current.down) s_Held.Add(k);
-            foreach (KeyCode k in s_Current.up) s_Held.Remove(k);
             if (s_Current.touches.Count > 0)
             {
                 Vector2 p = s_Current.touches[0].position;
@@ -95,7 +87,6 @@ namespace UnityEngine
         public static Touch[] touches { get { return s_Current.touches.ToArray(); } }
         public static Touch GetTouch(int index) { return s_Current.touches[index]; }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool anyKeyDown { get { return s_Current.down.Count > 0 || GetMouseButtonDown(0); } }
 
         static bool FirstTouchIs(params TouchPhase[] phases)
         {
@@ -106,8 +97,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && FirstTouchIs(TouchPhase.Began, TouchPhase.Moved, TouchPhase.Stationary); }
         public static bool GetMouseButtonUp(int button) { return button == 0 && FirstTouchIs(TouchPhase.Ended, TouchPhase.Canceled); }
 
-        public static bool GetKeyDown(KeyCode key) { return s_Current.down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key) || s_Current.up.Contains(key) && s_Current.down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Current.up.Contains(key); }
     }
 }

@@ -16,11 +16,6 @@ namespace UnityEngine
 
             public MinMaxCurve(float constant) { this.constant = constant; }
 
-            public float constantMin { get { return constant; } set { constant = value; } }
-            public float constantMax { get { return constant; } set { constant = value; } }
-
-            public float Evaluate(float time) { return constant; }
-
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
@@ -29,9 +24,6 @@ namespace UnityEngine
             public Color color;
 
             public MinMaxGradient(Color color) { this.color = color; }
-
-            public Color colorMin { get { return color; } set { color = value; } }
-            public Color colorMax { get { return color; } set { color = value; } }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }
@@ -48,11 +40,7 @@ namespace UnityEngine
             public bool playOnAwake { get { return m_ParticleSystem.m_PlayOnAwake; } set { m_ParticleSystem.m_PlayOnAwake = value; } }
             public MinMaxCurve startLifetime { get { return m_ParticleSystem.m_StartLifetime; } set { m_ParticleSystem.m_StartLifetime = value; } }
             public MinMaxCurve startDelay { get { return m_ParticleSystem.m_StartDelay; } set { m_ParticleSystem.m_StartDelay = value; } }
-            public MinMaxCurve startSpeed { get { return m_ParticleSystem.m_StartSpeed; } set { m_ParticleSystem.m_StartSpeed = value; } }
-            public MinMaxCurve startSize { get { return m_ParticleSystem.m_StartSize; } set { m_ParticleSystem.m_StartSize = value; } }
             public MinMaxGradient startColor { get { return m_ParticleSystem.m_StartColor; } set { m_ParticleSystem.m_StartColor = value; } }
-            public float simulationSpeed { get { return m_ParticleSystem.m_SimulationSpeed; } set { m_ParticleSystem.m_SimulationSpeed = value; } }
-            public int maxParticles { get { return m_ParticleSystem.m_MaxParticles; } set { m_ParticleSystem.m_MaxParticles = value; } }
         }
 
         float m_Duration = 5f;
@@ -60,11 +48,8 @@ namespace UnityEngine
         bool m_PlayOnAwake = true;
         MinMaxCurve m_StartLifetime = 5f;
         MinMaxCurve m_StartDelay = 0f;
-        MinMaxCurve m_StartSpeed = 5f;
-        MinMaxCurve m_StartSize = 1f;
         MinMaxGradient m_StartColor = Color.white;
         float m_SimulationSpeed = 1f;
-        int m_MaxParticles = 1000;
         float m_EmissionRate = 10f;
 
         bool m_Started;   // Play was called and no Stop since
@@ -81,7 +66,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_Started && !m_Paused && (m_Loop || Elapsed() < Lifespan()); } }
         public bool isPaused { get { return m_Started && m_Paused; } }
-        public bool isStopped { get { return !m_Started || (!m_Paused && !m_Loop && Elapsed() >= Lifespan()); } }
 
         public void Play() { Play(true); }
 

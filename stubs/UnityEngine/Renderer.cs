@@ -31,24 +31,6 @@ namespace UnityEngine
             }
             set { m_Material = value; m_SharedMaterial = value; }
         }
-
-        public Material sharedMaterial
-        {
-            get { return m_Material ?? m_SharedMaterial; }
-            set { m_SharedMaterial = value; m_Material = null; }
-        }
-
-        public Material[] materials
-        {
-            get { Material m = material; return m == null ? new Material[0] : new Material[] { m }; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { Material m = sharedMaterial; return m == null ? new Material[0] : new Material[] { m }; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        }
     }
 
     public enum SpriteDrawMode
@@ -58,23 +40,13 @@ namespace UnityEngine
         Tiled = 2
     }
 
-    public enum SpriteMaskInteraction
-    {
-        None = 0,
-        VisibleInsideMask = 1,
-        VisibleOutsideMask = 2
-    }
-
     public sealed class SpriteRenderer : Renderer
     {
         Sprite m_Sprite;
         Vector2 m_Size;
 
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteDrawMode drawMode { get; set; }
-        public SpriteMaskInteraction maskInteraction { get; set; }
 
         public Sprite sprite
         {
@@ -92,10 +64,6 @@ namespace UnityEngine
     public sealed class SpriteMask : Renderer
     {
         public Sprite sprite { get; set; }
-        public float alphaCutoff { get; set; } = 0.2f;
-        public bool isCustomRangeActive { get; set; }
-        public int frontSortingOrder { get; set; }
-        public int backSortingOrder { get; set; }
     }
 
     public sealed class TrailRenderer : Renderer
@@ -103,9 +71,7 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public bool emitting { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
     }
 
     public sealed class LineRenderer : Renderer
@@ -114,7 +80,6 @@ namespace UnityEngine
 
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public bool useWorldSpace { get; set; } = true;
 
         public int positionCount
         {
@@ -123,12 +88,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            System.Array.Copy(positions, m_Positions, System.Math.Min(positions.Length, m_Positions.Length));
-        }
     }
 
     public class MeshRenderer : Renderer

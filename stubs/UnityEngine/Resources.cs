@@ -40,13 +40,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            Engine.Schedule(op, null);
-            return op;
-        }
     }
 
     // A bundle is a folder (e.g. StreamingAssets/datas/); its assets are the files in it, found by relative path or by file name,
@@ -87,8 +80,6 @@ namespace UnityEngine
             return req;
         }
 
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_Loaded.ToArray(); }
-
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 
         public Object LoadAsset(string name, Type type)
@@ -110,16 +101,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string name) { return AssetLoader.FindFile(m_Dir, name, typeof(Object), true) != null; }
-
-        public string[] GetAllAssetNames()
-        {
-            List<string> names = new List<string>();
-            foreach (string f in Directory.GetFiles(m_Dir, "*", SearchOption.AllDirectories))
-            {
-                names.Add(Path.GetRelativePath(m_Dir, f).Replace('\\', '/').ToLowerInvariant());
-            }
-            return names.ToArray();
-        }
 
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -146,6 +127,5 @@ namespace UnityEngine
     {
         internal Object m_Asset;
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset != null ? new[] { m_Asset } : new Object[0]; } }
     }
 }

@@ -11,16 +11,6 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-    public enum SystemLanguage
-    {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
-        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
-        Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24,
-        Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31,
-        Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39,
-        ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42
-    }
-
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     // The clock advances only through Engine.Step.
@@ -63,13 +53,11 @@ namespace UnityEngine
         public static string dataPath { get { return Engine.AssetsRoot; } }
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
         public static string version { get { return "1.0.0"; } }
         public static string identifier { get { return "com.example.funmatch"; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
         public static void Quit() { Engine.QuitRequested = true; }
 
@@ -84,7 +72,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
-        public static float dpi { get { return 320f; } }
         public static int sleepTimeout { get; set; }
         public static ScreenOrientation orientation { get; set; }
         public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
@@ -112,9 +99,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in Android Phone"; } }
-        public static string deviceName { get { return "stand-in"; } }
         public static string operatingSystem { get { return "Android OS 10 / API-29"; } }
-        public static int systemMemorySize { get { return 4096; } }
 
         // Stable for one persistent data folder, as a device id is stable for one device.
         public static string deviceUniqueIdentifier
@@ -154,13 +139,10 @@ namespace UnityEngine
 
         public static void Log(object message) { Write("Log", message, false); }
         public static void Log(object message, Object context) { Write("Log", message, false); }
-        public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args), false); }
         public static void LogWarning(object message) { Write("Warning", message, false); }
         public static void LogWarning(object message, Object context) { Write("Warning", message, false); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args), false); }
         public static void LogError(object message) { Write("Error", message, true); }
         public static void LogError(object message, Object context) { Write("Error", message, true); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args), true); }
         public static void LogException(Exception exception) { Write("Exception", exception, true); }
         public static void LogException(Exception exception, Object context) { Write("Exception", exception, true); }
 

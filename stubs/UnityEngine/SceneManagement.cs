@@ -74,7 +74,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data != null ? m_Data.name : null; } }
         public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
         public int buildIndex { get { return m_Data != null ? m_Data.buildIndex : -1; } }
-        public int rootCount { get { return m_Data != null ? m_Data.roots.Count : 0; } }
         public bool IsValid() { return m_Data != null; }
 
         public GameObject[] GetRootGameObjects()
@@ -97,11 +96,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static int sceneCount { get { return Engine.s_Scenes.Count; } }
-
         public static Scene GetActiveScene() { return new Scene(Engine.ActiveSceneData); }
-
-        public static Scene GetSceneAt(int index) { return new Scene(Engine.s_Scenes[index]); }
 
         public static Scene GetSceneByName(string name)
         {
@@ -110,13 +105,6 @@ namespace UnityEngine.SceneManagement
                 if (s.name == name) return new Scene(s);
             }
             return new Scene(null);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Engine.ActiveSceneData = scene.m_Data;
-            return true;
         }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }

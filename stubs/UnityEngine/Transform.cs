@@ -114,12 +114,6 @@ namespace UnityEngine
 
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : null; } }
 
-        public int GetSiblingIndex()
-        {
-            if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-            return m_GameObject.m_Scene != null ? m_GameObject.m_Scene.roots.IndexOf(m_GameObject) : 0;
-        }
-
         public void SetSiblingIndex(int index)
         {
             List<Transform> s = Siblings;

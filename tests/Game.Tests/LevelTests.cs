@@ -107,13 +107,15 @@ public class LevelTests
         int[] hit = Level.FindSwap(3, 3);
         Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
         Engine.Run(10f);
-        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 4f);
+        // The end panel's stars fall in (their animation's last event shows its Close).
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
 
         Assert.Equal(Object.FindObjectOfType<GameAccountAdPanel>().myScoreCount.ToString(), Text("GameAccountAdPanel(Clone)/Bg/Score"));
         Assert.True(UIUserDatasMgr.GetStarByStageLevel(1) >= 1);
         Assert.Equal(2, UIUserDatasMgr.getMaxStageLevel());
-        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Buttons/Next", 5f);
-        Assert.Equal("LV.2", Text("Top/LevelBg/Level"));
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        Assert.True(Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 2).GetComponent<Button>().interactable);
     }
 
     [Fact]

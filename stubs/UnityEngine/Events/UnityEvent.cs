@@ -41,10 +41,6 @@ namespace UnityEngine.Events
                 m.Invoke(c.m_Target, m.GetParameters().Length == 0 ? null : args);
             }
         }
-
-        public void RemoveAllListeners() { m_Calls.Clear(); }
-
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
     }
 
     [Serializable]

@@ -24,11 +24,7 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         const string kUnreachable = "network unreachable in stand-in";
 
@@ -61,8 +57,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public ulong downloadedBytes { get; private set; }
-        public float downloadProgress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
         public bool isNetworkError { get { return result == Result.ConnectionError || result == Result.DataProcessingError; } }
         public bool isHttpError { get { return result == Result.ProtocolError; } }
 
@@ -81,21 +75,10 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) { m_RequestHeaders[name] = value; }
 
-        public string GetRequestHeader(string name)
-        {
-            string v;
-            return m_RequestHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
         public string GetResponseHeader(string name)
         {
             string v;
             return m_ResponseHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return isDone && result == Result.Success ? new Dictionary<string, string>(m_ResponseHeaders) : null;
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -105,12 +88,6 @@ namespace UnityEngine.Networking
             result = Result.InProgress;
             Engine.Schedule(m_Operation, Finish);
             return m_Operation;
-        }
-
-        public void Abort()
-        {
-            if (isDone) return;
-            Fail(Result.ConnectionError, "Request aborted", 0);
         }
 
         void Finish()
@@ -186,13 +163,10 @@ namespace UnityEngine.Networking
             return bytes != null && bytes.Length > 0 ? Encoding.UTF8.GetString(bytes) : "";
         }
 
-        protected virtual void CompleteContent() { }
-
         internal void Receive(byte[] bytes)
         {
             m_Data = bytes;
             isDone = true;
-            CompleteContent();
         }
 
         public virtual void Dispose() { m_Data = null; }
@@ -201,33 +175,5 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
         public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
-    }
-
-    public sealed class DownloadHandlerTexture : DownloadHandler
-    {
-        Texture2D m_Texture;
-
-        public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
-
-        public Texture2D texture { get { return m_Texture; } }
-
-        protected override void CompleteContent()
-        {
-            m_Texture = new Texture2D(2, 2);
-            m_Texture.LoadImage(GetData());
-        }
-
-        public static Texture2D GetContent(UnityWebRequest www) { return ((DownloadHandlerTexture)www.downloadHandler).texture; }
-    }
-
-    public static class UnityWebRequestTexture
-    {
-        public static UnityWebRequest GetTexture(string uri) { return GetTexture(uri, false); }
-
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable)
-        {
-            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
-        }
     }
 }
