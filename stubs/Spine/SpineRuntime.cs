@@ -175,7 +175,6 @@ namespace Spine
         internal bool placeholder;
 
         public string Name { get { return name; } set { name = value; } }
-        public List<BoneData> Bones { get { return bones; } }
         public List<Skin> Skins { get { return skins; } }
         public List<EventData> Events { get { return events; } }
         public List<Animation> Animations { get { return animations; } }
@@ -234,7 +233,6 @@ namespace Spine
         }
 
         public SkeletonData Data { get { return data; } }
-        public List<Bone> Bones { get { return bones; } }
         public Skin Skin { get { return skin; } set { SetSkin(value); } }
         public float Time { get { return time; } set { time = value; } }
         public float X { get { return x; } set { x = value; } }

@@ -18,11 +18,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
 
-        // Nothing is drawn, so no pointer is ever over a UI object.
-        public bool IsPointerOverGameObject() { return false; }
-
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
-
         protected override void OnEnable()
         {
             if (current == null)

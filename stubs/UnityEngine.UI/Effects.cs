@@ -30,8 +30,6 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class GraphicRaycaster : UIBehaviour

@@ -35,7 +35,6 @@ namespace UnityEngine.UI
         Font m_Font;
         int m_FontSize = 14;
         TextAnchor m_Alignment = TextAnchor.UpperLeft;
-        float m_LineSpacing = 1f;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 
@@ -59,7 +58,7 @@ namespace UnityEngine.UI
 
         public virtual float preferredHeight
         {
-            get { return m_Text.Length == 0 ? 0f : m_Text.Split('\n').Length * m_FontSize * 1.15f * m_LineSpacing; }
+            get { return m_Text.Length == 0 ? 0f : m_Text.Split('\n').Length * m_FontSize * 1.15f; }
         }
 
         public override Texture mainTexture { get { return null; } }
@@ -96,7 +95,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         Texture m_Texture;
-        Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
 
@@ -107,7 +105,7 @@ namespace UnityEngine.UI
             if (m_Texture == null || rectTransform == null)
                 return;
             rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
+            rectTransform.sizeDelta = new Vector2(m_Texture.width, m_Texture.height);
         }
     }
 }

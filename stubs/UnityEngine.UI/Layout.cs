@@ -201,61 +201,6 @@ namespace UnityEngine.UI
         protected override bool isVertical { get { return false; } }
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        protected override bool isVertical { get { return true; } }
-    }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
-        public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing = Vector2.zero;
-        public Constraint constraint;
-        public int constraintCount = 2;
-
-        int Columns(int count)
-        {
-            if (constraint == Constraint.FixedColumnCount)
-                return Mathf.Max(1, constraintCount);
-            if (constraint == Constraint.FixedRowCount)
-                return Mathf.Max(1, Mathf.CeilToInt(count / (float)Mathf.Max(1, constraintCount)));
-            float width = rectTransform.rect.width - padding.horizontal;
-            return Mathf.Max(1, Mathf.FloorToInt((width + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
-        }
-
-        public override Vector2 preferredSize
-        {
-            get
-            {
-                int count = rectChildren.Count;
-                int cols = Mathf.Min(Columns(count), Mathf.Max(1, count));
-                int rows = Mathf.CeilToInt(count / (float)cols);
-                return new Vector2(padding.horizontal + cols * cellSize.x + Mathf.Max(0, cols - 1) * spacing.x,
-                    padding.vertical + rows * cellSize.y + Mathf.Max(0, rows - 1) * spacing.y);
-            }
-        }
-
-        public override void Arrange()
-        {
-            if (rectTransform == null)
-                return;
-            var children = rectChildren;
-            int cols = Mathf.Min(Columns(children.Count), Mathf.Max(1, children.Count));
-            int rows = Mathf.CeilToInt(children.Count / (float)cols);
-            Vector2 used = new Vector2(cols * cellSize.x + (cols - 1) * spacing.x, rows * cellSize.y + (rows - 1) * spacing.y);
-            Vector2 size = rectTransform.rect.size;
-            float startX = padding.left + (size.x - padding.horizontal - used.x) * AlignmentOnAxis(0);
-            float startY = padding.top + (size.y - padding.vertical - used.y) * AlignmentOnAxis(1);
-            for (int i = 0; i < children.Count; i++)
-            {
-                SetChildAlongAxis(children[i], 0, startX + (i % cols) * (cellSize.x + spacing.x), cellSize.x);
-                SetChildAlongAxis(children[i], 1, startY + (i / cols) * (cellSize.y + spacing.y), cellSize.y);
-            }
-        }
-    }
-
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }

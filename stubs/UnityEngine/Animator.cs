@@ -31,7 +31,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         RuntimeAnimatorController m_Controller;
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         string m_State;
         float m_StateStart;      // game time the current normalized time was taken
@@ -176,7 +175,6 @@ namespace UnityEngine
             m_State = null;
             m_StateNormalized = 0f;
             m_StateStart = Time.time;
-            m_Floats.Clear();
             m_Bools.Clear();
         }
 
@@ -194,8 +192,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
         public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 
         void Rebase()
         {

@@ -6,8 +6,6 @@ namespace UnityEngine
         string m_SortingLayerName = "Default";
 
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public float scaleFactor { get; set; } = 1f;
 
         public string sortingLayerName
         {

@@ -60,8 +60,6 @@ namespace UnityEngine
             Engine.Reconcile(this);
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         // ---- Components ----
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

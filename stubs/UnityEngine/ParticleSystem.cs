@@ -19,15 +19,6 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
-        public struct MinMaxGradient
-        {
-            public Color color;
-
-            public MinMaxGradient(Color color) { this.color = color; }
-
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-        }
-
         // Like Unity's module structs, a copy still reads and writes the particle system it came from.
         public struct MainModule
         {
@@ -37,19 +28,14 @@ namespace UnityEngine
 
             public float duration { get { return m_ParticleSystem.m_Duration; } set { m_ParticleSystem.m_Duration = value; } }
             public bool loop { get { return m_ParticleSystem.m_Loop; } set { m_ParticleSystem.m_Loop = value; } }
-            public bool playOnAwake { get { return m_ParticleSystem.m_PlayOnAwake; } set { m_ParticleSystem.m_PlayOnAwake = value; } }
             public MinMaxCurve startLifetime { get { return m_ParticleSystem.m_StartLifetime; } set { m_ParticleSystem.m_StartLifetime = value; } }
             public MinMaxCurve startDelay { get { return m_ParticleSystem.m_StartDelay; } set { m_ParticleSystem.m_StartDelay = value; } }
-            public MinMaxGradient startColor { get { return m_ParticleSystem.m_StartColor; } set { m_ParticleSystem.m_StartColor = value; } }
         }
 
         float m_Duration = 5f;
         bool m_Loop = true;
-        bool m_PlayOnAwake = true;
         MinMaxCurve m_StartLifetime = 5f;
         MinMaxCurve m_StartDelay = 0f;
-        MinMaxGradient m_StartColor = Color.white;
-        float m_SimulationSpeed = 1f;
         float m_EmissionRate = 10f;
 
         bool m_Started;   // Play was called and no Stop since
@@ -124,7 +110,7 @@ namespace UnityEngine
 
         float Elapsed()
         {
-            return m_Paused ? m_PlayTime : m_PlayTime + (Time.time - m_ResumeTime) * m_SimulationSpeed;
+            return m_Paused ? m_PlayTime : m_PlayTime + (Time.time - m_ResumeTime);
         }
 
         float Lifespan() { return m_StartDelay.constant + m_Duration + m_StartLifetime.constant; }

@@ -5,7 +5,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    // Loaded at Engine.Start; written by Save() (and by Engine.Quit). File: {"ints":{..},"floats":{..},"strings":{..}}.
+    // Loaded at Engine.Start; written by Save() (and by Engine.Quit). File: {"ints":{..},"strings":{..}}.
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
@@ -21,8 +21,6 @@ namespace UnityEngine
                 JsonElement e;
                 if (doc.RootElement.TryGetProperty("ints", out e))
                     foreach (JsonProperty p in e.EnumerateObject()) s_Values[p.Name] = p.Value.GetInt32();
-                if (doc.RootElement.TryGetProperty("floats", out e))
-                    foreach (JsonProperty p in e.EnumerateObject()) s_Values[p.Name] = p.Value.GetSingle();
                 if (doc.RootElement.TryGetProperty("strings", out e))
                     foreach (JsonProperty p in e.EnumerateObject()) s_Values[p.Name] = p.Value.GetString();
             }
@@ -31,32 +29,23 @@ namespace UnityEngine
         public static void Save()
         {
             Dictionary<string, int> ints = new Dictionary<string, int>();
-            Dictionary<string, float> floats = new Dictionary<string, float>();
             Dictionary<string, string> strings = new Dictionary<string, string>();
             foreach (KeyValuePair<string, object> kv in s_Values)
             {
                 if (kv.Value is int) ints[kv.Key] = (int)kv.Value;
-                else if (kv.Value is float) floats[kv.Key] = (float)kv.Value;
                 else strings[kv.Key] = (string)kv.Value;
             }
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(new Dictionary<string, object> { { "ints", ints }, { "floats", floats }, { "strings", strings } }));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(new Dictionary<string, object> { { "ints", ints }, { "strings", strings } }));
         }
 
         public static void SetInt(string key, int value) { s_Values[key] = value; }
-        public static void SetFloat(string key, float value) { s_Values[key] = value; }
         public static void SetString(string key, string value) { s_Values[key] = value ?? ""; }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             object v;
             return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")

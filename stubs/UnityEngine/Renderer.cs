@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Renderer and the sprite/trail/line/mesh renderers): draw settings kept as state, nothing is drawn.
+// Stand-in for the Unity engine (UnityEngine.Renderer and the sprite/trail/line renderers): draw settings kept as state, nothing is drawn.
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
 
         public string sortingLayerName
         {
@@ -69,17 +68,11 @@ namespace UnityEngine
     public sealed class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
     }
 
     public sealed class LineRenderer : Renderer
     {
         Vector3[] m_Positions = new Vector3[0];
-
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
 
         public int positionCount
         {
@@ -88,9 +81,5 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-    }
-
-    public class MeshRenderer : Renderer
-    {
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine.Networking
 
         const string kUnreachable = "network unreachable in stand-in";
 
-        readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>();
         readonly Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         UnityWebRequestAsyncOperation m_Operation;
 
@@ -73,7 +72,7 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        public void SetRequestHeader(string name, string value) { m_RequestHeaders[name] = value; }
+        public void SetRequestHeader(string name, string value) { }
 
         public string GetResponseHeader(string name)
         {
@@ -174,6 +173,5 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
     }
 }
