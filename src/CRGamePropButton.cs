@@ -11,7 +11,7 @@ public class CRGamePropButton : MonoBehaviour
 
     void Start()
     {
-        GUtils.RefreshProps();
+        GUtils.RefreshProp(gameObject, propId);
     }
 
     public void OnClick()

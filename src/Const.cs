@@ -3,6 +3,6 @@
 /// </summary>
 public static class Const
 {
-    public const int mapRow = 10;
-    public const int mapColumn = 9;
+    public const int mapRow = GData.ROWS;
+    public const int mapColumn = GData.COLS;
 }

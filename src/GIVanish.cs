@@ -100,11 +100,9 @@ public class GIVanish : GIPriority
                     bomb.GetComponent<CRGBombs>().isNewBomb = true;
                 }
             }
+            // Also marks the board as vanished and due for analysis.
             GUtils.VanishChainProcess(group, false, false);
         }
-
-        game.isElementVanished = true;
-        game.needToAnalysis = true;
         return true;
     }
 

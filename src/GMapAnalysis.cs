@@ -12,9 +12,13 @@ public class GMapAnalysis
 
     private List<List<GIElement>> groups = new List<List<GIElement>>();
     private List<List<GIElement>> pairs = new List<List<GIElement>>();
-    // Per group: its longest straight run and whether it has both a row and a column run.
+    // Per group: its longest straight run, whether that run is a row, and the directions of its
+    // runs (1 a row, 2 a column; 3 when rows and columns cross).
     private Dictionary<List<GIElement>, int> groupLongest = new Dictionary<List<GIElement>, int>();
-    private Dictionary<List<GIElement>, bool> groupCross = new Dictionary<List<GIElement>, bool>();
+    private Dictionary<List<GIElement>, bool> groupRowLongest = new Dictionary<List<GIElement>, bool>();
+    private Dictionary<List<GIElement>, int> groupDirs = new Dictionary<List<GIElement>, int>();
+    // Per run of the last FindRuns: true for a row.
+    private List<bool> lastRunIsRow = new List<bool>();
 
     /// <summary>
     /// The piece at the top of a cell that can take part in a line, or null. Only plain pieces and
@@ -53,12 +57,13 @@ public class GMapAnalysis
         }
         groups.Clear();
         groupLongest.Clear();
-        groupCross.Clear();
+        groupRowLongest.Clear();
+        groupDirs.Clear();
         List<List<GIElement>> runs = FindRuns(3);
-        List<bool> runIsRow = lastRunIsRow;
         for (int i = 0; i < runs.Count; i++)
         {
             List<GIElement> run = runs[i];
+            bool isRow = lastRunIsRow[i];
             List<GIElement> target = null;
             for (int g = 0; g < groups.Count; g++)
             {
@@ -79,7 +84,7 @@ public class GMapAnalysis
                     groupLongest[target] = groupLongest[other];
                     groupRowLongest[target] = groupRowLongest[other];
                 }
-                groupCross[target] = groupCross[target] || groupCross[other] || groupRowFlag[other] != groupRowFlag[target];
+                groupDirs[target] |= groupDirs[other];
                 groups.RemoveAt(g--);
             }
             if (target == null)
@@ -87,13 +92,9 @@ public class GMapAnalysis
                 target = new List<GIElement>();
                 groups.Add(target);
                 groupLongest[target] = 0;
-                groupCross[target] = false;
+                groupDirs[target] = 0;
             }
-            else if (groupRowFlag.ContainsKey(target) && groupRowFlag[target] != runIsRow[i])
-            {
-                groupCross[target] = true;
-            }
-            groupRowFlag[target] = runIsRow[i];
+            groupDirs[target] |= isRow ? 1 : 2;
             for (int k = 0; k < run.Count; k++)
             {
                 if (!target.Contains(run[k]))
@@ -104,16 +105,11 @@ public class GMapAnalysis
             if (run.Count > groupLongest[target])
             {
                 groupLongest[target] = run.Count;
-                groupRowLongest[target] = runIsRow[i];
+                groupRowLongest[target] = isRow;
             }
         }
-        groupRowFlag.Clear();
         CRMgrGame.Instance.needToAnalysis = false;
     }
-
-    private List<bool> lastRunIsRow = new List<bool>();
-    private Dictionary<List<GIElement>, bool> groupRowFlag = new Dictionary<List<GIElement>, bool>();
-    private Dictionary<List<GIElement>, bool> groupRowLongest = new Dictionary<List<GIElement>, bool>();
 
     /// <summary>
     /// Every maximal row or column run of one colour that is at least min long.
@@ -121,7 +117,7 @@ public class GMapAnalysis
     private List<List<GIElement>> FindRuns(int min)
     {
         List<List<GIElement>> runs = new List<List<GIElement>>();
-        lastRunIsRow = new List<bool>();
+        lastRunIsRow.Clear();
         for (int dir = 0; dir < 2; dir++)
         {
             int outer = dir == 0 ? GData.ROWS : GData.COLS;
@@ -211,7 +207,7 @@ public class GMapAnalysis
     public BombType GetGroupBombType(List<GIElement> group)
     {
         int longest = groupLongest.ContainsKey(group) ? groupLongest[group] : group.Count;
-        bool cross = groupCross.ContainsKey(group) && groupCross[group];
+        bool cross = groupDirs.ContainsKey(group) && groupDirs[group] == 3;
         if (longest >= 5)
         {
             return BombType.Rainbow;

@@ -41,12 +41,6 @@ public class GSeatProperty
 
     public GSeatProperty Clone()
     {
-        GSeatProperty p = new GSeatProperty();
-        p.top = top;
-        p.bottom = bottom;
-        p.left = left;
-        p.right = right;
-        p.deposit = deposit;
-        return p;
+        return (GSeatProperty)MemberwiseClone();
     }
 }

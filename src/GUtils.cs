@@ -28,6 +28,10 @@ public static class GUtils
         }
     }
 
+    // Row and column offsets of a cell itself (index 0) and of its four neighbours.
+    private static readonly int[] crossRow = { 0, -1, 1, 0, 0 };
+    private static readonly int[] crossColumn = { 0, 0, 0, -1, 1 };
+
     private static bool InBoard(int row, int column)
     {
         return row >= 0 && row < GData.ROWS && column >= 0 && column < GData.COLS
@@ -347,38 +351,23 @@ public static class GUtils
     public static List<GIElement> GetBasicElementList(bool onlyFree)
     {
         List<GIElement> reList = new List<GIElement>();
-        for (int i = 0; i < GData.ROWS; i++)
+        ForEachTop(delegate (GIElement e)
         {
-            for (int j = 0; j < GData.COLS; j++)
+            if (e.IsCommon() && e.GetComponent<CRGButterfly>() == null && !(onlyFree && (e.addedByBomb || e.isLogicLock)))
             {
-                if (!InBoard(i, j))
-                {
-                    continue;
-                }
-                List<GIElement> list = CRMgrGame.Instance.elements[i][j];
-                if (list != null && list.Count > 0 && list[0] != null && list[0].IsCommon()
-                    && list[0].GetComponent<CRGButterfly>() == null)
-                {
-                    if (onlyFree && (list[0].addedByBomb || list[0].isLogicLock))
-                    {
-                        continue;
-                    }
-                    reList.Add(list[0]);
-                }
+                reList.Add(e);
             }
-        }
+        });
         return reList;
     }
 
     public static List<GIElement> GetAdjacent4Elems(GIElement elem, bool onlyTop)
     {
         List<GIElement> reList = new List<GIElement>();
-        int[] dr = { -1, 1, 0, 0 };
-        int[] dc = { 0, 0, -1, 1 };
-        for (int k = 0; k < 4; k++)
+        for (int k = 1; k < 5; k++)
         {
-            int r = elem.row + dr[k];
-            int c = elem.column + dc[k];
+            int r = elem.row + crossRow[k];
+            int c = elem.column + crossColumn[k];
             if (!InBoard(r, c))
             {
                 continue;
@@ -556,8 +545,6 @@ public static class GUtils
             }
         }
         List<GIElement> touched = new List<GIElement>();
-        int[] dr = { 0, -1, 1, 0, 0 };
-        int[] dc = { 0, 0, 0, -1, 1 };
         for (int i = 0; i < list.Count; i++)
         {
             if (!touched.Contains(list[i]))
@@ -570,8 +557,8 @@ public static class GUtils
             }
             for (int k = 0; k < 5; k++)
             {
-                int r = list[i].row + dr[k];
-                int c = list[i].column + dc[k];
+                int r = list[i].row + crossRow[k];
+                int c = list[i].column + crossColumn[k];
                 if (!InBoard(r, c))
                 {
                     continue;
@@ -682,15 +669,24 @@ public static class GUtils
             CRMgrGame.Instance.fairyCollectNum++;
             FairyBallProcess();
         }
-        GameObject go = CRMgrGame.Instance.collectPool.GetObject(0);
-        go.transform.localScale = Vector3.one * CRMgrGame.Instance.mapScale;
-        RectTransform rect = go.GetComponent<RectTransform>();
-        rect.SetParent(task.flyTrans, false);
-        rect.anchoredPosition = GetUiPos(elem.transform.position);
-        CRElememtUi ui = go.GetComponent<CRElememtUi>();
+        CRElememtUi ui = FlyToTask(elem.transform.position, elem.GetTaskUiIconId(), elem.collectIndex, taskIndex);
         ui.elem = elem;
-        ui.InitUiElementPic(elem.GetTaskUiIconId(), elem.collectIndex);
+    }
+
+    /// <summary>
+    /// A goal icon (collectPool slot 0) flies from the world position pos to task icon taskIndex.
+    /// </summary>
+    private static CRElememtUi FlyToTask(Vector3 pos, int iconId, int collectIndex, int taskIndex)
+    {
+        GameObject go = CRMgrGame.Instance.collectPool.GetObject(0);
+        RectTransform rect = go.GetComponent<RectTransform>();
+        rect.SetParent(CRMrgGameTask.Instance.flyTrans, false);
+        rect.anchoredPosition = GetUiPos(pos);
+        rect.localScale = Vector3.one * CRMgrGame.Instance.mapScale;
+        CRElememtUi ui = go.GetComponent<CRElememtUi>();
+        ui.InitUiElementPic(iconId, collectIndex);
         ui.UiElementDoAnimate(taskIndex, 1);
+        return ui;
     }
 
     /// <summary>
@@ -737,12 +733,10 @@ public static class GUtils
             {
                 continue;
             }
-            int[] dr = { 0, -1, 1, 0, 0 };
-            int[] dc = { 0, 0, 0, -1, 1 };
             for (int k = 0; k < 5; k++)
             {
-                int r = e.row + dr[k];
-                int c = e.column + dc[k];
+                int r = e.row + crossRow[k];
+                int c = e.column + crossColumn[k];
                 if (!InBoard(r, c))
                 {
                     continue;
@@ -801,13 +795,7 @@ public static class GUtils
                 int taskIndex = GetTaskIndex(dwarf.GetTaskId());
                 if (taskIndex >= 0)
                 {
-                    GameObject go = CRMgrGame.Instance.collectPool.GetObject(0);
-                    RectTransform rect = go.GetComponent<RectTransform>();
-                    rect.SetParent(CRMrgGameTask.Instance.flyTrans, false);
-                    rect.anchoredPosition = GetUiPos(dwarf.transform.position);
-                    CRElememtUi ui = go.GetComponent<CRElememtUi>();
-                    ui.InitUiElementPic(dwarf.GetTaskId(), 0);
-                    ui.UiElementDoAnimate(taskIndex, 1);
+                    FlyToTask(dwarf.transform.position, dwarf.GetTaskId(), 0, taskIndex);
                 }
                 Object.Destroy(dwarf.gameObject, 0.5f);
             }
@@ -1045,9 +1033,11 @@ public static class GUtils
         }
         else
         {
+            // The new piece is the one the cell did not hold before (AddGElement keeps the cell in layer order).
+            List<GIElement> before = new List<GIElement>(game.elements[row][column]);
             CRGFillRand.CreateTestElem(parent, index, row, column);
-            List<GIElement> list = game.elements[row][column];
-            go = list.Count > 0 ? list[list.Count - 1].gameObject : null;
+            GIElement added = game.elements[row][column].Find(e => !before.Contains(e));
+            go = added != null ? added.gameObject : null;
         }
         if (go == null)
         {
@@ -1458,11 +1448,19 @@ public static class GUtils
         GameObject[] objs = CRMrgGameTask.Instance.PropObj;
         for (int i = 0; i < ids.Length && i < objs.Length; i++)
         {
-            Text text = objs[i] != null ? objs[i].GetComponentInChildren<Text>() : null;
-            if (text != null)
-            {
-                text.text = IsPropInfi(ids[i]) ? "" : BridgeMgr.Instance.UIBridgeImp.GetGameProps(ids[i]).propNum.ToString();
-            }
+            RefreshProp(objs[i], ids[i]);
+        }
+    }
+
+    /// <summary>
+    /// Shows the count of booster propId on its button obj (empty while unlimited).
+    /// </summary>
+    public static void RefreshProp(GameObject obj, BrPropId propId)
+    {
+        Text text = obj != null ? obj.GetComponentInChildren<Text>() : null;
+        if (text != null)
+        {
+            text.text = IsPropInfi(propId) ? "" : BridgeMgr.Instance.UIBridgeImp.GetGameProps(propId).propNum.ToString();
         }
     }
 
@@ -1505,8 +1503,8 @@ public static class GUtils
     }
 
     /// <summary>
-    /// Step tutorials with a finger (seats marked isFinger) run on the board; the others show
-    /// their tip panel first.
+    /// A step runs on the board when a tutorial seat lists tutorialTimes + 1 in its tutorialId;
+    /// the others show their tip panel first.
     /// </summary>
     public static TutorialStyle GetTutorialStyle()
     {
@@ -1518,15 +1516,10 @@ public static class GUtils
                 if (InBoard(i, j))
                 {
                     CRGSeatInfo info = game.seats[i][j].GetComponent<CRGSeatInfo>();
-                    if (info != null && info.isTutorial && info.tutorialId != null)
+                    if (info != null && info.isTutorial && info.tutorialId != null
+                        && System.Array.IndexOf(info.tutorialId, game.tutorialTimes) >= 0)
                     {
-                        for (int k = 0; k < info.tutorialId.Length; k++)
-                        {
-                            if (info.tutorialId[k] == game.tutorialTimes + 1)
-                            {
-                                return TutorialStyle.TutorialStyleGame;
-                            }
-                        }
+                        return TutorialStyle.TutorialStyleGame;
                     }
                 }
             }
@@ -1705,6 +1698,15 @@ public static class GUtils
 
     #region scores
 
+    private static void AddScore(int score)
+    {
+        CRMgrGame.Instance.gameScore += score;
+        if (CRMrgGameTask.Instance.scoreProcess != null)
+        {
+            CRMrgGameTask.Instance.scoreProcess.GameScoreProcess();
+        }
+    }
+
     /// <summary>
     /// Adds score to the game score and shows it over elem (ActionPrefab/score); count is the size
     /// of the clear it belongs to.
@@ -1715,12 +1717,8 @@ public static class GUtils
         {
             return;
         }
-        CRMgrGame.Instance.gameScore += score;
         CRMgrGame.Instance.startChangeScore = true;
-        if (CRMrgGameTask.Instance.scoreProcess != null)
-        {
-            CRMrgGameTask.Instance.scoreProcess.GameScoreProcess();
-        }
+        AddScore(score);
         if (CRMgrGame.Instance.canSkip)
         {
             return;
@@ -1755,17 +1753,12 @@ public static class GUtils
     }
 
     /// <summary>
-    /// Score sparkle (ActionPrefab/scoreParticle) from elem to the score bar; score is added when
-    /// it lands.
+    /// Adds score at once and sends a score sparkle (ActionPrefab/scoreParticle) from elem to the
+    /// score bar.
     /// </summary>
     public static void CreateScoreParticle(GIElement elem, int index, int score)
     {
-        CRMgrGame game = CRMgrGame.Instance;
-        game.gameScore += score;
-        if (CRMrgGameTask.Instance.scoreProcess != null)
-        {
-            CRMrgGameTask.Instance.scoreProcess.GameScoreProcess();
-        }
+        AddScore(score);
         Object res = DG.ABMgr.Load("ActionPrefab/scoreParticle", typeof(GameObject));
         if (res == null || elem == null)
         {
@@ -1786,11 +1779,7 @@ public static class GUtils
     {
         CRMgrGame game = CRMgrGame.Instance;
         int score = game.comboTimes * 100;
-        game.gameScore += score;
-        if (CRMrgGameTask.Instance.scoreProcess != null)
-        {
-            CRMrgGameTask.Instance.scoreProcess.GameScoreProcess();
-        }
+        AddScore(score);
         GameObject effect = CreateSocreOrComboEffect(Mathf.Clamp(game.comboTimes, 2, 6) - 1, null);
         CRScoreEffectCtrl ctrl = effect != null ? effect.GetComponentInChildren<CRScoreEffectCtrl>() : null;
         if (ctrl != null)

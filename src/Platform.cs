@@ -20,12 +20,7 @@ public static class Platform
 
     public static void Init()
     {
-        GameObject go = GameObject.Find("UnityMessenger");
-        if (null == go)
-        {
-            go = new GameObject("UnityMessenger");
-            Object.DontDestroyOnLoad(go);
-        }
+        GameObject go = Ixberex.GameObjectHelper.FindGameObject(null, "UnityMessenger", true, true);
         sMessenger = go.GetComponent<UnityMessenger>();
         if (null == sMessenger)
         {

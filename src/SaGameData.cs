@@ -26,7 +26,7 @@ public class SaGameData
 
     public int Hearts
     {
-        get { return PlayerPrefs.GetInt(kHearts, 5); }
+        get { return UIUserDatasMgr.GetHeart(); }
     }
 
     public int GetTimes()

@@ -5,8 +5,6 @@ using LitJson;
 /// </summary>
 public class SaMailData
 {
-    public event OnMail eventMail;
-
     private static SaMailData instance = null;
 
     public static SaMailData Instance
@@ -51,10 +49,6 @@ public class SaMailData
                 mails[i] = new SaMail();
                 mails[i].SetJsonData(result[i]);
             }
-        }
-        if (null != eventMail)
-        {
-            eventMail(mails, null == error);
         }
     }
 }

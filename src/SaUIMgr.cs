@@ -111,7 +111,7 @@ public class SaUIMgr : MonoBehaviour
     /// </summary>
     public void ShowGetCoinsFlyCoinsIconToTop(Vector3 from, Vector3 to, BrPropId propId)
     {
-        IconFlyLinerAni fly = NewFlyIcon("IconFlyLinerAni", from);
+        IconFlyLinerAni fly = NewFlyIcon("IconFlyLinerAni");
         fly.iconindex = propId;
         fly.SetCoinsFly(from, to);
     }
@@ -134,7 +134,7 @@ public class SaUIMgr : MonoBehaviour
     {
         for (int i = 0; i < collects; i++)
         {
-            IconFlyLinerAni fly = NewFlyIcon(prefabName, from);
+            IconFlyLinerAni fly = NewFlyIcon(prefabName);
             if (i == collects - 1)
             {
                 fly.animationFinish = () => { if (flyOver != null) flyOver(); };
@@ -148,12 +148,14 @@ public class SaUIMgr : MonoBehaviour
         }
     }
 
-    IconFlyLinerAni NewFlyIcon(string prefabName, Vector3 from)
+    /// <summary>
+    /// The icon's SetCoinsFly places it at its start.
+    /// </summary>
+    IconFlyLinerAni NewFlyIcon(string prefabName)
     {
         GameObject prefab = SaResourcesLoader.GetInstance().LoadAsset<GameObject>(SaConst.kAssetBundlePublicUI, prefabName);
         GameObject go = Instantiate(prefab) as GameObject;
         go.transform.SetParent(CRScaleCanvas.Canvas, false);
-        go.transform.position = from;
         return go.GetComponent<IconFlyLinerAni>();
     }
     #endregion

@@ -1,22 +1,19 @@
 // Stand-in for the activity and ranking server client (SaActivityMgr: star, element and classic leaderboards, activity info, sale offers): a local in-process server keeping its data in a JSON file under Application.persistentDataPath. No network; every leaderboard holds the local player alone.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using LitJson;
-using UnityEngine;
 
 /// <summary>
 /// Activities are entered with a duration in hours, so their end times follow the current time.
 /// Requests answer through their events on a later frame. Star scores are the stars the player won
 /// on levels from the requested level on; element scores are the uploaded collections.
 /// </summary>
-public class SaActivityMgr
+public class SaActivityMgr : SaLocalServer
 {
     public delegate void OnEnterActivity(bool succeed, string activityId, SaActivityInfo info);
     public delegate void OnActivityLeaderboard(SaRank[] ranks, string activityId);
     public delegate void OnActivityInfo(Dictionary<string, SaActivityInfo> info);
     public delegate void OnUploadActivityData(bool succeed, string activityId);
-    public delegate void OnResult(bool succeed);
     public delegate void OnClassicLeaderboard(SaRank[] ranks, SaClassicModel model, SaRankPeriod period);
 
     public event OnEnterActivity eventEnterActivity;
@@ -24,9 +21,9 @@ public class SaActivityMgr
     public event OnActivityLeaderboard eventElementLeaderboard;
     public event OnActivityInfo eventActivityInfo;
     public event OnUploadActivityData eventUploadActivityData;
-    public event OnResult eventUploadClassicData;
-    public event OnResult eventEnterClassic;
-    public event OnResult eventOnSale;
+    public event ResultCall eventUploadClassicData;
+    public event ResultCall eventEnterClassic;
+    public event ResultCall eventOnSale;
     public event OnClassicLeaderboard eventClassicLeaderboard;
 
     private const string kFileName = "activity_server.json";
@@ -49,30 +46,13 @@ public class SaActivityMgr
 
     // { activities: { "<id>": {end, score} },
     //   classic: { signed: "<yyyyMMdd>", "<model>_<period>": {key: "<period start>", best} } }
-    private JsonData store;
     private Dictionary<string, SaActivityInfo> info = new Dictionary<string, SaActivityInfo>();
     private SaOnSale onSale;
 
-    private SaActivityMgr()
+    private SaActivityMgr() : base(kFileName)
     {
-        string path = Path.Combine(Application.persistentDataPath, kFileName);
-        if (File.Exists(path))
-        {
-            store = JsonMapper.ToObject(File.ReadAllText(path));
-        }
-        if (null == store || !store.IsObject)
-        {
-            store = new JsonData();
-            store.SetJsonType(JsonType.Object);
-        }
-        if (!store.ContainsKey("activities"))
-        {
-            store["activities"] = NewObject();
-        }
-        if (!store.ContainsKey("classic"))
-        {
-            store["classic"] = NewObject();
-        }
+        Section("activities", JsonType.Object);
+        Section("classic", JsonType.Object);
     }
 
     public Dictionary<string, SaActivityInfo> Info
@@ -482,18 +462,6 @@ public class SaActivityMgr
     private static string Today()
     {
         return DateTime.Now.ToString("yyyyMMdd");
-    }
-
-    private static JsonData NewObject()
-    {
-        JsonData data = new JsonData();
-        data.SetJsonType(JsonType.Object);
-        return data;
-    }
-
-    private void Save()
-    {
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, kFileName), store.ToJson());
     }
 
     #endregion

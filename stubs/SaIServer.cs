@@ -1,15 +1,13 @@
 // Stand-in for the game server (SaIServer: login, user saves, level saves, leaderboards, ranks, referral rewards, mail, time): a local in-process server keeping its data in a JSON file under Application.persistentDataPath. No network; the only player it knows is the local one.
 using System;
-using System.IO;
 using LitJson;
-using UnityEngine;
 
 /// <summary>
 /// Every request answers through its event on a later frame with (result, error, postData), where
 /// postData is the request body. The answers are computed from the saved data: the player's own
 /// levels and profile, so every leaderboard holds the local player alone.
 /// </summary>
-public class SaIServer
+public class SaIServer : SaLocalServer
 {
     public delegate void OnResponse(JsonData result, string error, JsonData postData);
 
@@ -47,20 +45,8 @@ public class SaIServer
 
     // { user: {...}, levels: { "<level>": {level, star, score, first_win} }, referrals: [inviter uids],
     //   rewards: [[id, [{id, num}]]], mails: [] }
-    private JsonData store;
-
-    private SaIServer()
+    private SaIServer() : base(kFileName)
     {
-        string path = FilePath();
-        if (File.Exists(path))
-        {
-            store = JsonMapper.ToObject(File.ReadAllText(path));
-        }
-        if (null == store || !store.IsObject)
-        {
-            store = new JsonData();
-            store.SetJsonType(JsonType.Object);
-        }
         Section("user", JsonType.Object);
         Section("levels", JsonType.Object);
         Section("referrals", JsonType.Array);
@@ -328,40 +314,6 @@ public class SaIServer
         row["picture"] = JsonHelper.GetString(user, "picture");
         row["score"] = score;
         return row;
-    }
-
-    private void Section(string key, JsonType type)
-    {
-        if (!store.ContainsKey(key) || store[key] == null || store[key].GetJsonType() != type)
-        {
-            JsonData section = new JsonData();
-            section.SetJsonType(type);
-            store[key] = section;
-        }
-    }
-
-    private void Save()
-    {
-        File.WriteAllText(FilePath(), store.ToJson());
-    }
-
-    private static string FilePath()
-    {
-        return Path.Combine(Application.persistentDataPath, kFileName);
-    }
-
-    private static JsonData NewObject()
-    {
-        JsonData data = new JsonData();
-        data.SetJsonType(JsonType.Object);
-        return data;
-    }
-
-    private static JsonData NewArray()
-    {
-        JsonData data = new JsonData();
-        data.SetJsonType(JsonType.Array);
-        return data;
     }
 
     #endregion

@@ -18,12 +18,11 @@ public class iTween : MonoBehaviour
 
     static readonly List<iTween> tweens = new List<iTween>();
 
-    public string id, type, method;
+    public string type, method;
     public EaseType easeType;
     public float time, delay;
     public LoopType loopType;
-    public bool isRunning, isPaused;
-    public string _name;
+    public bool isRunning;
 
     Hashtable tweenArguments;
     float runningTime, percentage, delayLeft;
@@ -155,8 +154,6 @@ public class iTween : MonoBehaviour
         tweenArguments = args;
         type = (string)args["type"];
         method = (string)args["method"];
-        id = Guid.NewGuid().ToString();
-        _name = args["name"] as string;
         time = args.Contains("time") ? (float)args["time"] : 1f;
         delay = args.Contains("delay") ? (float)args["delay"] : 0f;
         delayLeft = delay;

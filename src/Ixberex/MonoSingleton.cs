@@ -18,7 +18,7 @@ namespace Ixberex
                 object[] attrs = typeof(T).GetCustomAttributes(typeof(TMonoSingletonAttribute), true);
                 if (attrs.Length > 0)
                 {
-                    go = FindOrCreate(((TMonoSingletonAttribute)attrs[0]).AbsolutePath);
+                    go = GameObjectHelper.FindGameObject(null, ((TMonoSingletonAttribute)attrs[0]).AbsolutePath, true, false);
                 }
                 else
                 {
@@ -33,38 +33,6 @@ namespace Ixberex
             }
             instance.OnSingletonInit();
             return instance;
-        }
-
-        static GameObject FindOrCreate(string path)
-        {
-            GameObject current = null;
-            foreach (string name in path.Split('/'))
-            {
-                if (name.Length == 0)
-                {
-                    continue;
-                }
-                GameObject next = null;
-                if (current == null)
-                {
-                    next = GameObject.Find("/" + name);
-                }
-                else
-                {
-                    Transform child = current.transform.Find(name);
-                    next = child == null ? null : child.gameObject;
-                }
-                if (next == null)
-                {
-                    next = new GameObject(name);
-                    if (current != null)
-                    {
-                        next.transform.SetParent(current.transform, false);
-                    }
-                }
-                current = next;
-            }
-            return current;
         }
     }
 }

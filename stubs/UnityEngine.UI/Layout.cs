@@ -64,8 +64,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected static float Axis(Vector2 v, int axis) { return axis == 0 ? v.x : v.y; }
-
         protected float AlignmentOnAxis(int axis) { return axis == 0 ? ((int)childAlignment % 3) * 0.5f : ((int)childAlignment / 3) * 0.5f; }
 
         // Preferred size of a child as Unity's LayoutUtility reports it: 0 for a rect with no layout element.
@@ -76,7 +74,7 @@ namespace UnityEngine.UI
                 return axis == 0 ? le.preferredWidth : le.preferredHeight;
             LayoutGroup g = rt.GetComponent<LayoutGroup>();
             if (g != null && g.enabled)
-                return Axis(g.preferredSize, axis);
+                return g.preferredSize[axis];
             Text t = rt.GetComponent<Text>();
             if (t != null && t.enabled)
                 return axis == 0 ? t.preferredWidth : t.preferredHeight;
@@ -137,7 +135,7 @@ namespace UnityEngine.UI
         float ChildSize(RectTransform c, int axis)
         {
             bool control = axis == 0 ? childControlWidth : childControlHeight;
-            return control ? PreferredSize(c, axis) : Axis(c.sizeDelta, axis);
+            return control ? PreferredSize(c, axis) : c.sizeDelta[axis];
         }
 
         public override Vector2 preferredSize
@@ -168,8 +166,8 @@ namespace UnityEngine.UI
             Vector2 size = rectTransform.rect.size;
             float padStartMain = main == 0 ? padding.left : padding.top;
             float padStartCross = cross == 0 ? padding.left : padding.top;
-            float innerMain = Axis(size, main) - (main == 0 ? padding.horizontal : padding.vertical);
-            float innerCross = Axis(size, cross) - (cross == 0 ? padding.horizontal : padding.vertical);
+            float innerMain = size[main] - (main == 0 ? padding.horizontal : padding.vertical);
+            float innerCross = size[cross] - (cross == 0 ? padding.horizontal : padding.vertical);
             bool controlMain = main == 0 ? childControlWidth : childControlHeight;
             bool expandMain = main == 0 ? childForceExpandWidth : childForceExpandHeight;
             bool controlCross = cross == 0 ? childControlWidth : childControlHeight;

@@ -53,14 +53,6 @@ namespace UnityEngine.UI
 
         public virtual void StopMovement() { m_Velocity = Vector2.zero; }
 
-        static float Get(Vector2 v, int axis) { return axis == 0 ? v.x : v.y; }
-
-        static Vector2 With(Vector2 v, int axis, float value)
-        {
-            if (axis == 0) v.x = value; else v.y = value;
-            return v;
-        }
-
         // Content corners in the viewport's space; the content is taken as unrotated.
         protected void UpdateBounds()
         {
@@ -79,8 +71,8 @@ namespace UnityEngine.UI
         float GetNormalizedPosition(int axis)
         {
             UpdateBounds();
-            float contentSize = Get(m_ContentBounds.size, axis), viewSize = Get(m_ViewBounds.size, axis);
-            float contentMin = Get(m_ContentBounds.min, axis), viewMin = Get(m_ViewBounds.min, axis);
+            float contentSize = m_ContentBounds.size[axis], viewSize = m_ViewBounds.size[axis];
+            float contentMin = m_ContentBounds.min[axis], viewMin = m_ViewBounds.min[axis];
             if (contentSize <= viewSize)
                 return viewMin > contentMin ? 1f : 0f;
             return (viewMin - contentMin) / (contentSize - viewSize);
@@ -91,14 +83,15 @@ namespace UnityEngine.UI
             if (m_Content == null)
                 return;
             UpdateBounds();
-            float hiddenLength = Get(m_ContentBounds.size, axis) - Get(m_ViewBounds.size, axis);
-            float contentBoundsMinPosition = Get(m_ViewBounds.min, axis) - value * hiddenLength;
+            float hiddenLength = m_ContentBounds.size[axis] - m_ViewBounds.size[axis];
+            float contentBoundsMinPosition = m_ViewBounds.min[axis] - value * hiddenLength;
             Vector2 anchoredPosition = m_Content.anchoredPosition;
-            float newAnchoredPosition = Get(anchoredPosition, axis) + contentBoundsMinPosition - Get(m_ContentBounds.min, axis);
-            if (Mathf.Abs(Get(anchoredPosition, axis) - newAnchoredPosition) > 0.01f)
+            float newAnchoredPosition = anchoredPosition[axis] + contentBoundsMinPosition - m_ContentBounds.min[axis];
+            if (Mathf.Abs(anchoredPosition[axis] - newAnchoredPosition) > 0.01f)
             {
-                m_Content.anchoredPosition = With(anchoredPosition, axis, newAnchoredPosition);
-                m_Velocity = With(m_Velocity, axis, 0f);
+                anchoredPosition[axis] = newAnchoredPosition;
+                m_Content.anchoredPosition = anchoredPosition;
+                m_Velocity[axis] = 0f;
                 UpdateBounds();
             }
         }
@@ -113,9 +106,9 @@ namespace UnityEngine.UI
             {
                 if (!(axis == 0 ? horizontal : vertical))
                     continue;
-                float min = Get(m_ContentBounds.min, axis) + Get(delta, axis);
-                float max = Get(m_ContentBounds.max, axis) + Get(delta, axis);
-                float viewMin = Get(m_ViewBounds.min, axis), viewMax = Get(m_ViewBounds.max, axis);
+                float min = m_ContentBounds.min[axis] + delta[axis];
+                float max = m_ContentBounds.max[axis] + delta[axis];
+                float viewMin = m_ViewBounds.min[axis], viewMax = m_ViewBounds.max[axis];
                 float maxOffset = viewMax - max, minOffset = viewMin - min;
                 if (axis == 0)
                 {
@@ -143,9 +136,9 @@ namespace UnityEngine.UI
                 Vector2 position = m_Content.anchoredPosition;
                 for (int axis = 0; axis < 2; axis++)
                 {
-                    float speed = Get(m_Velocity, axis);
-                    float off = Get(offset, axis);
-                    float current = Get(position, axis);
+                    float speed = m_Velocity[axis];
+                    float off = offset[axis];
+                    float current = position[axis];
                     if (movementType == MovementType.Elastic && off != 0f)
                     {
                         current = Mathf.SmoothDamp(current, current + off, ref speed, elasticity, Mathf.Infinity, deltaTime);
@@ -163,8 +156,8 @@ namespace UnityEngine.UI
                     {
                         speed = 0f;
                     }
-                    position = With(position, axis, current);
-                    m_Velocity = With(m_Velocity, axis, speed);
+                    position[axis] = current;
+                    m_Velocity[axis] = speed;
                 }
                 if (movementType == MovementType.Clamped)
                     position += CalculateOffset(position - m_Content.anchoredPosition);

@@ -135,7 +135,7 @@ namespace UnityEngine
         internal static void Describe(RuntimeAnimatorController controller, string json)
         {
             List<AnimationClip> clips = new List<AnimationClip>();
-            using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+            using (JsonDocument doc = JsonDocument.Parse(json, AssetLoader.s_JsonOptions))
             {
                 foreach (JsonElement st in doc.RootElement.GetProperty("states").EnumerateArray())
                 {

@@ -29,14 +29,15 @@ namespace UnityEngine.Events
         // Listeners added or removed while the event runs take effect from the next Invoke, as in Unity.
         protected List<Delegate> Calls() { return new List<Delegate>(m_Calls); }
 
-        // Persistent calls run before the runtime listeners, as in Unity; a method without parameters gets none.
+        // Persistent calls run before the runtime listeners, as in Unity; the method takes the event's arguments
+        // or, without parameters, none.
         protected void InvokePersistent(params object[] args)
         {
             foreach (PersistentCall c in new List<PersistentCall>(m_PersistentCalls))
             {
                 if (c.m_Target == null) continue;
-                System.Reflection.MethodInfo m = c.m_Target.GetType().GetMethod(c.m_MethodName,
-                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                Type type = c.m_Target.GetType();
+                System.Reflection.MethodInfo m = Engine.FindMethod(type, c.m_MethodName, args.Length) ?? Engine.FindMethod(type, c.m_MethodName, 0);
                 if (m == null) continue;
                 m.Invoke(c.m_Target, m.GetParameters().Length == 0 ? null : args);
             }
