@@ -1,9 +1,10 @@
-// Stand-in for the native Android side of DDJni (ads, billing, notifications, alerts, device info): a device without the native SDK - no ad is ever available, purchases never succeed, nothing is scheduled or shown, no network.
+// Stand-in for the native Android side of DDJni (ads, billing, alerts, device info; notifications and store pages in
+// DDJni_Android.Notifications.cs): a device without the native SDK - no ad is ever available, purchases never succeed, no network.
 using System;
 using System.Globalization;
 using UnityEngine;
 
-public static class DDJni_Android
+public static partial class DDJni_Android
 {
     // Banners and interstitials: nothing to show.
     public static void ShowAD(bool show, bool top, int tracker, string token) { }
@@ -48,19 +49,6 @@ public static class DDJni_Android
     public static void EnableTapjoyRewards(bool enabled) { }
     public static void TapjoyActionComplete(string actionId) { }
 
-    // Notifications: not available, so none is scheduled and the setting reads "off".
-    public static void GotoRateApp() { }
-    public static void QueryNotificationSetting()
-    {
-        if (Platform.UnityMessenger != null)
-        {
-            Platform.UnityMessenger.onQueryNotificatonSetting("false");
-        }
-    }
-    public static void DoNotificationAuthorization() { }
-    public static void SetNotification(string body, string title, int seconds, int nid) { }
-    public static void CancelNotification(int nid) { }
-
     // The native side answers the back key with the exit prompt (without an exit ad): the game's
     // AndroidExitPanel, once.
     public static void OnBackPressed()
@@ -98,7 +86,6 @@ public static class DDJni_Android
     public static void ShowLoadingIndicator() { }
     public static void HideLoadingIndicator() { }
     public static bool IsAppInstalled(string bundleId) { return false; }
-    public static void GotoAppStore(string appId) { }
 
     // Device information.
     public static string GetAppVersion() { return Application.version; }

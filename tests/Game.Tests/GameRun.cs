@@ -23,12 +23,20 @@ public static class GameRun
     /// <summary>Boots from SaInit and runs until the map scene is up.</summary>
     public static void Boot(float seconds = 5f)
     {
-        // Ends the previous test's game first (its scripts' OnDestroy take them out of the game's statics),
-        // then starts the game's static state anew, as a new process would.
+        data = Path.Combine(Path.GetTempPath(), "match3-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        Restart(seconds);
+    }
+
+    static string data;
+
+    /// <summary>Quits the game and starts it again on the same save, as a new process would.</summary>
+    public static void Restart(float seconds = 5f)
+    {
+        // Ends the previous game first (its scripts' OnDestroy take them out of the game's statics),
+        // then starts the game's static state anew.
         Engine.Quit();
         ResetStatics();
-        string data = Path.Combine(Path.GetTempPath(), "match3-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
         Engine.Start(Assets, data);
         SceneManager.LoadScene("Init");
         Engine.Run(seconds);
