@@ -8,6 +8,7 @@
 //           swipe <x1> <y1> <x2> <y2> (screen pixels) | swipe <row> <col> <up|down|left|right> (board cells) |
 //           key back | wait <seconds> | screen | quit
 // While a level runs, the screen print ends with the board: one cell a column, row 0 at the top.
+// A toggle's path is followed by on/off; "music:" names the looping music that plays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,8 +94,12 @@ static class Program
                 Input.SimulateKeyPress(KeyCode.Escape);
                 Engine.Run(1f);
                 break;
+            case "type":
+                Find(w[1]).GetComponent<UnityEngine.UI.InputField>().text = string.Join(" ", w.Skip(2));
+                Engine.Run(0.5f);
+                break;
             default:
-                Console.WriteLine("? tap <path> | swipe x1 y1 x2 y2 | key back | wait <s> | screen | quit");
+                Console.WriteLine("? tap <path> | swipe x1 y1 x2 y2 | key back | type <input path> <text> | wait <s> | screen | quit");
                 return true;
         }
         Console.WriteLine(Screen());
@@ -161,6 +166,8 @@ static class Program
         var sb = new StringBuilder();
         sb.AppendLine("== " + SceneManager.GetActiveScene().name + " ==");
         Print(Engine.RootObjects().Select(g => g.transform), "", sb);
+        var music = Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<AudioSource>()).Where(a => a.loop && a.isPlaying);
+        if (music.Any()) sb.AppendLine("music: " + string.Join(", ", music.Select(a => a.clip.name)));
         if (CRMgrGame.Instance != null && CRMgrGame.Instance.lData != null) PrintBoard(CRMgrGame.Instance, sb);
         return sb.ToString();
     }
@@ -208,6 +215,8 @@ static class Program
             if (button || text != null)
             {
                 sb.Append(button ? "[" + path + "]" : path);
+                var toggle = t.GetComponent<UnityEngine.UI.Toggle>();
+                if (toggle != null) sb.Append(toggle.isOn ? " on" : " off");
                 if (text != null) sb.Append(" \"" + text.Replace("\n", " ") + "\"");
                 sb.AppendLine();
             }

@@ -137,10 +137,15 @@ public class SaGameBridgeImp : IBridgeGame
     }
 
     /// <summary>
-    /// In-game boosters whose button is shown on this level.
+    /// In-game boosters whose button is shown on this level; outside a level (the pet chest) all of
+    /// them, as every level shows all five.
     /// </summary>
     public BrPropId[] GetOpenedProps()
     {
+        if (CRMrgGameTask.Instance == null)
+        {
+            return (BrPropId[])sGameProps.Clone();
+        }
         List<BrPropId> props = new List<BrPropId>();
         GameObject[] objs = CRMrgGameTask.Instance.PropObj;
         for (int i = 0; i < sGameProps.Length && i < objs.Length; i++)

@@ -54,11 +54,29 @@ public class SaGameData
         {
             SaUIMgr.Current.RefreshUI(RefreshUIType.Hearts, to - from);
         }
+        UpdateFullNotification();
     }
 
     public void OnNextTimeStampChanged(double to)
     {
         PlayerPrefs.SetString(kHeartsTimeStamp, to.ToString("R"));
         PlayerPrefs.Save();
+        UpdateFullNotification();
+    }
+
+    /// <summary>
+    /// The "lives full" notification follows the lives: set for the time the last one comes back, cancelled once full.
+    /// </summary>
+    void UpdateFullNotification()
+    {
+        SaRecovery recovery = SaRecovery.Current;
+        if (recovery.IsFull())
+        {
+            DDJni.CancelNotification(SaPush.kLivesFullId);
+        }
+        else
+        {
+            recovery.SetFullNotification(PushInfo.PushRecover(), string.Empty, SaPush.kLivesFullId);
+        }
     }
 }

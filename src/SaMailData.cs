@@ -19,6 +19,9 @@ public class SaMailData
         }
     }
 
+    public event OnMail eventMail;
+    public event OnMailDeleted eventMailDeleted;
+
     private SaMail[] mails = null;
 
     public SaMail[] Mails
@@ -41,7 +44,8 @@ public class SaMailData
     private void OnReadMail(JsonData result, string error, JsonData postData)
     {
         SaIServer.Current.eventReadMail -= OnReadMail;
-        if (null == error && null != result && result.IsArray)
+        bool success = null == error && null != result && result.IsArray;
+        if (success)
         {
             mails = new SaMail[result.Count];
             for (int i = 0; i < result.Count; i++)
@@ -49,6 +53,33 @@ public class SaMailData
                 mails[i] = new SaMail();
                 mails[i].SetJsonData(result[i]);
             }
+        }
+        if (null != eventMail)
+        {
+            eventMail(mails, success);
+        }
+    }
+
+    /// <summary>
+    /// A mail taken (accepted) is deleted on the server and dropped from the list.
+    /// </summary>
+    public void DeleteMail(string id)
+    {
+        if (null != mails)
+        {
+            mails = System.Array.FindAll(mails, m => m.id != id);
+        }
+        SaIServer.Current.eventDeleteMail -= OnDeleteMail;
+        SaIServer.Current.eventDeleteMail += OnDeleteMail;
+        SaIServer.Current.DeleteMail(id);
+    }
+
+    private void OnDeleteMail(JsonData result, string error, JsonData postData)
+    {
+        SaIServer.Current.eventDeleteMail -= OnDeleteMail;
+        if (null != eventMailDeleted)
+        {
+            eventMailDeleted(postData, null == error);
         }
     }
 }

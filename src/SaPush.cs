@@ -17,6 +17,11 @@ public static class SaPush
     /// </summary>
     public const int kDailyBonusId = (int)DGSta.NoticeType.DailyReward;
 
+    /// <summary>
+    /// Notification id of "lives are full again" (SaGameData); no DGSta.NoticeType, so no retain report.
+    /// </summary>
+    public const int kLivesFullId = 100;
+
     static bool sIsOpen = false;
 
     /// <summary>

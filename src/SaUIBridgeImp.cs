@@ -405,6 +405,8 @@ public class SaUIBridgeImp : IBridgeUI
         {
             UITasksMgr.GetInstance().OnLevelUp();
         }
+        // The win panel plays the win full-screen ad when the remote config asks for one.
+        UIUserDatasMgr.showFullAtGameEnd = SaGameConfig.IsFullAdWin();
         SaUIMgr.Current.showWinGetCrownPanel(ShowTaskMajorBonus, false);
     }
 

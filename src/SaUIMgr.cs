@@ -81,7 +81,25 @@ public class SaUIMgr : MonoBehaviour
         }
     }
 
-    public void Login() { SaFBData.Current.Login(); }
+    /// <summary>
+    /// The first successful login opens the connect reward (ConnectFbSuccessPanel, once per account).
+    /// </summary>
+    public void Login()
+    {
+        SaFBData.Current.eventLoginAccount -= OnLoginReward;
+        SaFBData.Current.eventLoginAccount += OnLoginReward;
+        SaFBData.Current.Login();
+    }
+
+    void OnLoginReward(bool success)
+    {
+        SaFBData.Current.eventLoginAccount -= OnLoginReward;
+        if (success && !SaFBData.Current.Account.IsLoginRewards)
+        {
+            OpenPanel<ConnectFbSuccessPanel>("ConnectFbSuccessPanel");
+        }
+    }
+
     public void Logout() { SaFBData.Current.Logout(); }
 
     /// <summary>
@@ -102,6 +120,13 @@ public class SaUIMgr : MonoBehaviour
             }
         }
         SaRewardMgr.Instance.GetReward(reward.rewardId);
+    }
+
+    public void showWelcomeBackPanel(SaReward reward, OnDialogDismiss dismiss)
+    {
+        WelcomeBackPanel panel = OpenPanel<WelcomeBackPanel>("WelcomeBackPanel");
+        panel.InitPanel(reward);
+        panel.delegateDismiss = dismiss;
     }
     #endregion
 
@@ -179,29 +204,13 @@ public class SaUIMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Rating prompt as a system alert: "Rate" reports five stars, any other button cancels.
+    /// The rating and feedback dialog: feedBackCall hears the stars and text submitted, cancelCall the dialog closing.
     /// </summary>
     public void ShowFeedBack(CanCelFeedBackCallFun cancelCall, FeedBackCallFun feedBackCall)
     {
-        CRUnityMessenger.OnSystemAlertDidDismiss onDismiss = null;
-        onDismiss = (string tag, string button) =>
-        {
-            if (tag != "feedback")
-            {
-                return;
-            }
-            Platform.UnityMessenger.eventSystemAlert -= onDismiss;
-            if (button == "Rate")
-            {
-                if (feedBackCall != null) feedBackCall(5, string.Empty);
-            }
-            else if (cancelCall != null)
-            {
-                cancelCall();
-            }
-        };
-        Platform.UnityMessenger.eventSystemAlert += onDismiss;
-        DDJni.ShowSystemAlert(I2.Loc.ScriptLocalization.Get("Rate Us"), I2.Loc.ScriptLocalization.Get("Do you enjoy the game?"), "Later", "feedback", "Rate");
+        FeedBackPanel panel = OpenPanel<FeedBackPanel>("FeedBackPanel");
+        panel.cancelCall = cancelCall;
+        panel.feedBackCall = feedBackCall;
     }
 
     public void OpenUIDiglog(eUIDialogID dialogId, OnDialogOpened opened)
@@ -290,6 +299,8 @@ public class SaUIMgr : MonoBehaviour
         FB_GameTaskPanel panel = OpenPanel<FB_GameTaskPanel>("FB_GameTaskPanel");
         panel.closeCall = close;
         panel.curLevel = level;
+        // The level's score board inside the panel.
+        panel.fbPannelObj.GetComponent<FB_LevelScoreRankPannel>().gameLevel = level;
     }
 
     public void showGameAccountFBPanel(int starNum, int score, bool firstPlay, Succeed continueCall, VoidCallBack close)

@@ -1305,6 +1305,7 @@ public class UIDatasMgr
             {
                 int tempRobotIndex = 0;
                 SaRank[] RobotInfo = new SaRank[RankNum];
+                for (int k = 0; k < RankNum; k++) RobotInfo[k] = new SaRank();
 
                 for (int i = 0; i != jsonDataRank.Count; i++)
                 {
@@ -1370,6 +1371,7 @@ public class UIDatasMgr
             {
                 int tempRobotIndex = 0;
                 SaRank[] RobotInfo = new SaRank[RankNum];
+                for (int k = 0; k < RankNum; k++) RobotInfo[k] = new SaRank();
                 bool hasAdd = false;
 
                 for (int i = 0; i != jsonDataRank.Count; i++)

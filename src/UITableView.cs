@@ -93,7 +93,7 @@ public class UITableView : MonoBehaviour
 
     public UITableViewCell DequeueReusableCell()
     {
-        return DequeueReusableCellWithIdentifier(null);
+        return DequeueReusableCellWithIdentifier(string.Empty);
     }
 
     public UITableViewCell DequeueReusableCellWithIdentifier(string identifier)

@@ -23,4 +23,22 @@ public class UITaskRetainBonus : UIEventTask
     {
         SaRewardMgr.Instance.Query();
     }
+
+    public override bool hasAppLaunchNotificationUI
+    {
+        get
+        {
+            SaReward[] rewards = SaRewardMgr.Instance.Rewards;
+            return null != rewards && rewards.Length > 0 && rewards[0].IsValid();
+        }
+    }
+
+    /// <summary>
+    /// One reward a launch: the first of the list.
+    /// </summary>
+    public override void ShowAppLaunchNotificationUI(UITask.TaskProcessFinishedCallback finishedCallback)
+    {
+        base.ShowAppLaunchNotificationUI(finishedCallback);
+        SaUIMgr.Current.showWelcomeBackPanel(SaRewardMgr.Instance.Rewards[0], (dialog, button) => showAppLaunchNotificationUICallback());
+    }
 }

@@ -164,9 +164,9 @@ public class UITaskWatchVideo : UIBasicTask
     private int SetTodayWatchOnce()
     {
         int todayWatch = 0;
-        // The count only advances on this branch; on the other branch the reward tier is always 1
-        // and the stored count does not change.
-        if (DDJni.IsIAPNoAD())
+        // A player who sees ads advances the count (and the reward tier); with no-ads bought the
+        // reward tier is always 1 and the stored count does not change.
+        if (!DDJni.IsIAPNoAD())
         {
             todayWatchTimes++;
             todayWatch = todayWatchTimes;

@@ -264,6 +264,11 @@ public class UITasksMgr
             {
                 userTasks.Add(GetUserCoinsTask());
             }
+
+            if (GetUserDailyTask() != null)
+            {
+                userTasks.Add(GetUserDailyTask());
+            }
         }
         return userTasks;
     }
@@ -311,6 +316,14 @@ public class UITasksMgr
         if (level >= SaGameConfig.GetCoinsTaskOpenLevel())
         {
             if (RefreshUserCoinsTask())
+            {
+                isNeedRefreshTasks = true;
+            }
+        }
+
+        if (level >= SaGameConfig.GetDailyTaskOpenLevel())
+        {
+            if (RefreshUserDailyTask())
             {
                 isNeedRefreshTasks = true;
             }
@@ -454,8 +467,7 @@ public class UITasksMgr
     }
 
     /// <summary>
-    /// Searches basic, event, termly and coins tasks. Daily tasks are not searched, so daily ids
-    /// return null.
+    /// Searches basic, event, daily, termly and coins tasks.
     /// </summary>
     public UITask GetTaskById(int taskId)
     {
@@ -464,6 +476,10 @@ public class UITasksMgr
             if (task.taskId == taskId) return task;
         }
         foreach (UIEventTask task in GetAllEventTasks())
+        {
+            if (task.taskId == taskId) return task;
+        }
+        foreach (UIDailyTask task in GetAllDailyTasks())
         {
             if (task.taskId == taskId) return task;
         }
@@ -1235,13 +1251,20 @@ public class UITasksMgr
 
     public UIDailyTask GetUserDailyTask()
     {
-        return null;
+        if (userDailyTask == null)
+        {
+            int taskId = UnityEngine.PlayerPrefs.GetInt("TaskDailyTaskCurrentTaskId", 0);
+            if (taskId != 0)
+            {
+                userDailyTask = GetTaskById(taskId) as UIDailyTask;
+            }
+        }
+        return userDailyTask;
 
     }
     public void OnDailyTaskExpired(int taskId)
     {
-        // Only the current daily task's expiry is handled. Since GetUserDailyTask returns null,
-        // this always returns early.
+        // Only the current daily task's expiry is handled.
         if (GetUserDailyTask() == null
                 || (GetUserDailyTask() != null && GetUserDailyTask().taskId != taskId))
         {
@@ -1288,9 +1311,6 @@ public class UITasksMgr
         {
             if (GetUserDailyTask() != null)
             {
-                // ForceFinished is not called on a null task: with GetUserDailyTask currently
-                // always returning null, this branch and the matching one in ForceAcceptDailyTask
-                // are skipped.
                 GetUserDailyTask().ForceFinished(false);
                 SetUserDailyTask(null);
             }

@@ -25,6 +25,7 @@ public class SaIServer : SaLocalServer
     public event OnResponse eventRewardData;
     public event OnResponse eventGetRewards;
     public event OnResponse eventReadMail;
+    public event OnResponse eventDeleteMail;
     public event OnResponse eventGetTime;
 
     private const string kFileName = "game_server.json";
@@ -150,10 +151,15 @@ public class SaIServer : SaLocalServer
     }
 
     /// <summary>
-    /// Friends by level reached; the server knows no friends, so only the player is listed.
+    /// Friends by level reached, for a logged-in player; the server knows no friends, so only the player is listed.
     /// </summary>
     public void FriendLeaderboard()
     {
+        if (!SaFBData.Current.IsAuth())
+        {
+            Answer(() => eventFridendLeaderboard, null, "not logged in", NewObject());
+            return;
+        }
         JsonData result = NewArray();
         JsonData row = Row("fb_id", 0);
         row["level"] = store["levels"].Count + 1;
@@ -242,6 +248,32 @@ public class SaIServer : SaLocalServer
     public void ReadMail()
     {
         Answer(() => eventReadMail, store["mails"], null, NewObject());
+    }
+
+    /// <summary>
+    /// Mails are put in by other players (or the operator) as {id, type, system_type, from, attachment_type, attachment_num}.
+    /// </summary>
+    public void DeleteMail(string id)
+    {
+        JsonData post = NewObject();
+        post["id"] = id;
+        JsonData mails = store["mails"];
+        JsonData left = NewArray();
+        for (int i = 0; i < mails.Count; i++)
+        {
+            if (JsonHelper.GetString(mails[i], "id") != id)
+            {
+                left.Add(mails[i]);
+            }
+        }
+        if (left.Count == mails.Count)
+        {
+            Answer(() => eventDeleteMail, null, "no mail " + id, post);
+            return;
+        }
+        store["mails"] = left;
+        Save();
+        Answer(() => eventDeleteMail, NewObject(), null, post);
     }
 
     public void GetTime()

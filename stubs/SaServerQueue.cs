@@ -1,4 +1,4 @@
-// Stand-in for the game's remote servers (network transport): answers of the local SaIServer and SaActivityMgr stand-ins are delivered from here on a later frame, as network replies would be. No network.
+// Stand-in for the game's remote servers (network transport): answers of the local SaIServer and SaActivityMgr stand-ins (and of the Facebook stand-in, stubs/Android/JavaUnityFB.cs) are delivered from here on a later frame, as network replies would be. No network.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

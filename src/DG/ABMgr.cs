@@ -10,8 +10,9 @@ namespace DG
     /// "Prefabs/gui/maskBlock"); sits on the persistent "Global" prefab.
     /// Path scheme: the folder of the path, lower-cased with '/' turned into '_', names the bundle
     /// ("datas", "guanka_pack1", "prefabs_gui") and the last part names the asset in it
-    /// ("LevelBaseData", "guanka1", "maskBlock"). A bundle is Application.streamingAssetsPath/bundle,
-    /// opened with AssetBundle.LoadFromFile on first use. When that bundle is not shipped (not in the
+    /// ("LevelBaseData", "guanka1", "maskBlock"). A bundle is Application.streamingAssetsPath/bundle
+    /// (DownloadPath(bundle) once ABUpdater has recorded a downloaded version), opened with
+    /// AssetBundle.LoadFromFile on first use. When that bundle is not shipped (not in the
     /// version list ABVers, read from ABLauncher.Config) or does not hold the asset, it is read with
     /// Resources.Load(path), i.e. from Assets/Resources/path.
     /// infos (inspector) gives bundles their scope and the preload/reserved flags; a bundle not
@@ -155,10 +156,19 @@ namespace DG
                 // "datas" is opened by UIDatasMgr (its text tables); a bundle can be loaded only once.
                 bundle = name == "datas" ? UIDatasMgr.GetInstance().assetBundle
                     : ABVers.Instance.Index(name) < 0 ? null
-                    : AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, name));
+                    : AssetBundle.LoadFromFile(string.IsNullOrEmpty(ABVers.Instance.GetVersion(name).url)
+                        ? System.IO.Path.Combine(Application.streamingAssetsPath, name) : DownloadPath(name));
                 bundles[name] = bundle;
             }
             return bundle;
+        }
+
+        /// <summary>
+        /// Where ABDownloader puts a newer build of a bundle; a bundle whose version has a url is read from there.
+        /// </summary>
+        public static string DownloadPath(string bundle)
+        {
+            return System.IO.Path.Combine(Application.persistentDataPath, "AssetBundles", bundle);
         }
 
         ABInfo GetInfo(string name)

@@ -1,21 +1,29 @@
 // Stand-in for the native Android side of DDJni (ads, billing, alerts, device info; notifications and store pages in
-// DDJni_Android.Notifications.cs): a device without the native SDK - no ad is ever available, purchases never succeed, no network.
+// DDJni_Android.Notifications.cs): a device without a store or ad network - interstitials show and close at once, banners are
+// only recorded, purchases fail (but for a test's PayNextPurchase), no network. Rewarded videos and native ads: JavaDDJni.cs.
 using System;
 using System.Globalization;
 using UnityEngine;
 
 public static partial class DDJni_Android
 {
-    // Banners and interstitials: nothing to show.
-    public static void ShowAD(bool show, bool top, int tracker, string token) { }
-    public static void ShowAD(float hBannerDuration, bool show, bool top, int tracker, string nToken, string hToken) { }
+    // Banners are recorded as shown, nothing drawn; an interstitial is always ready and is shown and closed at once.
+    public static bool BannerShown { get; private set; }
+    public static int InterstitialsShown { get; private set; }
+    public static void ShowAD(bool show, bool top, int tracker, string token) { BannerShown = show; }
+    public static void ShowAD(float hBannerDuration, bool show, bool top, int tracker, string nToken, string hToken) { BannerShown = show; }
     public static float GetAdHeight() { return 0f; }
-    public static bool IsInterstritialReady() { return false; }
+    public static bool IsInterstritialReady() { return true; }
     public static bool IsInterstritialOnlyReady() { return false; }
     public static bool IsRewardedInterstritialOnlyReady() { return false; }
     public static void CacheInterstritialOnly() { }
     public static void CacheRewardedInterstritialOnly() { }
-    public static void ShowInterstritial(string token) { }
+    public static void ShowInterstritial(string token)
+    {
+        InterstitialsShown++;
+        Platform.UnityMessenger.interstitialDidShow(token);
+        Platform.UnityMessenger.onInterstitialDismissed(token);
+    }
     public static void ShowInterstritialOnly(string token) { }
     public static void ShowRewardedInterstritialOnly(string token) { }
     public static bool IsCBVideoReady() { return false; }
@@ -62,12 +70,30 @@ public static partial class DDJni_Android
     public static void ShowChargingBoostAlert() { }
     public static void OpenChargingBoostDirectly() { }
 
-    // Billing: no store, so no-ads is never owned and a purchase always ends as failed.
+    // Billing: no store, so no-ads is never owned and a purchase always ends as failed - except the one purchase after
+    // a test sets PayNextPurchase, which succeeds (the switch is then off again).
+    public static bool PayNextPurchase;
     public static bool IsIAPNoAD() { return false; }
     public static bool IsIAPSupported() { return false; }
     public static void Startpurchase(string pid)
     {
+        bool paid = PayNextPurchase;
+        PayNextPurchase = false;
         if (Platform.UnityMessenger != null)
+        {
+            Platform.UnityMessenger.StartCoroutine(PurchaseEnded(pid, paid));
+        }
+    }
+
+    // The store answers on a later frame, after the game has recorded the pending purchase.
+    static System.Collections.IEnumerator PurchaseEnded(string pid, bool paid)
+    {
+        yield return null;
+        if (paid)
+        {
+            Platform.UnityMessenger.productPurchaseSucceeded(pid);
+        }
+        else
         {
             Platform.UnityMessenger.productPurchaseFailed(pid);
         }

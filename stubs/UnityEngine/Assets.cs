@@ -29,6 +29,9 @@ namespace UnityEngine
 
         public Material(Shader shader) { this.shader = shader; }
 
+        // A material asset loaded by name (a blank placeholder).
+        public Material() { }
+
         public Material(Material source)
         {
             name = source.name;
@@ -81,6 +84,9 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        // A texture asset loaded by name (a blank placeholder).
+        public Texture2D() { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {

@@ -42,8 +42,8 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
     }
 
-    // A bundle is a folder (e.g. StreamingAssets/datas/); its assets are the files in it, found by relative path or by file name,
-    // with any extension.
+    // A bundle is a folder (e.g. StreamingAssets/datas/), or a zip file of one; its assets are the files in it, found by relative
+    // path or by file name, with any extension.
     public sealed class AssetBundle : Object
     {
         internal static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
@@ -52,6 +52,19 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
+            string name = Path.GetFileName(path.TrimEnd('/', '\\'));
+            if (File.Exists(path))
+            {
+                // A downloaded bundle is one file, the bundle's folder zipped; it is read from a copy unpacked beside it.
+                string unpacked = path + ".unpacked";
+                if (!s_Loaded.Exists(b => b.m_Dir == Path.GetFullPath(unpacked)))
+                {
+                    if (Directory.Exists(unpacked)) Directory.Delete(unpacked, true);
+                    try { System.IO.Compression.ZipFile.ExtractToDirectory(path, unpacked); }
+                    catch (InvalidDataException) { }
+                }
+                path = unpacked;
+            }
             if (!Directory.Exists(path))
             {
                 Debug.LogError("Unable to open archive file: " + path);
@@ -68,7 +81,7 @@ namespace UnityEngine
             }
             AssetBundle ab = new AssetBundle();
             ab.m_Dir = dir;
-            ab.m_Name = Path.GetFileName(dir.TrimEnd('/', '\\'));
+            ab.m_Name = name;
             s_Loaded.Add(ab);
             return ab;
         }

@@ -129,7 +129,8 @@ public class LevelTests
         Assert.Equal(100, UIUserDatasMgr.GetInstance().Coins);
 
         Level.SpendLastMove();
-        GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/End", 2f);
+        // With a video ready, the panel offers Free and Close (End stands in its place otherwise).
+        GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/Close", 2f);
         if (Engine.FindByPath("Canvas/UIContent/ExitConfirmPanel(Clone)") != null)
         {
             GameRun.Tap(Ui + "ExitConfirmPanel(Clone)/Bg/Close", 2f);

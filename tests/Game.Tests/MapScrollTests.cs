@@ -18,7 +18,7 @@ public class MapScrollTests
         SaLoadingTransition.GetInstance().TransitionSceneAsync("TaskMap", SaLoadingTransition.TransitionType.LoadingAnimation);
         Engine.Run(3f);
 
-        Transform layer = Engine.FindByPath("Canvas/Content/ButtonLayer").transform;
+        Transform layer = Engine.FindByPath("Canvas/ScrollPanel/ButtonLayer").transform;
         TaskButtonSet[] buttons = layer.Cast<Transform>().Select(t => t.GetComponent<TaskButtonSet>()).ToArray();
         TaskButtonSet current = buttons.Single(b => b.buttonId == 30);
         // Its button is on the screen: inside the canvas rect, where the layer's scroll puts it.

@@ -17,7 +17,7 @@ public class MapTests
     /// <summary>The level buttons on the map, by level.</summary>
     static TaskButtonSet[] LevelButtons()
     {
-        Transform layer = Engine.FindByPath("Canvas/Content/ButtonLayer").transform;
+        Transform layer = Engine.FindByPath("Canvas/ScrollPanel/ButtonLayer").transform;
         return Enumerable.Range(0, layer.childCount).Select(i => layer.GetChild(i).GetComponent<TaskButtonSet>())
             .Where(b => b.gameObject.activeInHierarchy).OrderBy(b => b.buttonId).ToArray();
     }
@@ -52,7 +52,7 @@ public class MapTests
         Assert.Equal(new Vector3(0, -131010, 0), buttons[0].transform.localPosition);
         Assert.True(buttons[0].GetComponent<UnityEngine.UI.Button>().interactable);
         Assert.All(buttons.Skip(1), b => Assert.False(b.GetComponent<UnityEngine.UI.Button>().interactable));
-        Assert.Equal(1, Engine.FindByPath("Canvas/Content/PlayerLayer/Player").GetComponent<PlayerMoveAni>().myLocationId);
+        Assert.Equal(1, Engine.FindByPath("Canvas/ScrollPanel/PlayerLayer/Player").GetComponent<PlayerMoveAni>().myLocationId);
 
         Tap(buttons[0].gameObject);
         FB_GameTaskPanel panel = Dialog<FB_GameTaskPanel>();
@@ -120,7 +120,7 @@ public class MapTests
     public void ThePlayersRunningTasksShowTheirButtonsBesideTheLevels()
     {
         BootToMap();
-        Assert.Equal(new[] { "CollectCrowns" }, SideButtons("Canvas/LeftBar"));
+        Assert.Equal(new[] { "CollectCrowns", "FacebookInvite" }, SideButtons("Canvas/LeftBar"));
 
         // Levels 1 to 11 cleared (as the settings cheat saves them), the termly rotation on (as once the
         // star tournament is over), and the notices of the free coins, the star tournament, the termly and
@@ -144,7 +144,7 @@ public class MapTests
         TaskButtonSet[] buttons = LevelButtons();
         Assert.NotEmpty(buttons);
         Assert.All(buttons, b => Assert.Equal(b.buttonId <= 12, b.GetComponent<UnityEngine.UI.Button>().interactable));
-        Assert.Equal(new[] { "BombsRanking", "CollectCrowns", "StarsRanking", "UITaskCardDays" }, SideButtons("Canvas/LeftBar"));
+        Assert.Equal(new[] { "BombsRanking", "CollectCrowns", "FacebookInvite", "StarsRanking", "UITaskCardDays" }, SideButtons("Canvas/LeftBar"));
         Assert.Equal(new[] { "IAPShop", "SafeBox", "WatchVideo" }, SideButtons("Canvas/RightBar"));
         NoScriptExceptions();
     }

@@ -37,11 +37,25 @@ namespace UnityEngine.Events
             {
                 if (c.m_Target == null) continue;
                 Type type = c.m_Target.GetType();
-                System.Reflection.MethodInfo m = Engine.FindMethod(type, c.m_MethodName, args.Length) ?? Engine.FindMethod(type, c.m_MethodName, 0);
+                object[] a = c.m_Mode == PersistentListenerMode.Object ? new object[] { c.m_Arguments.m_ObjectArgument }
+                    : c.m_Mode == PersistentListenerMode.Int ? new object[] { c.m_Arguments.m_IntArgument }
+                    : c.m_Mode == PersistentListenerMode.String ? new object[] { c.m_Arguments.m_StringArgument } : args;
+                System.Reflection.MethodInfo m = Engine.FindMethod(type, c.m_MethodName, a.Length) ?? Engine.FindMethod(type, c.m_MethodName, 0);
                 if (m == null) continue;
-                m.Invoke(c.m_Target, m.GetParameters().Length == 0 ? null : args);
+                m.Invoke(c.m_Target, m.GetParameters().Length == 0 ? null : a);
             }
         }
+    }
+
+    // EventDefined: the method takes the event's arguments; Object, Int and String: the call's own argument (m_Arguments).
+    public enum PersistentListenerMode { EventDefined = 0, Object = 2, Int = 3, String = 5 }
+
+    [Serializable]
+    public class ArgumentCache
+    {
+        public Object m_ObjectArgument;
+        public int m_IntArgument;
+        public string m_StringArgument;
     }
 
     [Serializable]
@@ -49,6 +63,8 @@ namespace UnityEngine.Events
     {
         public Object m_Target;
         public string m_MethodName;
+        public PersistentListenerMode m_Mode;
+        public ArgumentCache m_Arguments;
     }
 
     [Serializable]

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking: UnityWebRequest and its handlers): no network is ever reached. A sent
-// request finishes on the next frame with a connection error, except file:// URLs, which read the local file.
+// request finishes on the next frame with a connection error, except file:// URLs, which read the local file, and requests
+// to the bundle update server when UNITY_UPDATE_SERVER points its host at the local stand-in (stubs/UpdateServer.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,7 +110,29 @@ namespace UnityEngine.Networking
                 isDone = true;
                 return;
             }
+            long code;
+            byte[] body;
+            if (uri != null && UpdateServer.Answer(uri, method, out code, out body))
+            {
+                if (downloadHandler != null) downloadHandler.Receive(body);
+                downloadedBytes = (ulong)body.Length;
+                if (code != 200)
+                {
+                    Fail(Result.ProtocolError, "HTTP/1.1 " + code, code);
+                    return;
+                }
+                responseCode = code;
+                result = Result.Success;
+                isDone = true;
+                return;
+            }
             Fail(Result.ConnectionError, kUnreachable, 0);
+        }
+
+        /// <summary>Ends a sent request at once as failed.</summary>
+        public void Abort()
+        {
+            if (!isDone) Fail(Result.ConnectionError, "Request aborted", 0);
         }
 
         void Fail(Result failure, string message, long code)
@@ -162,7 +185,7 @@ namespace UnityEngine.Networking
             return bytes != null && bytes.Length > 0 ? Encoding.UTF8.GetString(bytes) : "";
         }
 
-        internal void Receive(byte[] bytes)
+        internal virtual void Receive(byte[] bytes)
         {
             m_Data = bytes;
             isDone = true;
@@ -173,5 +196,19 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
+    }
+
+    /// <summary>Writes the received body to a file.</summary>
+    public sealed class DownloadHandlerFile : DownloadHandler
+    {
+        readonly string m_Path;
+
+        public DownloadHandlerFile(string path) { m_Path = path; }
+
+        internal override void Receive(byte[] bytes)
+        {
+            File.WriteAllBytes(m_Path, bytes);
+            base.Receive(null);
+        }
     }
 }

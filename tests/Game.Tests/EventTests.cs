@@ -1,0 +1,288 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Daily bonus, crowns and lucky wheel, card and box activities, daily list, winning streaks (jobs 22, 23, 26 to 29).</summary>
+public class EventTests
+{
+    const string Dialogs = "Canvas/Dialogs/";
+
+    static void NoScriptExceptions()
+    {
+        Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+    }
+
+    /// <summary>Levels below the given one cleared, as the settings cheat saves them.</summary>
+    static void ClearLevelsBelow(int level)
+    {
+        for (int l = 1; l < level; l++)
+        {
+            UIUserDatasMgr.SaveGameLevelData(l, 3, 100, true);
+        }
+    }
+
+    /// <summary>The levels below the given one cleared, back on the map after the level-up.</summary>
+    static void ReachLevel(int level, bool noticesSeen = false)
+    {
+        ClearLevelsBelow(level);
+        UITasksMgr tasks = UITasksMgr.GetInstance();
+        tasks.OnLevelUp();
+        if (noticesSeen)
+        {
+            // The new tasks' notices seen, as MapTests does.
+            foreach (UITask task in tasks.GetAllUserTasks())
+            {
+                tasks.SetStartNotificationShowed(task.taskId, true);
+            }
+        }
+        SaLoadingTransition.GetInstance().TransitionSceneAsync("TaskMap");
+        Engine.Run(5f);
+        CloseLevelStartPanel();
+    }
+
+    /// <summary>The start panel the map may open on the player's new level, closed.</summary>
+    static void CloseLevelStartPanel()
+    {
+        if (Engine.FindByPath(Dialogs + "FB_GameTaskPanel(Clone)") != null)
+        {
+            GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/Middle/Close", 2f);
+        }
+    }
+
+    /// <summary>Plays a level from the map to a win or a loss and back to the map.</summary>
+    static void Play(int level, bool win)
+    {
+        UIUserDatasMgr.SetCurrentStageLevel(level);
+        Random.InitState(1);
+        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
+        Engine.Run(3f);
+        const string Ui = "Canvas/UIContent/";
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
+        if (win)
+        {
+            // The goal is met but for what the next match brings.
+            CRMrgGameTask goal = CRMrgGameTask.Instance;
+            for (int i = 0; i < goal.needNum.Count; i++)
+            {
+                goal.getTaskElementNumFlag[i] = goal.needNum[i];
+                goal.getTaskElementNum[i] = goal.needNum[i];
+            }
+            int[] hit = Level.FindSwap(3, 3);
+            Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+            Engine.Run(10f);
+            GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+            GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
+            CloseLevelStartPanel();
+        }
+        else
+        {
+            // Out of moves, no continue (End, or Close where a video is offered), the exit confirmed.
+            Level.SpendLastMove();
+            string panel = Ui + "ContinueGamePanel(Clone)/Bg/";
+            GameRun.Tap(panel + (Engine.FindByPath(panel + "End").activeInHierarchy ? "End" : "Close"), 2f);
+            if (Engine.FindByPath(Ui + "ExitConfirmPanel(Clone)") != null)
+            {
+                GameRun.Tap(Ui + "ExitConfirmPanel(Clone)/Bg/Close", 2f);
+            }
+            GameRun.Tap(Ui + "FB_GameRetryPanel(Clone)/Bg/Close", 6f);
+        }
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheDailyBonusPopsUpOnceADayAndItsClaimAddsTheDaysReward()
+    {
+        GameRun.Boot();
+        ClearLevelsBelow(7);
+        GameRun.Restart();
+        const string Panel = Dialogs + "ClaimDailyBonusPanel(Clone)";
+        int before = SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2);
+        GameRun.Tap(Panel + "/Bg/Claim", 3f);
+        Assert.Equal(before + 2, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
+        Assert.Null(Engine.FindByPath(Panel));
+
+        // Not again the same day.
+        GameRun.Restart();
+        Assert.Null(Engine.FindByPath(Panel));
+
+        // The next day (the last claim's time moved back a day) the bonus comes again.
+        double last = double.Parse(UIUserDatasMgr.getLatestLoadTime());
+        UIUserDatasMgr.setLatestLoadTime((last - 86400).ToString());
+        GameRun.Restart();
+        GameRun.Tap(Panel + "/Bg/Claim", 3f);
+        Assert.Equal(before + 4, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
+        NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheLuckyWheelSpinsForItsCrownsAndPaysThePrizeItStopsOn()
+    {
+        GameRun.Boot();
+        Play(1, true);
+        const string Button = "Canvas/LeftBar/CollectCrowns(Clone)", Panel = Dialogs + "LuckyWheelPanel(Clone)/Bg/";
+        Assert.Equal("1/10", Engine.FindByPath(Button + "/Fill/Text").GetComponent<UnityEngine.UI.Text>().text);
+        // Too few crowns: the wheel does not spin, it tells how many it takes.
+        GameRun.Tap(Button, 2f);
+        LuckyWheelPanel wheel = Object.FindObjectOfType<LuckyWheelPanel>();
+        Assert.True(wheel.sureButton.activeInHierarchy);
+        Assert.False(wheel.stopBtn.transform.localScale.x > 0);
+        GameRun.Tap(Panel + "Sure", 2f);
+        Assert.Null(Object.FindObjectOfType<LuckyWheelPanel>());
+        Assert.Equal(1, UITaskCollectCrowns.GetRemainderCrowns());
+
+        // The crowns of eleven more levels.
+        UITasksMgr.GetInstance().AddTaskItems(UITaskItem.Crown, 11);
+        Random.InitState(4);
+        GameRun.Tap(Button, 4f);
+        GameRun.Tap(Panel + "Stop", 10f);
+        // The wheel's seven slots lie 360/7 degrees apart; the prize is the slot it stopped on.
+        wheel = Object.FindObjectOfType<LuckyWheelPanel>();
+        int slot = Mathf.RoundToInt(wheel.wheel.transform.rotation.eulerAngles.z * 7 / 360f) % 7;
+        Assert.NotEqual(0, slot);
+        BrPropId prize = UITaskCollectCrowns.GetCrownBonus()[slot];
+        int num = UITaskCollectCrowns.GetCrownBonusNums()[slot];
+        Assert.Equal("x" + num, wheel.awardText.GetComponent<UnityEngine.UI.Text>().text);
+        int before = SaUiRewardMgr.Current.getCountByPropId(prize);
+        GameRun.Tap(Panel + "Get", 3f);
+        Assert.Equal(before + num, SaUiRewardMgr.Current.getCountByPropId(prize));
+        Assert.Equal(2, UITaskCollectCrowns.GetRemainderCrowns());
+        Assert.Null(Object.FindObjectOfType<LuckyWheelPanel>());
+        NoScriptExceptions();
+    }
+
+    /// <summary>
+    /// The day's chests used up: skipping to the next day costs 150 coins, refused with 100. (The panel lays
+    /// out a used-up day last, which hides its skip buttons: their handler is called as they would.)
+    /// </summary>
+    static void SkipForCoins(string button, System.Action pay, System.Func<int> step, int usedUp)
+    {
+        Assert.Equal(usedUp, step());
+        GameRun.Tap(button, 2f);
+        UIUserDatasMgr.SetCoin(100, true, true);
+        pay();
+        Engine.Run(2f);
+        Assert.Equal(usedUp, step());
+        Assert.Equal(100, UIUserDatasMgr.GetInstance().Coins);
+        Assert.NotNull(Engine.FindByPath(Dialogs + "IAPPanel(Clone)"));
+        UIUserDatasMgr.SetCoin(200, true, true);
+        pay();
+        Engine.Run(2f);
+        Assert.Equal(1, step());
+        Assert.Equal(50, UIUserDatasMgr.GetInstance().Coins);
+    }
+
+    [Fact]
+    public void TheCardActivityOpensAChestAfterItsLevelsAndSkipsForCoinsOnly()
+    {
+        GameRun.Boot();
+        ReachLevel(12, true);
+        const string Button = "Canvas/LeftBar/UITaskCardDays(Clone)", Panel = Dialogs + "CardActivityPanel(Clone)/Bg/";
+        // The panel seen and closed enters the activity: seven cards at levels 14 to 27.
+        GameRun.Tap(Button, 2f);
+        GameRun.Tap(Panel + "Close", 2f);
+        UITaskCardDaysChest card = UITaskCardDaysChest.Current;
+        Assert.Equal(1, card.GetTaskStep());
+        Assert.All(card.GetCardInfo(), c => Assert.Equal(UITaskCardDaysChest.CardState.CanNotOpen, c.state));
+
+        // Levels up to 27 cleared, then a level won: every card whose level is reached can be opened.
+        ClearLevelsBelow(28);
+        Play(3, true);
+        Assert.All(card.GetCardInfo(), c => Assert.Equal(UITaskCardDaysChest.CardState.CanOpen, c.state));
+        for (int i = 0; i < 7; i++)
+        {
+            // Claim opens the chest; a card picked shows the reward, which its Claim adds.
+            GameRun.Tap(Button, 2f);
+            GameRun.Tap(Panel + "Claim", 3f);
+            GameRun.Tap(Dialogs + "UITaskCardDayGetChestPanel(Clone)/Bg/Cards/CardChestCell(Clone)", 3f);
+            var before = System.Enum.GetValues<BrPropId>().ToDictionary(p => p, p => SaUiRewardMgr.Current.getCountByPropId(p));
+            GameRun.Tap(Dialogs + "UITaskCardDayGetChestPanel(Clone)/Bg/Claim", 2f);
+            BrProp reward = card.GetCardAwadByCardId(i);
+            Assert.Equal(before[reward.propId] + reward.propNum, SaUiRewardMgr.Current.getCountByPropId(reward.propId));
+            if (Engine.FindByPath(Panel + "Close") != null)
+            {
+                GameRun.Tap(Panel + "Close", 2f);
+            }
+        }
+        SkipForCoins(Button, () => Object.FindObjectOfType<CardActivityPanel>().OnPayBuy(), card.GetTaskStep, 6);
+        Assert.Equal(2, card.TaskProgressDay());
+        NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheSevenDayBoxOpensAChestAfterItsLevelsAndSkipsForCoinsOnly()
+    {
+        GameRun.Boot();
+        // The coins tasks take turns: the card activity was the last one, so the 7-day box comes.
+        PlayerPrefs.SetInt("LastCoinsTaskIndex", 0);
+        ReachLevel(12, true);
+        const string Button = "Canvas/LeftBar/UITask7Days(Clone)", Panel = Dialogs + "BoxActivityPanel(Clone)/Bg/";
+        GameRun.Tap(Button, 2f);
+        GameRun.Tap(Panel + "Close", 2f);
+        UITask7DaysChest box = UITask7DaysChest.Current;
+        Assert.Equal(1, box.GetTaskStep());
+        Assert.All(box.GetBoxInfo(), b => Assert.Equal(UITask7DaysChest.BoxState.CanNotOpen, b.state));
+
+        ClearLevelsBelow(28);
+        Play(3, true);
+        Assert.All(box.GetBoxInfo(), b => Assert.Equal(UITask7DaysChest.BoxState.CanOpen, b.state));
+        for (int i = 0; i < 7; i++)
+        {
+            // Claim opens the chest, whose Claim adds its coins.
+            GameRun.Tap(Button, 2f);
+            GameRun.Tap(Panel + "Claim", 3f);
+            int coins = UIUserDatasMgr.GetInstance().Coins;
+            GameRun.Tap(Dialogs + "UITask7DayGetChestPanel(Clone)/Bg/Claim", 2f);
+            Assert.Equal(coins + 50 + box.GetHoeBonus(box.GetHoelevel() - 1), UIUserDatasMgr.GetInstance().Coins);
+            if (Engine.FindByPath(Panel + "Close") != null)
+            {
+                GameRun.Tap(Panel + "Close", 2f);
+            }
+        }
+        SkipForCoins(Button, () => Object.FindObjectOfType<BoxActivityPanel>().OnPayBuy(), box.GetTaskStep, TaskProcessType.CANOPEN.i());
+        NoScriptExceptions();
+    }
+
+    /// <summary>
+    /// Levels 1 to 15 cleared, back on the map. The map's daily list button: the first open event (the race)
+    /// is picked; Coins (under its first-time guide) starts it and shows its panel, whose Start enters it.
+    /// </summary>
+    static void StartRaceFromTheDailyList()
+    {
+        GameRun.Boot();
+        ReachLevel(16);
+        GameRun.Tap("Canvas/LeftBar/DailyList(Clone)", 2f);
+        GameRun.Tap(Dialogs + "GuidanceTutorial(Clone)/Coins", 2f);
+        Assert.Equal(0, UITaskWinningStreakRace.Current.GetTaskStep());
+        GameRun.Tap(Dialogs + "WinningStreakRacePanel(Clone)/Bg/Start", 2f);
+    }
+
+    [Fact]
+    public void TheDailyListStartsTheDaysEvent()
+    {
+        StartRaceFromTheDailyList();
+        Assert.Equal(UITaskWinningStreakRace.Current, UITasksMgr.GetInstance().GetUserDailyTask());
+        Assert.Equal(1, UITaskWinningStreakRace.Current.GetTaskStep());
+        Assert.Null(Engine.FindByPath(Dialogs + "WinningStreakRacePanel(Clone)"));
+        Assert.Null(Engine.FindByPath("Canvas/LeftBar/DailyList(Clone)"));
+        Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakRace(Clone)"));
+        NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheWinningStreakRaceCountsConsecutiveWinsAndResetsOnALoss()
+    {
+        StartRaceFromTheDailyList();
+        // Only levels 1 to 3 are shipped: the race's next target (level 16) is moved to level 1.
+        PlayerPrefs.SetInt("Task_101_NextTargetLevel", 1);
+        int packs = SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1);
+        Play(1, true);
+        Assert.Equal(1, UITaskWinningStreakRace.Current.GetCurrentRecord());
+        Assert.Equal(packs + 1, SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1));
+        Play(2, true);
+        Assert.Equal(2, UITaskWinningStreakRace.Current.GetCurrentRecord());
+        Play(3, false);
+        Assert.Equal(0, UITaskWinningStreakRace.Current.GetCurrentRecord());
+        NoScriptExceptions();
+    }
+}

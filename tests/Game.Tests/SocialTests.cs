@@ -1,0 +1,277 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Server rewards, rankings, Facebook, invites, lives, sharing, name and icon, test tools (jobs 4, 24, 25, 33 to 38, 47).</summary>
+public class SocialTests
+{
+    const string Dialogs = "Canvas/Dialogs/";
+
+    static T Dialog<T>() where T : Component
+    {
+        return Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<T>().FirstOrDefault();
+    }
+
+    static string Text(string path)
+    {
+        GameObject go = Engine.FindByPath(path);
+        Text text = go.GetComponent<Text>();
+        return text != null ? text.text : go.GetComponent<ArtText>().text;
+    }
+
+    /// <summary>A player who has won levels 1 to last before this start.</summary>
+    static void BootAfterLevels(int last)
+    {
+        GameRun.Boot();
+        for (int level = 1; level <= last; level++)
+        {
+            UIUserDatasMgr.SaveGameLevelData(level, 3, 1000 + level, true);
+        }
+        GameRun.Restart();
+    }
+
+    /// <summary>Closes the launch pop-ups in front of the one awaited, each by its Close button.</summary>
+    static void CloseUntil<T>() where T : Component
+    {
+        for (int i = 0; i < 10 && Dialog<T>() == null; i++)
+        {
+            Button close = Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close");
+            Assert.NotNull(close);
+            close.onClick.Invoke();
+            Engine.Run(2f);
+        }
+        Assert.NotNull(Dialog<T>());
+    }
+
+    /// <summary>Plays the level and wins it (its goal met but for the next match), back to the map.</summary>
+    static void WinLevel(int level)
+    {
+        UIUserDatasMgr.SetCurrentStageLevel(level);
+        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
+        Engine.Run(3f);
+        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage");
+        for (int i = 0; i < CRMrgGameTask.Instance.needNum.Count; i++)
+        {
+            CRMrgGameTask.Instance.getTaskElementNumFlag[i] = CRMrgGameTask.Instance.getTaskElementNum[i] = CRMrgGameTask.Instance.needNum[i];
+        }
+        int[] hit = Level.FindSwap(3, 3);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Engine.Run(10f);
+        GameRun.Tap("Canvas/UIContent/ShowWinGetCrown(Clone)/Continue", 8f);
+        GameRun.Tap("Canvas/UIContent/GameAccountAdPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AServerRewardIsOfferedOnLaunchAndClaimedOnce()
+    {
+        GameRun.Boot();
+        // The server's operator grants 300 coins.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "game_server.json"), "{\"rewards\":[[7,[{\"id\":15,\"num\":300}]]]}");
+        GameRun.Restart();
+        int coins = UIUserDatasMgr.GetInstance().Coins;
+        Assert.NotNull(Dialog<WelcomeBackPanel>());
+        Engine.Run(3f);
+        GameRun.Tap(Dialogs + "WelcomeBackPanel(Clone)/Bg/Claim", 2f);
+
+        Assert.Null(Dialog<WelcomeBackPanel>());
+        Assert.Equal(coins + 300, UIUserDatasMgr.GetInstance().Coins);
+        GameRun.Restart();
+        Assert.Null(Dialog<WelcomeBackPanel>());
+        Assert.Equal(coins + 300, UIUserDatasMgr.GetInstance().Coins);
+    }
+
+    [Fact]
+    public void FacebookLoginFromTheMapConnectsRewardsOnceAndLogoutDisconnects()
+    {
+        GameRun.Boot();
+        int coins = UIUserDatasMgr.GetInstance().Coins;
+        GameRun.Tap("Canvas/TopBar/FacebookLogin", 2f);
+        Assert.True(SaFBData.Current.IsLogin());
+        Assert.Equal(System.Environment.UserName, Text("Canvas/ScrollPanel/PlayerLayer/Player/Name"));
+        Assert.Null(Engine.FindByPath("Canvas/TopBar/FacebookLogin"));
+        GameRun.Tap(Dialogs + "ConnectFbSuccessPanel(Clone)/Bg/Continue", 3f);
+        Assert.Equal(coins + 500, UIUserDatasMgr.GetInstance().Coins);
+
+        // Logged out from the settings, then in again there: no second reward.
+        GameRun.Tap("Canvas/TopBar/Settings");
+        GameRun.Tap(Dialogs + "SettingPanel(Clone)/Bg/ButtonLayout/Connect", 2f);
+        Assert.False(SaFBData.Current.IsLogin());
+        GameRun.Tap("Canvas/TopBar/Settings");
+        GameRun.Tap(Dialogs + "SettingPanel(Clone)/Bg/ButtonLayout/Connect", 2f);
+        Assert.True(SaFBData.Current.IsLogin());
+        Assert.Null(Dialog<ConnectFbSuccessPanel>());
+        Assert.Equal(coins + 500, UIUserDatasMgr.GetInstance().Coins);
+    }
+
+    [Fact]
+    public void TheDeveloperToolsRunAgainstTheLocalServers()
+    {
+        GameRun.Boot();
+        SaUIMgr.Current.showActivityTestPanel();
+        Engine.Run(1f);
+        const string tools = Dialogs + "ActivityTestPanel(Clone)/";
+        Assert.Equal(5, Engine.FindByPath(tools + "Buttons").transform.childCount);
+
+        GameRun.Tap(tools + "FBStatus", 2f);
+        Assert.True(SaFBData.Current.IsLogin());
+        GameRun.Tap(tools + "StarEnter");
+        GameRun.Tap(tools + "StarLeaderboard");
+        string log = Engine.FindByPath(tools + "Log").GetComponent<InputField>().text;
+        Assert.Contains(SaFBData.Current.Account.UserId + ",0," + SaFBData.Current.Account.name, log);
+
+        // A daily event button reloads the map.
+        GameRun.Tap(tools + "Buttons/101", 4f);
+        Assert.Null(Engine.FindByPath(tools + "Buttons"));
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AMessengerInviteFromTheMapIsAnsweredSentAndClosesThePanel()
+    {
+        GameRun.Boot();
+        GameRun.Tap("Canvas/LeftBar/FacebookInvite(Clone)");
+        GameRun.Tap(Dialogs + "FacebookInvitePanel(Clone)/Bg/Continue", 3f);
+
+        Assert.Null(Dialog<FacebookInvitePanel>());
+        // The first share is rewarded by the server once.
+        Assert.Equal(1, PlayerPrefs.GetInt("SaFBData_referral"));
+    }
+
+    [Fact]
+    public void ALevelsScoreIsSharedToFacebookFromItsBoard()
+    {
+        GameRun.Boot();
+        // Sharing opens from the install day on; the analytics stand-in stays started between tests in
+        // one process, so SaInit does not record this save's first launch.
+        SaGameConfig.OnAppLaunch();
+        WinLevel(1);
+        GameRun.Tap("Canvas/TopBar/FacebookLogin", 2f);
+        GameRun.Tap(Dialogs + "ConnectFbSuccessPanel(Clone)/Bg/Close", 2f);
+        GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/Middle/Close", 2f);
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        bool? shared = null;
+        SaFBData.Current.eventShare += ok => shared = ok;
+        GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/FbRank/Share", 2f);
+        Assert.True(shared);
+    }
+
+    [Fact]
+    public void ALifeFromAFriendsMailIsAcceptedAndAskingFriendsIsAnsweredSent()
+    {
+        GameRun.Boot();
+        string server = Path.Combine(Application.persistentDataPath, "game_server.json");
+        File.WriteAllText(server, "{\"mails\":[{\"id\":\"m1\",\"type\":2,\"from\":\"friend-1\",\"attachment_type\":2,\"attachment_num\":1}]}");
+        GameRun.Restart();
+        int hearts = SaGameData.ShareInstance.Hearts;
+        GameRun.Tap("Canvas/TopBar/Mail", 2f);
+        Assert.Equal("friend-1", Text(Dialogs + "MailBoxPanel(Clone)/Bg/List/MailCell(Clone)/From"));
+        GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/List/MailCell(Clone)/Take", 2f);
+
+        Assert.Equal(hearts + 1, SaGameData.ShareInstance.Hearts);
+        Assert.Equal(1, SaFBData.Current.Account.Accepts);
+        Assert.DoesNotContain("m1", File.ReadAllText(server));
+
+        // Asking needs Facebook: the first tap logs in, the next sends the request.
+        bool answered = false;
+        GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/AskLives", 2f);
+        SaFBData.Current.eventGameRequest += users => answered = true;
+        GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/AskLives", 2f);
+        Assert.True(answered);
+    }
+
+    [Fact]
+    public void ANewNameAndHeadIconShowOnTheMapAndSurviveARestart()
+    {
+        GameRun.Boot();
+        // A player without a name is asked to play with friends, then to choose a name and icon.
+        GameRun.Tap("Canvas/TopBar/LevelRanking");
+        GameRun.Tap(Dialogs + "playWithPals(Clone)/Bg/No");
+        const string panel = Dialogs + "ChooseHeadIconPanel(Clone)/Bg/";
+        Engine.FindByPath(panel + "NameBox/Input").GetComponent<InputField>().text = "player";
+        GameRun.Tap(panel + "Save");
+        Assert.NotNull(Dialog<ChooseHeadIconPanel>());
+        Engine.FindByPath(panel + "Table/Content").GetComponentsInChildren<HeadIconCell>().First(c => c.index == 2).GetComponent<Button>().onClick.Invoke();
+        Engine.FindByPath(panel + "NameBox/Input").GetComponent<InputField>().text = "Mia";
+        GameRun.Tap(panel + "Save", 2f);
+
+        Assert.Equal("Mia", Text("Canvas/ScrollPanel/PlayerLayer/Player/Name"));
+        Assert.Equal("3", SaFBData.Current.Account.picture);
+        GameRun.Restart();
+        Assert.Equal("Mia", Text("Canvas/ScrollPanel/PlayerLayer/Player/Name"));
+        Assert.Equal(AvatarRes.Current.GetAvatar(3), Engine.FindByPath("Canvas/ScrollPanel/PlayerLayer/Player").GetComponent<PlayerMoveAni>().avatar.image.texture);
+    }
+
+    [Fact]
+    public void AfterAWinTheLevelsScoreBoardRanksThePlayersBestAmongTheRobots()
+    {
+        GameRun.Boot();
+        WinLevel(1);
+        GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/Middle/Close", 2f);
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+
+        RankingCell self = Engine.FindByPath(Dialogs + "FB_GameTaskPanel(Clone)/FbRank/List/Table").GetComponentsInChildren<RankingCell>(true)
+            .First(c => c.names.text == "Me");
+        Assert.Equal(UIUserDatasMgr.getLevelMaxScore(1).ToString(), self.scoreNum.text);
+        Assert.True(UIUserDatasMgr.getLevelMaxScore(1) > 0);
+    }
+
+    [Fact]
+    public void TheFriendsBoardListsTheLoggedInPlayerByLevelReached()
+    {
+        BootAfterLevels(3);
+        GameRun.Tap("Canvas/TopBar/FacebookLogin", 2f);
+        GameRun.Tap(Dialogs + "ConnectFbSuccessPanel(Clone)/Bg/Close", 2f);
+        GameRun.Tap("Canvas/TopBar/LevelRanking", 2f);
+
+        const string board = Dialogs + "FB_LevelRankingPanel(Clone)/Bg/";
+        Assert.Equal(System.Environment.UserName, Text(board + "Self/Name"));
+        Assert.Equal("4", Text(board + "Self/Level"));
+        Assert.Equal("4", Text(board + "List/Content/rankCell1/Level"));
+    }
+
+    [Fact]
+    public void TheStarTournamentIsEnteredCountsStarsWonAfterEntryAndRanksThePlayer()
+    {
+        // At level 10 the launch opens the tournament (after the other pop-ups): its introduction, then the board.
+        BootAfterLevels(9);
+        CloseUntil<ShowNewElementPanel>();
+        GameRun.Tap(Dialogs + "ShowNewElementPanel(Clone)/Button", 2f);
+        Assert.Equal(1, UITaskStarsRanking.GetTaskStep());
+        GameRun.Tap(Dialogs + "StarsRankingPanel(Clone)/Bg/Close", 2f);
+
+        // Level 10 won after entry (only three levels ship, so its result is saved as a win saves it).
+        UIUserDatasMgr.SaveGameLevelData(10, 2, 5000, true);
+        GameRun.Tap("Canvas/LeftBar/StarsRanking(Clone)", 2f);
+        StarsRankingCell self = Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Board/Table/Content").GetComponentsInChildren<StarsRankingCell>(true).Single();
+        Assert.Equal("2", self.valueText.text);
+        Assert.Equal("1", Text(Dialogs + "StarsRankingPanel(Clone)/Bg/Ani/rank"));
+    }
+
+    [Fact]
+    public void TheBombsTournamentIsEnteredAndItsButtonExplainsItUntilBombsAreCollected()
+    {
+        // The termly tournaments follow the star tournament; the first is the bombs one.
+        GameRun.Boot();
+        PlayerPrefs.SetInt("TaskTermlyTaskIsActive", 1);
+        GameRun.Restart();
+        // It opens after the next level won (with the server time known).
+        WinLevel(1);
+        CloseUntil<ShowNewElementPanel>();
+        GameRun.Tap(Dialogs + "ShowNewElementPanel(Clone)/Button", 2f);
+        GameRun.Tap(Dialogs + "RankingExplainPanel(Clone)/Bg/Close", 2f);
+        Assert.Equal(1, UITaskBombsRanking.Current.GetTaskStep());
+
+        // Nothing collected yet (no level counts bombs for it here): its map button explains it.
+        WinLevel(2);
+        GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/Middle/Close", 2f);
+        GameRun.Tap("Canvas/LeftBar/BombsRanking(Clone)", 2f);
+        Assert.Equal(0, UITaskBombsRanking.Current.GetCollections());
+        Assert.NotNull(Dialog<RankingExplainPanel>());
+    }
+}
