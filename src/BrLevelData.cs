@@ -57,8 +57,7 @@ public struct BrLevelData {
     pretool1 = JsonHelper.GetInt(data, "pretool1", 0);
     pretool2 = JsonHelper.GetInt(data, "pretool2", 0);
     pretool3 = JsonHelper.GetInt(data, "pretool3", 0);
-    // IsLowEndDevice always returns true, so this branch always runs and the JSON tool values are
-    // ignored.
+    // A low-end device gets no pet tools: the JSON tool values are ignored.
     if (BridgeMgr.IsLowEndDevice()) {
         tool = 0;
         nextToolLevel = 0;

@@ -42,11 +42,11 @@ public class BridgeMgr {
     }
 
     /// <summary>
-    /// Returns true unconditionally, so BrLevelData always sets tool and nextToolLevel to 0.
+    /// False: the device is not treated as low-end, so BrLevelData keeps the levels' tool and nextToolLevel.
     /// </summary>
     public static bool IsLowEndDevice ()
     {
-        return true;
+        return false;
     }
 
     public static bool IsNoAdsDevice ()

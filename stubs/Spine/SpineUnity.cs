@@ -193,10 +193,10 @@ namespace Spine.Unity
         public event UpdateBonesDelegate UpdateComplete;
 
         public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
-        public Skeleton Skeleton { get { return skeleton; } internal set { skeleton = value; } }
+        public Skeleton Skeleton { get { Initialize(false); return skeleton; } internal set { skeleton = value; } }
         public SkeletonData SkeletonData { get { return skeleton == null ? null : skeleton.data; } }
         public bool IsValid { get { return skeleton != null; } }
-        public Spine.AnimationState AnimationState { get { return state; } }
+        public Spine.AnimationState AnimationState { get { Initialize(false); return state; } }
         public MeshGenerator MeshGenerator { get { return meshGenerator; } }
 
         protected override void Awake()

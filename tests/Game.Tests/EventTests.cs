@@ -28,6 +28,8 @@ public class EventTests
         ClearLevelsBelow(level);
         UITasksMgr tasks = UITasksMgr.GetInstance();
         tasks.OnLevelUp();
+        // The pet items of the first levels seen in the pet scene, which ends its guide.
+        UITaskPetChest.Current.SetGuideIsFinished(true);
         if (noticesSeen)
         {
             // The new tasks' notices seen, as MapTests does.

@@ -49,6 +49,8 @@ public class SocialTests
     /// <summary>Plays the level and wins it (its goal met but for the next match), back to the map.</summary>
     static void WinLevel(int level)
     {
+        // The pet scene's guide seen, so the map goes on to the next level's panel.
+        UITaskPetChest.Current.SetGuideIsFinished(true);
         UIUserDatasMgr.SetCurrentStageLevel(level);
         BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
         Engine.Run(3f);
