@@ -1,6 +1,6 @@
 // Stand-in for the native Java ad class com.cocos2d.fendetec.template.DDJni that DGAd_Android calls through
 // AndroidJavaClass: a rewarded video is always ready and, once shown, is reported watched to the end (videoDismiss "1")
-// to the UnityMessenger on a later frame; native ads and bottom banners are recorded as shown, nothing is drawn.
+// to the UnityMessenger once it has played (3 s of game time); native ads and bottom banners are recorded as shown, nothing is drawn.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +11,8 @@ public static class JavaDDJni
     public static bool NativeAdShown { get; private set; }
     public static readonly HashSet<string> BbannersShown = new HashSet<string>();
 
+    const float VideoSeconds = 3f;
+
     static bool isVideoOnlyReady() { return true; }
 
     static void showVideoOnly(string token)
@@ -18,9 +20,10 @@ public static class JavaDDJni
         Platform.UnityMessenger.StartCoroutine(VideoWatched());
     }
 
+    // The video plays for a few seconds of game time, as a short rewarded ad does.
     static IEnumerator VideoWatched()
     {
-        yield return null;
+        yield return new WaitForSeconds(VideoSeconds);
         Platform.UnityMessenger.videoDismiss("1");
     }
 

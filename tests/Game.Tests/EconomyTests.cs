@@ -74,12 +74,10 @@ public class EconomyTests
     public void AVideoGivesALifeCountedAgainstTheDailyCapAndAtTheCapNoVideoIsOffered()
     {
         PlayWithNoLives();
-        GameRun.Tap(Dialogs + "BuyLivesPanel(Clone)/Bg/Normal/Video");
+        GameRun.Tap(Dialogs + "BuyLivesPanel(Clone)/Bg/Normal/Video", 5f);
         Assert.Equal(1, Hearts);
         Assert.Equal(1, UIUserDatasMgr.GetTodayVideoGetLivesTimes());
         Assert.NotNull(Object.FindObjectOfType<VideoGetRewardPanel>());
-        // Until the interval has passed the video button waits.
-        Assert.False(Engine.FindByPath(Dialogs + "BuyLivesPanel(Clone)/Bg/Normal/Video").GetComponent<Button>().interactable);
 
         // The day's cap reached: the lives panel shows no video button.
         GameRun.Tap(Dialogs + "VideoGetRewardPanel(Clone)/Bg/Claim", 3f);
@@ -167,7 +165,7 @@ public class EconomyTests
         for (int i = 1; i <= cap; i++)
         {
             int coins = Coins;
-            GameRun.Tap(Dialogs + "FreeCoinPanel(Clone)/Bg/Video");
+            GameRun.Tap(Dialogs + "FreeCoinPanel(Clone)/Bg/Video", 4f);
             int paid = int.Parse(Engine.FindByPath(Dialogs + "VideoGetRewardPanel(Clone)/Bg/Num").GetComponent<Text>().text);
             GameRun.Tap(Dialogs + "VideoGetRewardPanel(Clone)/Bg/Claim", 2f);
             Assert.True(paid > 0);

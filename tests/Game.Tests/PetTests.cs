@@ -99,7 +99,7 @@ public class PetTests
         GameRun.Tap(chest + "Claim", 3f);
         GameRun.Tap(chest + "Claim", 3f);
         // The first chest's booster comes without a video.
-        GameRun.Tap(chest + "Video", 1f);
+        GameRun.Tap(chest + "Video", 4f);
         int boosters = new[] { BrPropId.GHammer, BrPropId.GTrain, BrPropId.GRocket, BrPropId.GBombColors, BrPropId.GBombArea }
             .Sum(p => SaUiRewardMgr.Current.getCountByPropId(p));
         Assert.Equal(1, boosters);
@@ -122,7 +122,7 @@ public class PetTests
         GameRun.Tap(chest + "Claim", 3f);
         GameRun.Tap(chest + "Claim", 3f);
         Assert.Null(Engine.FindByPath(chest + "GuidanceTutorial(Clone)"));
-        GameRun.Tap(chest + "Video", 1f);
+        GameRun.Tap(chest + "Video", 4f);
         Assert.False(Engine.FindByPath(chest + "Video").activeSelf);
         int boosters = new[] { BrPropId.GHammer, BrPropId.GTrain, BrPropId.GRocket, BrPropId.GBombColors, BrPropId.GBombArea }
             .Sum(p => SaUiRewardMgr.Current.getCountByPropId(p));
