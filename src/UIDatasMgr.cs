@@ -1305,7 +1305,6 @@ public class UIDatasMgr
             {
                 int tempRobotIndex = 0;
                 SaRank[] RobotInfo = new SaRank[RankNum];
-                for (int k = 0; k < RankNum; k++) RobotInfo[k] = new SaRank();
 
                 for (int i = 0; i != jsonDataRank.Count; i++)
                 {
