@@ -208,7 +208,8 @@ static class Program
         foreach (Transform t in level)
         {
             seen[t.name] = seen.TryGetValue(t.name, out int n) ? n + 1 : 1;
-            if (!t.gameObject.activeSelf) continue;
+            // Inactive objects and those scaled to nothing (hidden by a scale tween) are not on the screen.
+            if (!t.gameObject.activeSelf || t.localScale.x == 0 || t.localScale.y == 0) continue;
             string path = parent + t.name + (seen[t.name] > 1 ? "#" + seen[t.name] : "");
             bool button = t.GetComponent<UnityEngine.UI.Button>() != null || t.GetComponent<UnityEngine.UI.Toggle>() != null;
             string text = Text(t);
