@@ -101,32 +101,33 @@ namespace UnityEngine.Networking
                     Fail(Result.ConnectionError, "Cannot connect to destination host", 0);
                     return;
                 }
-                byte[] bytes = File.ReadAllBytes(uri.LocalPath);
-                if (downloadHandler != null) downloadHandler.Receive(bytes);
-                downloadedBytes = (ulong)bytes.Length;
-                m_ResponseHeaders["Content-Length"] = bytes.Length.ToString();
-                responseCode = 200;
-                result = Result.Success;
-                isDone = true;
+                Respond(200, File.ReadAllBytes(uri.LocalPath));
                 return;
             }
             long code;
             byte[] body;
             if (uri != null && UpdateServer.Answer(uri, method, out code, out body))
             {
-                if (downloadHandler != null) downloadHandler.Receive(body);
-                downloadedBytes = (ulong)body.Length;
-                if (code != 200)
-                {
-                    Fail(Result.ProtocolError, "HTTP/1.1 " + code, code);
-                    return;
-                }
-                responseCode = code;
-                result = Result.Success;
-                isDone = true;
+                Respond(code, body);
                 return;
             }
             Fail(Result.ConnectionError, kUnreachable, 0);
+        }
+
+        // A response came: its body goes to the download handler; any code but 200 is a protocol error.
+        void Respond(long code, byte[] body)
+        {
+            if (downloadHandler != null) downloadHandler.Receive(body);
+            downloadedBytes = (ulong)body.Length;
+            m_ResponseHeaders["Content-Length"] = body.Length.ToString();
+            if (code != 200)
+            {
+                Fail(Result.ProtocolError, "HTTP/1.1 " + code, code);
+                return;
+            }
+            responseCode = code;
+            result = Result.Success;
+            isDone = true;
         }
 
         /// <summary>Ends a sent request at once as failed.</summary>
