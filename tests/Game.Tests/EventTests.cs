@@ -8,24 +8,10 @@ public class EventTests
 {
     const string Dialogs = "Canvas/Dialogs/";
 
-    static void NoScriptExceptions()
-    {
-        Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
-    }
-
-    /// <summary>Levels below the given one cleared, as the settings cheat saves them.</summary>
-    static void ClearLevelsBelow(int level)
-    {
-        for (int l = 1; l < level; l++)
-        {
-            UIUserDatasMgr.SaveGameLevelData(l, 3, 100, true);
-        }
-    }
-
     /// <summary>The levels below the given one cleared, back on the map after the level-up.</summary>
     static void ReachLevel(int level, bool noticesSeen = false)
     {
-        ClearLevelsBelow(level);
+        GameRun.ClearLevelsBelow(level);
         UITasksMgr tasks = UITasksMgr.GetInstance();
         tasks.OnLevelUp();
         // The pet items of the first levels seen in the pet scene, which ends its guide.
@@ -96,7 +82,7 @@ public class EventTests
     public void TheDailyBonusPopsUpOnceADayAndItsClaimAddsTheDaysReward()
     {
         GameRun.Boot();
-        ClearLevelsBelow(7);
+        GameRun.ClearLevelsBelow(7);
         GameRun.Restart();
         const string Panel = Dialogs + "ClaimDailyBonusPanel(Clone)";
         int before = SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2);
@@ -114,7 +100,7 @@ public class EventTests
         GameRun.Restart();
         GameRun.Tap(Panel + "/Bg/Claim", 3f);
         Assert.Equal(before + 4, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -150,7 +136,7 @@ public class EventTests
         Assert.Equal(before + num, SaUiRewardMgr.Current.getCountByPropId(prize));
         Assert.Equal(2, UITaskCollectCrowns.GetRemainderCrowns());
         Assert.Null(Object.FindObjectOfType<LuckyWheelPanel>());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     /// <summary>
@@ -188,7 +174,7 @@ public class EventTests
         Assert.All(card.GetCardInfo(), c => Assert.Equal(UITaskCardDaysChest.CardState.CanNotOpen, c.state));
 
         // Levels up to 27 cleared, then a level won: every card whose level is reached can be opened.
-        ClearLevelsBelow(28);
+        GameRun.ClearLevelsBelow(28);
         Play(3, true);
         Assert.All(card.GetCardInfo(), c => Assert.Equal(UITaskCardDaysChest.CardState.CanOpen, c.state));
         for (int i = 0; i < 7; i++)
@@ -208,7 +194,7 @@ public class EventTests
         }
         SkipForCoins(Button, () => Object.FindObjectOfType<CardActivityPanel>().OnPayBuy(), card.GetTaskStep, 6);
         Assert.Equal(2, card.TaskProgressDay());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -225,7 +211,7 @@ public class EventTests
         Assert.Equal(1, box.GetTaskStep());
         Assert.All(box.GetBoxInfo(), b => Assert.Equal(UITask7DaysChest.BoxState.CanNotOpen, b.state));
 
-        ClearLevelsBelow(28);
+        GameRun.ClearLevelsBelow(28);
         Play(3, true);
         Assert.All(box.GetBoxInfo(), b => Assert.Equal(UITask7DaysChest.BoxState.CanOpen, b.state));
         for (int i = 0; i < 7; i++)
@@ -242,7 +228,7 @@ public class EventTests
             }
         }
         SkipForCoins(Button, () => Object.FindObjectOfType<BoxActivityPanel>().OnPayBuy(), box.GetTaskStep, TaskProcessType.CANOPEN.i());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     /// <summary>
@@ -268,7 +254,7 @@ public class EventTests
         Assert.Null(Engine.FindByPath(Dialogs + "WinningStreakRacePanel(Clone)"));
         Assert.Null(Engine.FindByPath("Canvas/LeftBar/DailyList(Clone)"));
         Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakRace(Clone)"));
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -285,6 +271,6 @@ public class EventTests
         Assert.Equal(2, UITaskWinningStreakRace.Current.GetCurrentRecord());
         Play(3, false);
         Assert.Equal(0, UITaskWinningStreakRace.Current.GetCurrentRecord());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 }

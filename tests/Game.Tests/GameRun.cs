@@ -61,6 +61,21 @@ public static class GameRun
         Platform.isInited = false;
     }
 
+    /// <summary>The levels below the given one won with 3 stars, saved as the game saves a won level.</summary>
+    public static void ClearLevelsBelow(int level)
+    {
+        for (int l = 1; l < level; l++)
+        {
+            UIUserDatasMgr.SaveGameLevelData(l, 3, 100, true);
+        }
+    }
+
+    /// <summary>No script threw (missing bundles are logged as errors before their Resources fallback).</summary>
+    public static void NoScriptExceptions()
+    {
+        Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+    }
+
     /// <summary>Taps a button by its object path, as the host does, and lets a second pass.</summary>
     public static void Tap(string path, float seconds = 1f)
     {

@@ -12,8 +12,7 @@ public class MapScrollTests
     {
         GameRun.Boot();
         // Levels 1 to 29 won, saved as the game saves a won level; the map is entered again.
-        for (int level = 1; level < 30; level++)
-            UIUserDatasMgr.SaveGameLevelData(level, 3, 100, true);
+        GameRun.ClearLevelsBelow(30);
         UIUserDatasMgr.SetLastMaxStageLevel(30);
         SaLoadingTransition.GetInstance().TransitionSceneAsync("TaskMap", SaLoadingTransition.TransitionType.LoadingAnimation);
         Engine.Run(3f);

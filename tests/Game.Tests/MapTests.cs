@@ -27,12 +27,6 @@ public class MapTests
         return Dialogs.GetComponentsInChildren<T>().FirstOrDefault();
     }
 
-    // Missing bundles are logged as errors before their Resources fallback; thrown exceptions are faults.
-    static void NoScriptExceptions()
-    {
-        Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
-    }
-
     static void Tap(GameObject go, float seconds = 1f)
     {
         Assert.True(go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Button>().interactable, "not tappable: " + go.name);
@@ -64,7 +58,7 @@ public class MapTests
         Tap(panel.closeButton);
         Assert.Null(Dialog<FB_GameTaskPanel>());
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -83,7 +77,7 @@ public class MapTests
 
         Tap(popUp.button);
         Assert.Null(Dialog<ShowNewElementPanel>());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -126,10 +120,7 @@ public class MapTests
         // star tournament is over), and the notices of the free coins, the star tournament, the termly and
         // the coins task seen. The level-up accepts the tasks of level 12; the shop's top offer starts
         // on its tick.
-        for (int level = 1; level < 12; level++)
-        {
-            UIUserDatasMgr.SaveGameLevelData(level, 3, 100, true);
-        }
+        GameRun.ClearLevelsBelow(12);
         UITasksMgr tasks = UITasksMgr.GetInstance();
         tasks.SetTermlyTaskIsActive();
         tasks.OnLevelUp();
@@ -146,6 +137,6 @@ public class MapTests
         Assert.All(buttons, b => Assert.Equal(b.buttonId <= 12, b.GetComponent<UnityEngine.UI.Button>().interactable));
         Assert.Equal(new[] { "BombsRanking", "CollectCrowns", "FacebookInvite", "StarsRanking", "UITaskCardDays" }, SideButtons("Canvas/LeftBar"));
         Assert.Equal(new[] { "IAPShop", "SafeBox", "WatchVideo" }, SideButtons("Canvas/RightBar"));
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 }

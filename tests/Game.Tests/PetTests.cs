@@ -14,8 +14,7 @@ public class PetTests
     static void EnterPetCare(int level = 1, Action before = null)
     {
         GameRun.Boot();
-        for (int i = 1; i < level; i++)
-            UIUserDatasMgr.SaveGameLevelData(i, 3, 100, true);
+        GameRun.ClearLevelsBelow(level);
         before?.Invoke();
         GameRun.Tap("Canvas/PetButton", 4f);
         Assert.Equal("PetCare", SceneManager.GetActiveScene().name);
@@ -36,11 +35,6 @@ public class PetTests
     static float Energy => Engine.FindByPath(Scene + "Top/PanelMove/ButtonPanel/Energy/Fill").GetComponent<Slider>().value;
 
     static int Exp => UIUserDatasMgr.GetInstance().GetUserPetToolEXP();
-
-    static void NoScriptExceptions()
-    {
-        Assert.True(!Engine.Errors.Any(e => e.Contains("Exception")), string.Join("\n", Engine.Errors.Where(e => e.Contains("Exception"))));
-    }
 
     [Fact]
     public void ACategoryListsItsItemsAnItemRaisesTheEnergyOnceAndBackReturnsToTheMap()
@@ -69,7 +63,7 @@ public class PetTests
 
         GameRun.Tap(Scene + "Top/PanelMove/ButtonPanel/Back", 3f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -106,7 +100,7 @@ public class PetTests
         GameRun.Tap(chest + "Claim", 1f);
         Assert.Null(Engine.FindByPath(chest + "Claim"));
         Assert.Equal("Lv.2", Engine.FindByPath(Scene + "Top/PanelMove/ButtonPanel/Energy/Level").GetComponent<Text>().text);
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -128,7 +122,7 @@ public class PetTests
             .Sum(p => SaUiRewardMgr.Current.getCountByPropId(p));
         Assert.Equal(1, boosters);
         Assert.Equal(3, UIUserDatasMgr.GetInstance().GetUserPetToolLevel());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -152,7 +146,7 @@ public class PetTests
 
         GameRun.Restart();
         Assert.Equal(1, UIUserDatasMgr.GetCurrentChoicePetId());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -189,6 +183,6 @@ public class PetTests
         Assert.Null(Engine.FindByPath(Scene + "PetPrizesPanel(Clone)"));
         // Collected: the wheel waits for its next countdown.
         Assert.Equal(1, UITaskPetPrizes.Current.GetTaskStep());
-        NoScriptExceptions();
+        GameRun.NoScriptExceptions();
     }
 }
