@@ -83,12 +83,14 @@ public class SettingPanel : SaDialog
 	{
 		base.OnEnable();
 
+		Platform.UnityMessenger.eventQueryNotificatonSetting += OnQueryNoticeSetting;
         DDJni.QueryNotificationSetting();
 	}
 
 	protected void OnDisable()
 	{
 		base.OnDisable();
+		Platform.UnityMessenger.eventQueryNotificatonSetting -= OnQueryNoticeSetting;
 	}
 
 	private void OnQueryNoticeSetting( bool open )

@@ -1341,7 +1341,11 @@ public class UITasksMgr
 
     public void TestForceAcceptDailyTask(int taskId)
     {
-
+        // Forced for as long as the daily tasks list's coin purchase gives; ids that are no daily task force nothing.
+        if (GetTaskById(taskId) is UIDailyTask)
+        {
+            ForceAcceptDailyTask(taskId, 3600 * SaGameConfig.GetBuyDailyTaskCoinDuration());
+        }
     }
 
     public void SetIsFirstDailyTask(bool b)

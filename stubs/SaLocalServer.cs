@@ -42,7 +42,10 @@ public abstract class SaLocalServer
 
     protected void Save()
     {
-        File.WriteAllText(FilePath(), store.ToJson());
+        // JsonData.ToJson() returns the text it made last time while a nested change is not seen; a writer writes it anew.
+        JsonWriter writer = new JsonWriter();
+        store.ToJson(writer);
+        File.WriteAllText(FilePath(), writer.ToString());
     }
 
     private string FilePath()

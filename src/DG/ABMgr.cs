@@ -153,11 +153,16 @@ namespace DG
             AssetBundle bundle;
             if (!bundles.TryGetValue(name, out bundle))
             {
-                // "datas" is opened by UIDatasMgr (its text tables); a bundle can be loaded only once.
+                // "datas" is opened by UIDatasMgr (its text tables), which is handed a downloaded build in place of the
+                // shipped one; a bundle can be loaded only once.
+                bool downloaded = ABVers.Instance.Index(name) >= 0 && !string.IsNullOrEmpty(ABVers.Instance.GetVersion(name).url);
+                if (name == "datas" && downloaded)
+                {
+                    UIDatasMgr.GetInstance().assetBundle = AssetBundle.LoadFromFile(DownloadPath(name));
+                }
                 bundle = name == "datas" ? UIDatasMgr.GetInstance().assetBundle
                     : ABVers.Instance.Index(name) < 0 ? null
-                    : AssetBundle.LoadFromFile(string.IsNullOrEmpty(ABVers.Instance.GetVersion(name).url)
-                        ? System.IO.Path.Combine(Application.streamingAssetsPath, name) : DownloadPath(name));
+                    : AssetBundle.LoadFromFile(downloaded ? DownloadPath(name) : System.IO.Path.Combine(Application.streamingAssetsPath, name));
                 bundles[name] = bundle;
             }
             return bundle;

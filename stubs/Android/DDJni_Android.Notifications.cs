@@ -42,8 +42,15 @@ public static partial class DDJni_Android
     {
         if (Platform.UnityMessenger != null)
         {
-            Platform.UnityMessenger.onQueryNotificatonSetting(Device()["allowed"]?.GetValue<bool>() == true ? "true" : "false");
+            Platform.UnityMessenger.StartCoroutine(NotificationSettingAnswered());
         }
+    }
+
+    // The device answers on a later frame, as its messages reach Unity.
+    static System.Collections.IEnumerator NotificationSettingAnswered()
+    {
+        yield return null;
+        Platform.UnityMessenger.onQueryNotificatonSetting(Device()["allowed"]?.GetValue<bool>() == true ? "true" : "false");
     }
 
     public static void DoNotificationAuthorization()

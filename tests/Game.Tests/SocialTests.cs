@@ -113,8 +113,7 @@ public class SocialTests
     public void TheDeveloperToolsRunAgainstTheLocalServers()
     {
         GameRun.Boot();
-        SaUIMgr.Current.showActivityTestPanel();
-        Engine.Run(1f);
+        GameRun.Tap("Canvas/TopBar/ActivityTest");
         const string tools = Dialogs + "ActivityTestPanel(Clone)/";
         Assert.Equal(5, Engine.FindByPath(tools + "Buttons").transform.childCount);
 
@@ -125,10 +124,12 @@ public class SocialTests
         string log = Engine.FindByPath(tools + "Log").GetComponent<InputField>().text;
         Assert.Contains(SaFBData.Current.Account.UserId + ",0," + SaFBData.Current.Account.name, log);
 
-        // A daily event button reloads the map.
+        // A daily event button starts its event and reloads the map, which shows the event's button.
         GameRun.Tap(tools + "Buttons/101", 4f);
         Assert.Null(Engine.FindByPath(tools + "Buttons"));
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        Assert.Equal(UITaskWinningStreakRace.Current, UITasksMgr.GetInstance().GetUserDailyTask());
+        Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakRace(Clone)"));
     }
 
     [Fact]
@@ -213,7 +214,8 @@ public class SocialTests
     {
         GameRun.Boot();
         WinLevel(1);
-        GameRun.Tap(Dialogs + "FB_GameTaskPanel(Clone)/Middle/Close", 2f);
+        // The board is read from the server's file after a restart.
+        GameRun.Restart();
         Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
         Engine.Run(2f);
 
@@ -229,6 +231,7 @@ public class SocialTests
         BootAfterLevels(3);
         GameRun.Tap("Canvas/TopBar/FacebookLogin", 2f);
         GameRun.Tap(Dialogs + "ConnectFbSuccessPanel(Clone)/Bg/Close", 2f);
+        GameRun.Restart();
         GameRun.Tap("Canvas/TopBar/LevelRanking", 2f);
 
         const string board = Dialogs + "FB_LevelRankingPanel(Clone)/Bg/";

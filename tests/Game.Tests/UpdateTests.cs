@@ -17,7 +17,7 @@ public class UpdateTests
     const string Rating = "Canvas/Dialogs/FeedBackPanel(Clone)/Bg/";
 
     /// <summary>Boots with the update server stand-in offering the given bundle versions (none: unreachable).</summary>
-    static void BootWithUpdateServer(string versions)
+    static void BootWithUpdateServer(string versions, string firstPetsName = null)
     {
         string root = null;
         if (versions != null)
@@ -26,6 +26,16 @@ public class UpdateTests
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, "versions.json"), versions);
             ZipFile.CreateFromDirectory(Path.Combine(GameRun.Assets, "StreamingAssets", "datas"), Path.Combine(root, "datas"));
+            if (firstPetsName != null)
+            {
+                using ZipArchive zip = ZipFile.Open(Path.Combine(root, "datas"), ZipArchiveMode.Update);
+                ZipArchiveEntry pets = zip.GetEntry("PetModel.json");
+                string text;
+                using (StreamReader reader = new StreamReader(pets.Open())) text = reader.ReadToEnd();
+                pets.Delete();
+                using StreamWriter writer = new StreamWriter(zip.CreateEntry("PetModel.json").Open());
+                writer.Write(text.Replace("\"Kitty\"", "\"" + firstPetsName + "\""));
+            }
         }
         Environment.SetEnvironmentVariable("UNITY_UPDATE_SERVER", root);
         try
@@ -51,9 +61,9 @@ public class UpdateTests
     static JsonObject Device => DDJni_Android.Device();
 
     [Fact]
-    public void ANewerBundleOnTheUpdateServerIsDownloadedAndItsVersionRecorded()
+    public void ANewerBundleOnTheUpdateServerIsDownloadedAndItsVersionRecordedAndReadOnTheNextStart()
     {
-        BootWithUpdateServer("{\"datas\": 2}");
+        BootWithUpdateServer("{\"datas\": 2}", "Whiskers");
 
         Assert.True(File.Exists(DG.ABMgr.DownloadPath("datas")));
         JsonData saved = JsonMapper.ToObject(PlayerPrefs.GetString(DG.ABVers.kABVers));
@@ -61,6 +71,7 @@ public class UpdateTests
         Assert.Equal(DG.ABServer.url + "/bundles/datas", (string)saved[0]["url"]);
         GameRun.Restart();
         Assert.Equal(2u, DG.ABVers.Instance.GetVersion("datas").version);
+        Assert.Equal("Whiskers", UIDatasMgr.GetInstance().GetAllPetsDatas()[0].petName);
     }
 
     [Fact]
@@ -128,6 +139,20 @@ public class UpdateTests
         Assert.False(Engine.FindByPath(Settings + "MiddleButtons/Sound").GetComponent<Toggle>().isOn);
         Toggle(Settings + "MiddleButtons/Music");
         Assert.True(Music.isPlaying);
+    }
+
+    [Fact]
+    public void RefusedNotificationsShowTheSettingsRowWhoseButtonAsksForThem()
+    {
+        GameRun.Boot();
+        GameRun.Tap("Canvas/TopBar/Settings");
+        Assert.True(Engine.FindByPath(Settings + "Notification").activeSelf);
+        GameRun.Tap(Settings + "Notification");
+        Assert.True((bool)Device["allowed"]);
+
+        GameRun.Tap(Settings + "Close", 2f);
+        GameRun.Tap("Canvas/TopBar/Settings");
+        Assert.False(Engine.FindByPath(Settings + "Notification").activeSelf);
     }
 
     [Fact]
