@@ -61,10 +61,10 @@ public class BoxActivityPanel : MonoBehaviour {
         } else {
             timeBg.sprite = timeImg[1];
         }
-        if (isShowClose)
-            CheckTimes();
         RefreshVideoCnt();
         ChangeStep(UITask7DaysChest.Current.GetTaskStep());
+        if (isShowClose)
+            CheckTimes();
 	}
 
     public void RefreshAll() {

@@ -72,8 +72,6 @@ public class CardActivityPanel : MonoBehaviour
         maxVideoNum = SaS3.GetDigChestsSkipNeedVideos();
         GoldButtonText.text = coinNum + " " + I2.Loc.ScriptLocalization.Get("Unlock");
         ShowInfo();
-        // ChangeStep runs again after CheckTimes and RefreshVideoCnt, so the step-driven layout is
-        // applied last and overrides the button states those set.
         ChangeStep(UITaskCardDaysChest.Current.GetTaskStep());
         if (UITaskCardDaysChest.Current.GetCanOpenCardTimes() == 0)
         {
@@ -83,12 +81,14 @@ public class CardActivityPanel : MonoBehaviour
         {
             timeBg.sprite = timeImg[1];
         }
+        RefreshVideoCnt();
+        ChangeStep(UITaskCardDaysChest.Current.GetTaskStep());
+        // CheckTimes runs after the step-driven layout, so its buttons (the skips on a used-up day)
+        // are the ones shown.
         if (isShowClose)
         {
             CheckTimes();
         }
-        RefreshVideoCnt();
-        ChangeStep(UITaskCardDaysChest.Current.GetTaskStep());
 
     }
     /// <summary>

@@ -363,6 +363,7 @@ public class SaUIMgr : MonoBehaviour
         UIIAPPanel panel = OpenPanel<UIIAPPanel>("IAPPanel");
         panel.pageId = pageId;
         panel.closeCallBack = close;
+        panel.AddGoldReserve();
     }
 
     public void showSalePanel(CloseCallBack close, SaStaIapPageId pageId)
@@ -474,6 +475,11 @@ public class SaUIMgr : MonoBehaviour
         ClaimDailyBonusPanel panel = OpenPanel<ClaimDailyBonusPanel>("ClaimDailyBonusPanel");
         panel.succeed = succeed;
         panel.closeCall = close;
+        // The day after the last claimed one (kLoadDayCount, saved by the claim), day 1 again after day 7.
+        panel.loadDaysCurentCount = PlayerPrefs.GetInt("kLoadDayCount") % 7 + 1;
+        int itemId, itemNum;
+        if (SaGameConfig.GetDailyBonusOfDay(panel.loadDaysCurentCount, out itemId, out itemNum, UIUserDatasMgr.getDailyCliamTimes()))
+            panel.SetProInfo((BrPropId)itemId, itemNum);
     }
 
     public void ShowGetChestPanel(GameObject box, int level, GetBoxover boxOver)

@@ -51,6 +51,17 @@ public class UIIAPPanel : MonoBehaviour, UITableViewDelegate, UITableViewDataSou
         TSingleton<EventSystem>.S.Send(eUILevelMapMessage.SHOW_SIDE_MENU);
     }
 
+    /// <summary>
+    /// Opened for the coin jar (before Start loads the table): the jar's offer, holding the jar's
+    /// coins, heads the list.
+    /// </summary>
+    public void AddGoldReserve()
+    {
+        UIIAPDataGoldReserve iapData = UIIAPDataMgr.GetInstance().GetGoldReserveIAP();
+        iapData.coinNum = UITaskSafeBox.GetCurrentStorage();
+        iapList.Insert(0, iapData);
+    }
+
     GameObject PrefabFor(UIIAPData data)
     {
         if (data is UIMonthCardData)
@@ -173,6 +184,8 @@ public class UIIAPPanel : MonoBehaviour, UITableViewDelegate, UITableViewDataSou
         else if (iapData is UIIAPDataGoldReserve)
         {
             UIIAPDataMgr.GetInstance().SetGoldReserveIAPIsBuy();
+            // The jar's coins are collected, as the win panel's jar purchase does.
+            UITaskSafeBox.SetCoinsIsCollect();
         }
         SaUIMgr.Current.showIAPBuyCompletePanel(iapData, null);
         ReloadData();

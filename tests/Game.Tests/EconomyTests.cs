@@ -12,6 +12,7 @@ public class EconomyTests
     const string Dialogs = "Canvas/Dialogs/";
     const string Shop = Dialogs + "IAPPanel(Clone)/Bg/";
     const string Sale = Dialogs + "SalePanel(Clone)/Bg/TableView/Viewport/Content/";
+    const string Game = "Canvas/UIContent/";
 
     static int Coins => UIUserDatasMgr.GetInstance().Coins;
     static int Hearts => SaGameData.ShareInstance.Hearts;
@@ -147,13 +148,16 @@ public class EconomyTests
     public void TheCoinJarButtonOpensTheShopWhoseBuyEndsUnpaid()
     {
         ReachLevel(12);
+        int jar = UITaskSafeBox.GetCurrentStorage();
         GameRun.Tap("Canvas/RightBar/SafeBox(Clone)");
-        Assert.NotNull(Object.FindObjectOfType<UIIAPPanel>());
+        Assert.Equal(jar.ToString(), Engine.FindByPath(Shop + "Table/Content/IAPGoldReserveCell(Clone)/Coins").GetComponent<Text>().text);
+
         int coins = Coins;
-        GameRun.Tap(Shop + "Table/Content/MonthCardCell(Clone)/Buy");
+        GameRun.Tap(Shop + "Table/Content/IAPGoldReserveCell(Clone)/Buy");
         Assert.Equal(coins, Coins);
-        Assert.False(UIVIPCard.Current.GetIsVip());
-        NoScriptExceptionsFrom("UIIAPPanel", "MonthCardCell", "SafeBox");
+        Assert.Equal(jar, UITaskSafeBox.GetCurrentStorage());
+        Assert.Null(Object.FindObjectOfType<IAPBuyCompletePanel>());
+        NoScriptExceptionsFrom("UIIAPPanel", "GoldReserveCell", "SafeBox");
     }
 
     [Fact]
@@ -196,5 +200,36 @@ public class EconomyTests
         Assert.Equal(shown + 1, DDJni_Android.InterstitialsShown);
         GameRun.Tap("Canvas/UIContent/GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ALevelShowsTheGameBannerAndTheGameGoesOnThroughALossAndAPauseFullScreenAds()
+    {
+        // From level 5 the map shows the banner; a level keeps it, over the game's banner bar.
+        ReachLevel(5);
+        UIUserDatasMgr.SetCurrentStageLevel(1);
+        Random.InitState(1);
+        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
+        Engine.Run(3f);
+        GameRun.Tap(Game + "GameStartTargetPanel(Clone)/BgImage");
+        Assert.True(CRMgrGame.Instance.bannerGO.activeSelf);
+        Assert.True(DDJni_Android.BannerShown);
+
+        // Out of moves: the retry panel's full-screen ad; played again, a pause's quit shows its own.
+        int shown = DDJni_Android.InterstitialsShown;
+        Level.SpendLastMove();
+        GameRun.Tap(Game + "ContinueGamePanel(Clone)/Bg/Close");
+        GameRun.Tap(Game + "ExitConfirmPanel(Clone)/Bg/Close", 5f);
+        Assert.Equal(shown + 1, DDJni_Android.InterstitialsShown);
+        GameRun.Tap(Game + "FB_GameRetryPanel(Clone)/Bg/Retry", 6f);
+        GameRun.Tap(Game + "FB_GameTaskPanel(Clone)/Middle/StartParent/Play", 4f);
+        GameRun.Tap(Game + "GameStartTargetPanel(Clone)/BgImage");
+        GameRun.Tap(Game + "Top/Setting");
+        GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Quit");
+        GameRun.Tap(Game + "LoadOutPanel(Clone)/Bg/EndGame");
+        Assert.Equal(shown + 2, DDJni_Android.InterstitialsShown);
+        GameRun.Tap(Game + "FB_GameRetryPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        GameRun.NoScriptExceptions();
     }
 }

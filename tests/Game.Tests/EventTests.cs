@@ -85,21 +85,25 @@ public class EventTests
         GameRun.ClearLevelsBelow(7);
         GameRun.Restart();
         const string Panel = Dialogs + "ClaimDailyBonusPanel(Clone)";
-        int before = SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2);
+        // Day 1 of the config's DailyBonus list ([15:50,3:1,...]): 50 coins.
+        int coins = UIUserDatasMgr.GetInstance().Coins;
         GameRun.Tap(Panel + "/Bg/Claim", 3f);
-        Assert.Equal(before + 2, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
+        Assert.Equal(coins + 50, UIUserDatasMgr.GetInstance().Coins);
         Assert.Null(Engine.FindByPath(Panel));
 
         // Not again the same day.
         GameRun.Restart();
         Assert.Null(Engine.FindByPath(Panel));
 
-        // The next day (the last claim's time moved back a day) the bonus comes again.
+        // The next day (the last claim's time moved back a day) the bonus comes again with day 2's
+        // reward, one line bomb, which the video doubles.
         double last = double.Parse(UIUserDatasMgr.getLatestLoadTime());
         UIUserDatasMgr.setLatestLoadTime((last - 86400).ToString());
         GameRun.Restart();
+        int before = SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2);
+        GameRun.Tap(Panel + "/Bg/Video", 5f);
         GameRun.Tap(Panel + "/Bg/Claim", 3f);
-        Assert.Equal(before + 4, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
+        Assert.Equal(before + 2, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
         GameRun.NoScriptExceptions();
     }
 
@@ -140,28 +144,30 @@ public class EventTests
     }
 
     /// <summary>
-    /// The day's chests used up: skipping to the next day costs 150 coins, refused with 100. (The panel lays
-    /// out a used-up day last, which hides its skip buttons: their handler is called as they would.)
+    /// The day's chests used up: the panel shows both skips. A video counts 1 of the 3 it takes; skipping
+    /// for 150 coins is refused with 100 (the coin shop opens) and starts the next day with 200.
     /// </summary>
-    static void SkipForCoins(string button, System.Action pay, System.Func<int> step, int usedUp)
+    static void Skip(string button, string panel, System.Func<int> step, int usedUp, System.Func<int> videos)
     {
         Assert.Equal(usedUp, step());
         GameRun.Tap(button, 2f);
+        GameRun.Tap(panel + "Video", 5f);
+        Assert.Equal(1, videos());
+        Assert.StartsWith("1/3 ", Engine.FindByPath(panel + "Video/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(usedUp, step());
         UIUserDatasMgr.SetCoin(100, true, true);
-        pay();
-        Engine.Run(2f);
+        GameRun.Tap(panel + "Coins", 2f);
         Assert.Equal(usedUp, step());
         Assert.Equal(100, UIUserDatasMgr.GetInstance().Coins);
         Assert.NotNull(Engine.FindByPath(Dialogs + "IAPPanel(Clone)"));
         UIUserDatasMgr.SetCoin(200, true, true);
-        pay();
-        Engine.Run(2f);
+        GameRun.Tap(panel + "Coins", 2f);
         Assert.Equal(1, step());
         Assert.Equal(50, UIUserDatasMgr.GetInstance().Coins);
     }
 
     [Fact]
-    public void TheCardActivityOpensAChestAfterItsLevelsAndSkipsForCoinsOnly()
+    public void TheCardActivityOpensAChestAfterItsLevelsAndOffersItsSkips()
     {
         GameRun.Boot();
         ReachLevel(12, true);
@@ -192,13 +198,13 @@ public class EventTests
                 GameRun.Tap(Panel + "Close", 2f);
             }
         }
-        SkipForCoins(Button, () => Object.FindObjectOfType<CardActivityPanel>().OnPayBuy(), card.GetTaskStep, 6);
+        Skip(Button, Panel, card.GetTaskStep, 6, card.GetWatchVideoTimes);
         Assert.Equal(2, card.TaskProgressDay());
         GameRun.NoScriptExceptions();
     }
 
     [Fact]
-    public void TheSevenDayBoxOpensAChestAfterItsLevelsAndSkipsForCoinsOnly()
+    public void TheSevenDayBoxOpensAChestAfterItsLevelsAndOffersItsSkips()
     {
         GameRun.Boot();
         // The coins tasks take turns: the card activity was the last one, so the 7-day box comes.
@@ -227,7 +233,7 @@ public class EventTests
                 GameRun.Tap(Panel + "Close", 2f);
             }
         }
-        SkipForCoins(Button, () => Object.FindObjectOfType<BoxActivityPanel>().OnPayBuy(), box.GetTaskStep, TaskProcessType.CANOPEN.i());
+        Skip(Button, Panel, box.GetTaskStep, TaskProcessType.CANOPEN.i(), box.GetWatchVideoTimes);
         GameRun.NoScriptExceptions();
     }
 

@@ -27,6 +27,22 @@ public class LevelTests
     }
 
     [Fact]
+    public void ARacePackInHandShowsOnTheStartPanelAndPlayStartsTheLevel()
+    {
+        GameRun.Boot();
+        PlayerPrefs.SetInt("KeyReWardProp25Count", 1);
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        string panel = PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform);
+        Assert.True(Engine.FindByPath(panel + "/Middle/Items/GameTaskItemCell(Clone)/ItemPackage(Clone)").activeInHierarchy);
+
+        GameRun.Tap(panel + "/Middle/StartParent/Play", 4f);
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1));
+    }
+
+    [Fact]
     public void AMatchVanishesRefillsAndSpendsAMoveAndAMissSwapsBack()
     {
         Level.Start(1);
@@ -116,6 +132,44 @@ public class LevelTests
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
         Assert.True(Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 2).GetComponent<Button>().interactable);
+    }
+
+    [Fact]
+    public void LevelFiveIsWonAndTheReturnToTheMapBringsUpTheNewPlayerPack()
+    {
+        GameRun.Boot();
+        GameRun.ClearLevelsBelow(5);
+        // The pet scene's guide seen (after the first pet items), so the map goes on to the next pop-ups.
+        UITaskPetChest.Current.SetGuideIsFinished(true);
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 5).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
+        // Its own board and goals (the crown notice before a first play closes by itself).
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Equal("22", Text("Top/Moves"));
+        Assert.Equal("12", Text("Top/TaskBg/Task2/Num"));
+        Assert.All(Cells(), e => Assert.NotNull(e));
+
+        // The goals met but for the last move's match.
+        CRMrgGameTask goal = CRMrgGameTask.Instance;
+        for (int i = 0; i < goal.needNum.Count; i++)
+        {
+            goal.getTaskElementNumFlag[i] = goal.getTaskElementNum[i] = goal.needNum[i];
+        }
+        Level.SpendLastMove();
+        Engine.Run(8f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal(6, UIUserDatasMgr.getMaxStageLevel());
+
+        // Back on the map, the new-player pack follows the pop-ups before it.
+        for (int i = 0; i < 10 && Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)") == null; i++)
+        {
+            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
+            Engine.Run(2f);
+        }
+        Assert.NotNull(Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)"));
     }
 
     [Fact]

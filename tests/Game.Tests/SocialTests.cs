@@ -46,7 +46,7 @@ public class SocialTests
         Assert.NotNull(Dialog<T>());
     }
 
-    /// <summary>Plays the level and wins it (its goal met but for the next match), back to the map.</summary>
+    /// <summary>Plays the level and wins it (its goal met but for the next match, on its last move), back to the map.</summary>
     static void WinLevel(int level)
     {
         // The pet scene's guide seen, so the map goes on to the next level's panel.
@@ -54,11 +54,13 @@ public class SocialTests
         UIUserDatasMgr.SetCurrentStageLevel(level);
         BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
         Engine.Run(3f);
-        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage");
+        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage", 3f);
         for (int i = 0; i < CRMrgGameTask.Instance.needNum.Count; i++)
         {
             CRMrgGameTask.Instance.getTaskElementNumFlag[i] = CRMrgGameTask.Instance.getTaskElementNum[i] = CRMrgGameTask.Instance.needNum[i];
         }
+        // On its last move, so no moves are left to spend as bonus bombs.
+        CRMrgGameTask.Instance.totleCount = 1;
         int[] hit = Level.FindSwap(3, 3);
         Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
         Engine.Run(10f);
@@ -250,12 +252,14 @@ public class SocialTests
         Assert.Equal(1, UITaskStarsRanking.GetTaskStep());
         GameRun.Tap(Dialogs + "StarsRankingPanel(Clone)/Bg/Close", 2f);
 
-        // Level 10 won after entry (only three levels ship, so its result is saved as a win saves it).
-        UIUserDatasMgr.SaveGameLevelData(10, 2, 5000, true);
-        GameRun.Tap("Canvas/LeftBar/StarsRanking(Clone)", 2f);
+        // Level 10 won after entry: its stars fly to the tournament's button, count, and open its board.
+        WinLevel(10);
+        Engine.Run(5f);
         StarsRankingCell self = Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Board/Table/Content").GetComponentsInChildren<StarsRankingCell>(true).Single();
-        Assert.Equal("2", self.valueText.text);
+        Assert.Equal(UIUserDatasMgr.GetStarByStageLevel(10).ToString(), self.valueText.text);
+        Assert.True(UIUserDatasMgr.GetStarByStageLevel(10) > 0);
         Assert.Equal("1", Text(Dialogs + "StarsRankingPanel(Clone)/Bg/Ani/rank"));
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
