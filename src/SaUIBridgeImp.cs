@@ -77,12 +77,22 @@ public class SaUIBridgeImp : IBridgeUI
     }
 
     /// <summary>
-    /// The start boosters chosen for this level, one entry per booster with its count; null when
-    /// none is chosen.
+    /// The start boosters chosen for this level, one entry per booster with its count (an event
+    /// pack as the boosters it holds, and the booster the start panel's full-screen ad won); null
+    /// when none is chosen.
     /// </summary>
     public BrProp[] GetProps()
     {
-        return Group(UIDatasMgr.GetInstance().GetUsePotion());
+        List<BrPropId> ids = new List<BrPropId>();
+        foreach (BrPropId id in UIDatasMgr.GetInstance().GetUsePotion() ?? ids)
+        {
+            if (id.IsEventProp()) ids.AddRange(id.Contents().ConvertAll(p => p.propId));
+            else ids.Add(id);
+        }
+        bool hasTool = false;
+        BrPropId tool = UITaskStartGameTools.Current.GetGameStartAdTool(ref hasTool);
+        if (hasTool) ids.Add(tool);
+        return Group(ids);
     }
 
     /// <summary>

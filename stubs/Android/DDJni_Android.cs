@@ -22,6 +22,12 @@ public static partial class DDJni_Android
     {
         InterstitialsShown++;
         Platform.UnityMessenger.interstitialDidShow(token);
+        Platform.UnityMessenger.StartCoroutine(InterstitialClosed(token));
+    }
+    // The close comes back from the device on a later frame, after the caller has started to listen for it.
+    static System.Collections.IEnumerator InterstitialClosed(string token)
+    {
+        yield return null;
         Platform.UnityMessenger.onInterstitialDismissed(token);
     }
     public static void ShowInterstritialOnly(string token) { }

@@ -145,6 +145,24 @@ public class EconomyTests
     }
 
     [Fact]
+    public void APaidVipCardOffersTodaysCoinsWithTheDaysLeft()
+    {
+        ReachLevel(12);
+        GameRun.Tap("Canvas/RightBar/IAPShop(Clone)");
+        DDJni_Android.PayNextPurchase = true;
+        GameRun.Tap(Sale + "VipCardCell(Clone)/Buy", 2f);
+        Assert.True(UIVIPCard.Current.GetIsVip());
+        const string Award = Dialogs + "MonthCardGetAwardPanel(Clone)/Bg/";
+        Assert.Equal("30 days left", Engine.FindByPath(Award + "Days").GetComponent<Text>().text);
+        Assert.Contains("30", Engine.FindByPath(Award + "Content").GetComponent<Text>().text);
+
+        int coins = Coins;
+        GameRun.Tap(Award + "Claim", 2f);
+        Assert.Equal(coins + 100, Coins);
+        NoScriptExceptionsFrom("SalePanel", "MonthCard");
+    }
+
+    [Fact]
     public void TheCoinJarButtonOpensTheShopWhoseBuyEndsUnpaid()
     {
         ReachLevel(12);

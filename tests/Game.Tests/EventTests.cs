@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Daily bonus, crowns and lucky wheel, card and box activities, daily list, winning streaks (jobs 22, 23, 26 to 29).</summary>
+/// <summary>Daily bonus, crowns and lucky wheel, star tournament, card and box activities, daily list, winning streaks (jobs 22 to 24, 26 to 29).</summary>
 public class EventTests
 {
     const string Dialogs = "Canvas/Dialogs/";
@@ -140,6 +140,50 @@ public class EventTests
         Assert.Equal(before + num, SaUiRewardMgr.Current.getCountByPropId(prize));
         Assert.Equal(2, UITaskCollectCrowns.GetRemainderCrowns());
         Assert.Null(Object.FindObjectOfType<LuckyWheelPanel>());
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void AWonLevelShowsTheChaptersCrownBoardBeforeTheEndPanel()
+    {
+        GameRun.Boot();
+        ReachLevel(6, true);
+        // The chapter's board fetched, as the ranking's crown tab does.
+        SaFBData.Current.ChapterLeaderBoard(UIUserDatasMgr.GetStageIdByLevel(5));
+        Engine.Run(1f);
+        UIUserDatasMgr.SetCurrentStageLevel(5);
+        Random.InitState(1);
+        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
+        Engine.Run(3f);
+        const string Ui = "Canvas/UIContent/";
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
+        GameRun.Tap(Ui + "GetCrownTipPanel(Clone)", 2f);
+        CRMrgGameTask goal = CRMrgGameTask.Instance;
+        for (int i = 0; i < goal.needNum.Count; i++)
+        {
+            goal.getTaskElementNumFlag[i] = goal.needNum[i];
+            goal.getTaskElementNum[i] = goal.needNum[i];
+        }
+        int[] hit = Level.FindSwap(3, 3);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Engine.Run(10f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+
+        Assert.Equal("player", Engine.FindByPath(Ui + "CrownRanking(Clone)/Bg/List/Viewport/Table/LeaderboardCrownCell(Clone)/Name").GetComponent<UnityEngine.UI.Text>().text);
+        GameRun.Tap(Ui + "CrownRanking(Clone)/Bg/OK", 3f);
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheStarTournamentEnteredFromItsButtonRunsThreeDays()
+    {
+        GameRun.Boot();
+        ReachLevel(12, true);
+        GameRun.Tap("Canvas/LeftBar/StarsRanking(Clone)", 3f);
+        Assert.Equal(1, UITaskStarsRanking.GetTaskStep());
+        Assert.Equal("72:00:00", Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Info/timeBgGreen/Time").GetComponent<UnityEngine.UI.Text>().text);
         GameRun.NoScriptExceptions();
     }
 

@@ -40,6 +40,29 @@ public class LevelTests
         GameRun.Tap(panel + "/Middle/StartParent/Play", 4f);
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1));
+        // The pack's small bomb lands on the board.
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Contains(Cells(), e => e?.gElement != null && e.gElement.bombType == BombType.Squib);
+    }
+
+    [Fact]
+    public void TheStartPanelsFreeBoosterAfterAnAdIsPutOnTheBoard()
+    {
+        GameRun.Boot();
+        GameRun.ClearLevelsBelow(10);
+        // The start boosters' guides and the first (ad-free) booster offer are behind.
+        for (int i = 0; i < 3; i++) UIUserDatasMgr.GetInstance().SetGuidancedTool(i, true);
+        UIUserDatasMgr.GetInstance().SetIsFirstGuid("startFullAD");
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 10).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(3f);
+        int ads = DDJni_Android.InterstitialsShown;
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/AdButton", 4f);
+
+        Assert.Equal(ads + 1, DDJni_Android.InterstitialsShown);
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Contains(Cells(), e => e?.gElement != null && e.gElement.bombType != BombType.Not);
     }
 
     [Fact]
@@ -98,11 +121,30 @@ public class LevelTests
     }
 
     [Fact]
+    public void TheTrainRocketAndColourBombBoostersBreakThePieceTheyHit()
+    {
+        Level.Start(1);
+        foreach (var (button, prop) in new[] { ("Train", BrPropId.GTrain), ("Rocket", BrPropId.GRocket), ("ColorBomb", BrPropId.GBombColors) })
+        {
+            SaUiRewardMgr.Current.SetCountByPropId(prop, 1);
+            GIElement hit = CRMgrGame.Instance.elements[5][3][0];
+            GameRun.Tap(Ui + "Props/" + button);
+            Input.SimulateTap(Level.Point(5, 3));
+            Engine.Run(6f);
+            Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(prop));
+            Assert.NotSame(hit, CRMgrGame.Instance.elements[5][3][0]);
+        }
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
     public void ThePausePanelResumesAndQuits()
     {
         Level.Start(1);
+        string music = Music();
         GameRun.Tap(Ui + "Top/Setting");
         Assert.True(CRMgrGame.Instance.isGamePause);
+        Assert.Equal(music, Music());
         GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Resume");
         Assert.False(CRMgrGame.Instance.isGamePause);
 
@@ -196,6 +238,11 @@ public class LevelTests
     static string Text(string path)
     {
         return Engine.FindByPath(Ui + path).GetComponent<Text>().text;
+    }
+
+    static string Music()
+    {
+        return Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<AudioSource>()).Single(a => a.loop && a.isPlaying).clip.name;
     }
 
     static System.Collections.Generic.IEnumerable<GIElement> Cells()

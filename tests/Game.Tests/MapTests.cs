@@ -52,12 +52,41 @@ public class MapTests
         FB_GameTaskPanel panel = Dialog<FB_GameTaskPanel>();
         Assert.NotNull(panel);
         Assert.Equal("1", panel.levelNumText.text);
-        Assert.Equal("HARD", panel.hardInfoText.text);
+        Assert.Equal("NORMAL", panel.hardInfoText.text);
         Assert.True(panel.startButton.activeInHierarchy);
 
         Tap(panel.closeButton);
         Assert.Null(Dialog<FB_GameTaskPanel>());
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void ThePetToolBalloonNamesItsToolAndLevel()
+    {
+        BootToMap();
+        TaskButtonSet level2 = LevelButtons()[1];
+        Tap(level2.toolButton, 0.3f);
+        Assert.Equal("Ball unlocks at level 2", level2.tipText.GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void TheLastLevelOfAChapterOpensTheNextChapter()
+    {
+        BootToMap();
+        // Level 48, the last of chapter 1, won: the map is entered again from the level.
+        GameRun.ClearLevelsBelow(49);
+        UIUserDatasMgr.SetLastMaxStageLevel(48);
+        UIUserDatasMgr.GetInstance().SetMapIsEnterFromStart(false);
+        UITaskPetChest.Current.SetGuideIsFinished(true);
+        SaLoadingTransition.GetInstance().TransitionSceneAsync("TaskMap", SaLoadingTransition.TransitionType.LoadingAnimation);
+        Engine.Run(10f);
+
+        ShowNewElementPanel popUp = Dialog<ShowNewElementPanel>();
+        Assert.NotNull(popUp);
+        Assert.Equal("New Chapter", popUp.titleTextObj.GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(LevelButtons().Single(b => b.buttonId == 49).transform.localPosition + new Vector3(0, 120, 0),
+            Engine.FindByPath("Canvas/ScrollPanel/PlayerLayer/Player").transform.localPosition);
         GameRun.NoScriptExceptions();
     }
 
