@@ -49,16 +49,8 @@ public class EventTests
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
         if (win)
         {
-            // The goal is met but for what the next match brings.
-            CRMrgGameTask goal = CRMrgGameTask.Instance;
-            for (int i = 0; i < goal.needNum.Count; i++)
-            {
-                goal.getTaskElementNumFlag[i] = goal.needNum[i];
-                goal.getTaskElementNum[i] = goal.needNum[i];
-            }
-            int[] hit = Level.FindSwap(3, 3);
-            Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
-            Engine.Run(10f);
+            Level.WinWithTheLastMove();
+            Engine.Run(8f);
             GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
             GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
             CloseLevelStartPanel();
@@ -158,15 +150,8 @@ public class EventTests
         const string Ui = "Canvas/UIContent/";
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
         GameRun.Tap(Ui + "GetCrownTipPanel(Clone)", 2f);
-        CRMrgGameTask goal = CRMrgGameTask.Instance;
-        for (int i = 0; i < goal.needNum.Count; i++)
-        {
-            goal.getTaskElementNumFlag[i] = goal.needNum[i];
-            goal.getTaskElementNum[i] = goal.needNum[i];
-        }
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
-        Engine.Run(10f);
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
 
         Assert.Equal("player", Engine.FindByPath(Ui + "CrownRanking(Clone)/Bg/List/Viewport/Table/LeaderboardCrownCell(Clone)/Name").GetComponent<UnityEngine.UI.Text>().text);
@@ -183,7 +168,8 @@ public class EventTests
         ReachLevel(12, true);
         GameRun.Tap("Canvas/LeftBar/StarsRanking(Clone)", 3f);
         Assert.Equal(1, UITaskStarsRanking.GetTaskStep());
-        Assert.Equal("72:00:00", Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Info/timeBgGreen/Time").GetComponent<UnityEngine.UI.Text>().text);
+        // Counted down by the real clock, which may have moved a second on.
+        Assert.Matches("^(72:00:00|71:59:5[0-9])$", Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Info/timeBgGreen/Time").GetComponent<UnityEngine.UI.Text>().text);
         GameRun.NoScriptExceptions();
     }
 

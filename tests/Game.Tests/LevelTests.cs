@@ -193,13 +193,7 @@ public class LevelTests
         Assert.Equal("12", Text("Top/TaskBg/Task2/Num"));
         Assert.All(Cells(), e => Assert.NotNull(e));
 
-        // The goals met but for the last move's match.
-        CRMrgGameTask goal = CRMrgGameTask.Instance;
-        for (int i = 0; i < goal.needNum.Count; i++)
-        {
-            goal.getTaskElementNumFlag[i] = goal.getTaskElementNum[i] = goal.needNum[i];
-        }
-        Level.SpendLastMove();
+        Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
@@ -297,6 +291,17 @@ public static class Level
         }
         Input.SimulateTouch(b, TouchPhase.Ended);
         Engine.Run(3f);
+    }
+
+    /// <summary>Meets the goals but for what the next match brings and plays it as the last move: the level is won.</summary>
+    public static void WinWithTheLastMove()
+    {
+        CRMrgGameTask goal = CRMrgGameTask.Instance;
+        for (int i = 0; i < goal.needNum.Count; i++)
+        {
+            goal.getTaskElementNumFlag[i] = goal.getTaskElementNum[i] = goal.needNum[i];
+        }
+        SpendLastMove();
     }
 
     /// <summary>Plays the last move (a plain match) with the goal unmet, so the moves run out.</summary>

@@ -55,15 +55,8 @@ public class SocialTests
         BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
         Engine.Run(3f);
         GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage", 3f);
-        for (int i = 0; i < CRMrgGameTask.Instance.needNum.Count; i++)
-        {
-            CRMrgGameTask.Instance.getTaskElementNumFlag[i] = CRMrgGameTask.Instance.getTaskElementNum[i] = CRMrgGameTask.Instance.needNum[i];
-        }
-        // On its last move, so no moves are left to spend as bonus bombs.
-        CRMrgGameTask.Instance.totleCount = 1;
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
-        Engine.Run(10f);
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
         GameRun.Tap("Canvas/UIContent/ShowWinGetCrown(Clone)/Continue", 8f);
         GameRun.Tap("Canvas/UIContent/GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
