@@ -104,7 +104,7 @@ public class UITaskIAPTop : UIBasicTask
     }
 
     /// <summary>
-    /// Records the bought package; the offer ends once both are bought.
+    /// Records the bought package; the cell shows it sold out until the countdown ends the offer.
     /// </summary>
     public void SetIAPOnSale(int index)
     {
@@ -115,10 +115,6 @@ public class UITaskIAPTop : UIBasicTask
         GetIAPSale1Info(index, out discount, out priceIndex, out items, out nums);
         SaActivityMgr.Instance.SetLastBuyGift(discount, priceIndex);
         SetBuy(index, true);
-        if (GetIapIsBuyOfCurrentPackage(0) && GetIapIsBuyOfCurrentPackage(1))
-        {
-            FinishOffer();
-        }
     }
 
     public void GetIAPSale1Info(int index, out int discount, out int priceIndex, out List<int> items, out List<int> nums)

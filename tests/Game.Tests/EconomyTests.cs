@@ -145,6 +145,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void BothPaidHalvesOfTheSupremeBundleShowSoldOutInTheSale()
+    {
+        ReachLevel(12);
+        GameRun.Tap("Canvas/RightBar/IAPShop(Clone)");
+        foreach (string half in new[] { "Top", "Bottom" })
+        {
+            DDJni_Android.PayNextPurchase = true;
+            GameRun.Tap(Sale + "SupremeBundleCell(Clone)/" + half + "/Buy", 2f);
+            GameRun.Tap(Dialogs + "SupremeBuyCompletePanel(Clone)/Bg/OK", 3f);
+        }
+        Assert.True(Engine.FindByPath(Sale + "SupremeBundleCell(Clone)/Bottom/SoldOut").activeInHierarchy);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
     public void APaidVipCardOffersTodaysCoinsWithTheDaysLeft()
     {
         ReachLevel(12);

@@ -125,6 +125,11 @@ public class SocialTests
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
         Assert.Equal(UITaskWinningStreakRace.Current, UITasksMgr.GetInstance().GetUserDailyTask());
         Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakRace(Clone)"));
+        // The flight, which has no panel, takes its place.
+        GameRun.Tap("Canvas/TopBar/ActivityTest");
+        GameRun.Tap(tools + "Buttons/102", 4f);
+        Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakFlight(Clone)"));
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
