@@ -86,14 +86,15 @@ public static class SaPush
     }
 
     /// <summary>
-    /// on schedules the daily bonus reminder one day from now (replacing an earlier one); off
-    /// cancels it.
+    /// Schedules the daily bonus reminder one day from now (replacing an earlier one), on opening the
+    /// system push (systemPushOpened) and after a claim, when notifications are open or the player was
+    /// informed.
     /// </summary>
-    public static void SetDailyBonusPush(bool on)
+    public static void SetDailyBonusPush(bool systemPushOpened)
     {
         DDJni.CancelNotification(kDailyBonusId);
         CancelAwakenPush(kDailyBonusId);
-        if (on && (IsOpen || IsInformed))
+        if (IsOpen || IsInformed)
         {
             int seconds = 24 * 3600;
             double now = Utils.ConvertToUnixTimestamp(DateTime.Now);

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Daily bonus, crowns and lucky wheel, star tournament, card and box activities, daily list, winning streaks (jobs 22 to 24, 26 to 29).</summary>
+/// <summary>Daily bonus, crowns and lucky wheel, star tournament, card and box activities, daily list, winning streaks, feature unlock pop-ups (jobs 22 to 24, 26 to 29, 45).</summary>
 public class EventTests
 {
     const string Dialogs = "Canvas/Dialogs/";
@@ -47,6 +47,11 @@ public class EventTests
         Engine.Run(3f);
         const string Ui = "Canvas/UIContent/";
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
+        if (Engine.FindByPath(Ui + "GetCrownTipPanel(Clone)") != null)
+        {
+            // From level 5 the crown tip comes first.
+            GameRun.Tap(Ui + "GetCrownTipPanel(Clone)", 2f);
+        }
         if (win)
         {
             Level.WinWithTheLastMove();
@@ -75,6 +80,7 @@ public class EventTests
     {
         GameRun.Boot();
         GameRun.ClearLevelsBelow(7);
+        DDJni_Android.DoNotificationAuthorization();
         GameRun.Restart();
         const string Panel = Dialogs + "ClaimDailyBonusPanel(Clone)";
         // Day 1 of the config's DailyBonus list ([15:50,3:1,...]): 50 coins.
@@ -82,6 +88,8 @@ public class EventTests
         GameRun.Tap(Panel + "/Bg/Claim", 3f);
         Assert.Equal(coins + 50, UIUserDatasMgr.GetInstance().Coins);
         Assert.Null(Engine.FindByPath(Panel));
+        // Notifications allowed: tomorrow's bonus is announced.
+        Assert.Equal(86400, (int)DDJni_Android.Device()["notifications"][SaPush.kDailyBonusId.ToString()]["delay"]);
 
         // Not again the same day.
         GameRun.Restart();
@@ -158,6 +166,22 @@ public class EventTests
         GameRun.Tap(Ui + "CrownRanking(Clone)/Bg/OK", 3f);
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Theory]
+    [InlineData(8, "Piggy Bank", "GoldPrefabs(Clone)", "IAPPanel(Clone)")]
+    [InlineData(11, "VIP Card", "MonthCardIcon(Clone)", "MonthCardPanel(Clone)")]
+    public void AWonLevelUnlockingAFeatureShowsItsPopUpWithItsIconThenItsPanel(int level, string title, string icon, string panel)
+    {
+        GameRun.Boot();
+        ReachLevel(level, true);
+        Play(level, true);
+        const string Feature = Dialogs + "ShowNewElementPanel(Clone)/";
+        Assert.Equal(title, Engine.FindByPath(Feature + "Title/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.NotNull(Engine.FindByPath(Feature + icon));
+        GameRun.Tap(Feature + "Button", 3f);
+        Assert.NotNull(Engine.FindByPath(Dialogs + panel));
         GameRun.NoScriptExceptions();
     }
 
