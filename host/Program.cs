@@ -6,8 +6,9 @@
 //
 // Commands: tap <object path> | tap <row> <col> (a board cell) |
 //           swipe <x1> <y1> <x2> <y2> (screen pixels) | swipe <row> <col> <up|down|left|right> (board cells) |
-//           key back | wait <seconds> | screen | quit
-// While a level runs, the screen print ends with the board: one cell a column, row 0 at the top.
+//           key back | type <input path> <text> | wait <seconds> | screen | quit
+// While a level runs, the screen print ends with the board under its column numbers, each row after its number.
+// The host ends when the game quits (Application.Quit).
 // A toggle's path is followed by on/off; "music:" names the looping music that plays.
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,8 @@ static class Program
         Engine.Run(3f);
         Console.WriteLine(Screen());
 
+        // "--" (dotnet run's separator) is not a command.
+        args = args.Where(a => a != "--").ToArray();
         IEnumerable<string> commands = args.Length > 0
             ? string.Join(";", args).Split(';')
             : ReadLines(Console.In);
@@ -45,6 +48,11 @@ static class Program
             catch (Exception e)
             {
                 Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+            }
+            if (Engine.QuitRequested)
+            {
+                Console.WriteLine("the game quit");
+                break;
             }
         }
         Engine.Quit();
@@ -99,7 +107,7 @@ static class Program
                 Engine.Run(0.5f);
                 break;
             default:
-                Console.WriteLine("? tap <path> | swipe x1 y1 x2 y2 | key back | type <input path> <text> | wait <s> | screen | quit");
+                Console.WriteLine("? tap <path> | tap <row> <col> | swipe <row> <col> <up|down|left|right> | swipe x1 y1 x2 y2 | key back | type <input path> <text> | wait <s> | screen | quit");
                 return true;
         }
         Console.WriteLine(Screen());
@@ -180,6 +188,7 @@ static class Program
     static void PrintBoard(CRMgrGame game, StringBuilder sb)
     {
         sb.AppendLine("board:");
+        sb.AppendLine("   " + string.Concat(Enumerable.Range(0, GData.COLS).Select(c => c.ToString().PadRight(3))).TrimEnd());
         for (int r = 0; r < GData.ROWS; r++)
         {
             var line = new StringBuilder();
@@ -189,7 +198,7 @@ static class Program
                 string s = cell == null ? "" : cell.Count == 0 || cell[0] == null ? "." : CellText(cell[0]);
                 line.Append(s.PadRight(3));
             }
-            if (line.ToString().Trim().Length > 0) sb.AppendLine(r + " " + line.ToString().TrimEnd());
+            if (line.ToString().Trim().Length > 0) sb.AppendLine(r.ToString().PadRight(3) + line.ToString().TrimEnd());
         }
     }
 
@@ -218,6 +227,8 @@ static class Program
                 sb.Append(button ? "[" + path + "]" : path);
                 var toggle = t.GetComponent<UnityEngine.UI.Toggle>();
                 if (toggle != null) sb.Append(toggle.isOn ? " on" : " off");
+                var selectable = t.GetComponent<UnityEngine.UI.Selectable>();
+                if (selectable != null && !selectable.interactable) sb.Append(" disabled");
                 if (text != null) sb.Append(" \"" + text.Replace("\n", " ") + "\"");
                 sb.AppendLine();
             }

@@ -73,18 +73,20 @@ public class SaSFX : MonoBehaviour
 
     #region music
     /// <summary>
-    /// A null clip plays the default background music.
+    /// A null clip plays the music last asked for (at first the default background music), as the
+    /// music switches do; with music off the clip is kept for when it is switched on.
     /// </summary>
     public void PlayMusic(AudioClip clip = null)
     {
-        AudioClip target = clip != null ? clip : bgm;
-        if (!IsMusicOn() || target == null)
+        AudioClip target = clip != null ? clip : musicSource.clip != null ? musicSource.clip : bgm;
+        if (target == null)
         {
             return;
         }
-        if (musicSource.clip != target || !musicSource.isPlaying)
+        bool changed = musicSource.clip != target;
+        musicSource.clip = target;
+        if (IsMusicOn() && (changed || !musicSource.isPlaying))
         {
-            musicSource.clip = target;
             musicSource.Play();
         }
     }

@@ -238,6 +238,8 @@ public class SaUIBridgeImp : IBridgeUI
     #region flow
     public void GotoLobby()
     {
+        // The map's music again, as the pet scene's way back plays it.
+        SaSFX.Current.PlayBGM();
         SaLoadingTransition.GetInstance().TransitionSceneAsync(kLobbyScene);
     }
 

@@ -145,6 +145,12 @@ public class LevelTests
         GameRun.Tap(Ui + "Top/Setting");
         Assert.True(CRMgrGame.Instance.isGamePause);
         Assert.Equal(music, Music());
+        // Music off and on again: the level's own music.
+        foreach (bool on in new[] { false, true })
+        {
+            Engine.FindByPath("Canvas/StopAndSettingsPanel(Clone)/Music").GetComponent<Toggle>().isOn = on;
+        }
+        Assert.Equal(music, Music());
         GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Resume");
         Assert.False(CRMgrGame.Instance.isGamePause);
 
@@ -153,6 +159,7 @@ public class LevelTests
         GameRun.Tap(Ui + "LoadOutPanel(Clone)/Bg/EndGame");
         GameRun.Tap(Ui + "FB_GameRetryPanel(Clone)/Bg/Close", 4f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        Assert.Equal("bgm", Music());
     }
 
     [Fact]
