@@ -32,8 +32,6 @@ static class Program
         Engine.Run(3f);
         Console.WriteLine(Screen());
 
-        // "--" (dotnet run's separator) is not a command.
-        args = args.Where(a => a != "--").ToArray();
         IEnumerable<string> commands = args.Length > 0
             ? string.Join(";", args).Split(';')
             : ReadLines(Console.In);

@@ -86,11 +86,11 @@ public static class SaPush
     }
 
     /// <summary>
-    /// Schedules the daily bonus reminder one day from now (replacing an earlier one), on opening the
-    /// system push (systemPushOpened) and after a claim, when notifications are open or the player was
-    /// informed.
+    /// Schedules the daily bonus reminder one day from now (replacing an earlier one) when notifications
+    /// are open or the player was informed. Both callers schedule it: opening the system push (on) and a
+    /// claim (off), whose reminder is for the next day's bonus.
     /// </summary>
-    public static void SetDailyBonusPush(bool systemPushOpened)
+    public static void SetDailyBonusPush(bool on)
     {
         DDJni.CancelNotification(kDailyBonusId);
         CancelAwakenPush(kDailyBonusId);

@@ -1,5 +1,5 @@
 // Stand-in for the native Android side of DDJni (ads, billing, alerts, device info; notifications and store pages in
-// DDJni_Android.Notifications.cs): a device without a store or ad network - interstitials show and close at once, banners are
+// DDJni_Android.Notifications.cs): a device without a store or ad network - interstitials show and close on the next frame, banners are
 // only recorded, purchases fail (but for a test's PayNextPurchase), no network. Rewarded videos and native ads: JavaDDJni.cs.
 using System;
 using System.Globalization;
@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static partial class DDJni_Android
 {
-    // Banners are recorded as shown, nothing drawn; an interstitial is always ready and is shown and closed at once.
+    // Banners are recorded as shown, nothing drawn; an interstitial is always ready, shown, and closed on the next frame.
     public static bool BannerShown { get; private set; }
     public static int InterstitialsShown { get; private set; }
     public static void ShowAD(bool show, bool top, int tracker, string token) { BannerShown = show; }

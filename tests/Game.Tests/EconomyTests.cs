@@ -191,6 +191,12 @@ public class EconomyTests
         Assert.Equal(jar, UITaskSafeBox.GetCurrentStorage());
         Assert.Null(Object.FindObjectOfType<IAPBuyCompletePanel>());
         NoScriptExceptionsFrom("UIIAPPanel", "GoldReserveCell", "SafeBox");
+
+        // Paid, the jar's coins are the player's and the jar starts again from its second-round coins.
+        DDJni_Android.PayNextPurchase = true;
+        GameRun.Tap(Shop + "Table/Content/IAPGoldReserveCell(Clone)/Buy", 2f);
+        Assert.Equal(coins + jar, Coins);
+        Assert.Equal(SaGameConfig.GetSafeBox2ndCoins(), UITaskSafeBox.GetCurrentStorage());
     }
 
     [Fact]
@@ -240,11 +246,7 @@ public class EconomyTests
     {
         // From level 5 the map shows the banner; a level keeps it, over the game's banner bar.
         ReachLevel(5);
-        UIUserDatasMgr.SetCurrentStageLevel(1);
-        Random.InitState(1);
-        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
-        Engine.Run(3f);
-        GameRun.Tap(Game + "GameStartTargetPanel(Clone)/BgImage");
+        Level.Enter(1);
         Assert.True(CRMgrGame.Instance.bannerGO.activeSelf);
         Assert.True(DDJni_Android.BannerShown);
 

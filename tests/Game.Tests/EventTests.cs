@@ -41,17 +41,8 @@ public class EventTests
     /// <summary>Plays a level from the map to a win or a loss and back to the map.</summary>
     static void Play(int level, bool win)
     {
-        UIUserDatasMgr.SetCurrentStageLevel(level);
-        Random.InitState(1);
-        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
-        Engine.Run(3f);
+        Level.Enter(level);
         const string Ui = "Canvas/UIContent/";
-        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
-        if (Engine.FindByPath(Ui + "GetCrownTipPanel(Clone)") != null)
-        {
-            // From level 5 the crown tip comes first.
-            GameRun.Tap(Ui + "GetCrownTipPanel(Clone)", 2f);
-        }
         if (win)
         {
             Level.WinWithTheLastMove();
@@ -151,13 +142,8 @@ public class EventTests
         // The chapter's board fetched, as the ranking's crown tab does.
         SaFBData.Current.ChapterLeaderBoard(UIUserDatasMgr.GetStageIdByLevel(5));
         Engine.Run(1f);
-        UIUserDatasMgr.SetCurrentStageLevel(5);
-        Random.InitState(1);
-        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
-        Engine.Run(3f);
+        Level.Enter(5);
         const string Ui = "Canvas/UIContent/";
-        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
-        GameRun.Tap(Ui + "GetCrownTipPanel(Clone)", 2f);
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);

@@ -154,11 +154,16 @@ public class LevelTests
         GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Resume");
         Assert.False(CRMgrGame.Instance.isGamePause);
 
+        // Quit with music off; switched on again on the map, the map's music plays.
         GameRun.Tap(Ui + "Top/Setting");
+        Engine.FindByPath("Canvas/StopAndSettingsPanel(Clone)/Music").GetComponent<Toggle>().isOn = false;
         GameRun.Tap("Canvas/StopAndSettingsPanel(Clone)/Quit");
         GameRun.Tap(Ui + "LoadOutPanel(Clone)/Bg/EndGame");
         GameRun.Tap(Ui + "FB_GameRetryPanel(Clone)/Bg/Close", 4f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        GameRun.Tap("Canvas/TopBar/Settings");
+        Engine.FindByPath("Canvas/Dialogs/SettingPanel(Clone)/Bg/MiddleButtons/Music").GetComponent<Toggle>().isOn = true;
+        Engine.Run(1f);
         Assert.Equal("bgm", Music());
     }
 
@@ -213,6 +218,7 @@ public class LevelTests
             Engine.Run(2f);
         }
         Assert.NotNull(Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)"));
+        GameRun.NoScriptExceptions();
     }
 
     [Fact]
@@ -271,14 +277,24 @@ public static class Level
     {
         GameRun.Boot();
         int hearts = SaGameData.ShareInstance.Hearts;
+        Enter(level);
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+        return hearts;
+    }
+
+    /// <summary>Opens the level's game scene and closes its goal panel (and the crown tip before it, from level 5).</summary>
+    public static void Enter(int level)
+    {
         UIUserDatasMgr.SetCurrentStageLevel(level);
         // The same board every run.
         Random.InitState(1);
         BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
         Engine.Run(3f);
-        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage");
-        Assert.Equal(1, CRMgrGame.Instance.GameState);
-        return hearts;
+        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage", 3f);
+        if (Engine.FindByPath("Canvas/UIContent/GetCrownTipPanel(Clone)") != null)
+        {
+            GameRun.Tap("Canvas/UIContent/GetCrownTipPanel(Clone)", 2f);
+        }
     }
 
     public static Vector2 Point(int row, int col)

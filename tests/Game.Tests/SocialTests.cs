@@ -51,10 +51,7 @@ public class SocialTests
     {
         // The pet scene's guide seen, so the map goes on to the next level's panel.
         UITaskPetChest.Current.SetGuideIsFinished(true);
-        UIUserDatasMgr.SetCurrentStageLevel(level);
-        BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
-        Engine.Run(3f);
-        GameRun.Tap("Canvas/UIContent/GameStartTargetPanel(Clone)/BgImage", 3f);
+        Level.Enter(level);
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap("Canvas/UIContent/ShowWinGetCrown(Clone)/Continue", 8f);
@@ -129,6 +126,10 @@ public class SocialTests
         GameRun.Tap("Canvas/TopBar/ActivityTest");
         GameRun.Tap(tools + "Buttons/102", 4f);
         Assert.NotNull(Engine.FindByPath("Canvas/LeftBar/WinningStreakFlight(Clone)"));
+        // An id no daily task has forces nothing.
+        GameRun.Tap("Canvas/TopBar/ActivityTest");
+        GameRun.Tap(tools + "Buttons/103", 4f);
+        Assert.Equal(UITaskWinningStreakFlight.Current, UITasksMgr.GetInstance().GetUserDailyTask());
         GameRun.NoScriptExceptions();
     }
 
@@ -213,16 +214,17 @@ public class SocialTests
     public void AfterAWinTheLevelsScoreBoardRanksThePlayersBestAmongTheRobots()
     {
         GameRun.Boot();
-        WinLevel(1);
+        GameRun.ClearLevelsBelow(4);
+        WinLevel(4);
         // The board is read from the server's file after a restart.
         GameRun.Restart();
-        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 4).GetComponent<Button>().onClick.Invoke();
         Engine.Run(2f);
 
         RankingCell self = Engine.FindByPath(Dialogs + "FB_GameTaskPanel(Clone)/FbRank/List/Table").GetComponentsInChildren<RankingCell>(true)
             .First(c => c.names.text == "Me");
-        Assert.Equal(UIUserDatasMgr.getLevelMaxScore(1).ToString(), self.scoreNum.text);
-        Assert.True(UIUserDatasMgr.getLevelMaxScore(1) > 0);
+        Assert.Equal(UIUserDatasMgr.getLevelMaxScore(4).ToString(), self.scoreNum.text);
+        Assert.True(UIUserDatasMgr.getLevelMaxScore(4) > 0);
     }
 
     [Fact]
