@@ -222,6 +222,44 @@ public class LevelTests
     }
 
     [Fact]
+    public void LevelsPastTwentyToTheLastHaveABoardAndAreWon()
+    {
+        GameRun.Boot();
+        GameRun.ClearLevelsBelow(21);
+        for (int i = 0; i < 3; i++) UIUserDatasMgr.GetInstance().SetGuidancedTool(i, true);
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 21).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        // The start panel's robot board for the level.
+        Assert.True(Object.FindObjectOfType<FB_LevelScoreRankPannel>().scorllViewPanel.activeSelf);
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Equal("LV.21", Text("Top/LevelBg/Level"));
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        Assert.Equal(22, UIUserDatasMgr.getMaxStageLevel());
+
+        // The first level of chapter 2 and one inside chapter 11 (pack 25).
+        foreach (int level in new[] { 49, 500 })
+        {
+            Level.Enter(level);
+            Assert.Equal(1, CRMgrGame.Instance.GameState);
+            Assert.True(CRMrgGameTask.Instance.totleCount > 0);
+            Assert.All(Cells(), e => Assert.NotNull(e));
+        }
+
+        Level.Enter(996);
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        Assert.True(UIUserDatasMgr.GetStarByStageLevel(996) >= 1);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
     public void OutOfMovesOffersAContinueForCoinsOrEndsWithALifeLess()
     {
         int hearts = Level.Start(1);
