@@ -618,6 +618,8 @@ public class SaFBData : MonoBehaviour
         DGSta.OnFBLogout();
 		StopSyncMail ();
         SaMailData.Instance.ClearMail();
+        // The friend board is the account's: the map reads a cached one as the logged-in player's.
+        CacheFriendLeaderboard(null);
 
         account.Logout();
         Save();

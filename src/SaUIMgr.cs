@@ -706,6 +706,13 @@ public class SaUIMgr : MonoBehaviour
         OpenPanel<FB_LevelRankingPanel>("FB_LevelRankingPanel").delegateDismiss = dismiss;
     }
 
+    public void showOverRankingPanel(SaRank self, SaRank friend, VoidCallBack close)
+    {
+        overRankingPanel panel = OpenPanel<overRankingPanel>("overRankingPanel");
+        panel.intRankingInfo(self, friend);
+        panel.closeCall = close;
+    }
+
     public void showPlayWithPalsPanel(Succeed succeed, CloseCallBack close)
     {
         playWithPals panel = OpenPanel<playWithPals>("playWithPals");

@@ -1,11 +1,13 @@
-// Stand-in for the game server (SaIServer: login, user saves, level saves, leaderboards, ranks, referral rewards, mail, time): a local in-process server keeping its data in a JSON file under Application.persistentDataPath. No network; the only player it knows is the local one.
+// Stand-in for the game server (SaIServer: login, user saves, level saves, leaderboards, ranks, referral rewards, mail, time): a local in-process server keeping its data in a JSON file under Application.persistentDataPath. No network; the other players it knows are the friends listed in that file.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 
 /// <summary>
 /// Every request answers through its event on a later frame with (result, error, postData), where
 /// postData is the request body. The answers are computed from the saved data: the player's own
-/// levels and profile, so every leaderboard holds the local player alone.
+/// levels and profile, and the friends' levels on the friend board.
 /// </summary>
 public class SaIServer : SaLocalServer
 {
@@ -45,7 +47,7 @@ public class SaIServer : SaLocalServer
     }
 
     // { user: {...}, levels: { "<level>": {level, star, score, first_win} }, referrals: [inviter uids],
-    //   rewards: [[id, [{id, num}]]], mails: [] }
+    //   rewards: [[id, [{id, num}]]], mails: [], friends: [{fb_id, name, picture, level}] }
     private SaIServer() : base(kFileName)
     {
         Section("user", JsonType.Object);
@@ -53,6 +55,7 @@ public class SaIServer : SaLocalServer
         Section("referrals", JsonType.Array);
         Section("rewards", JsonType.Array);
         Section("mails", JsonType.Array);
+        Section("friends", JsonType.Array);
     }
 
     #region requests
@@ -151,7 +154,7 @@ public class SaIServer : SaLocalServer
     }
 
     /// <summary>
-    /// Friends by level reached, for a logged-in player; the server knows no friends, so only the player is listed.
+    /// The player and the friends by level reached, highest first, for a logged-in player.
     /// </summary>
     public void FriendLeaderboard()
     {
@@ -160,10 +163,21 @@ public class SaIServer : SaLocalServer
             Answer(() => eventFridendLeaderboard, null, "not logged in", NewObject());
             return;
         }
-        JsonData result = NewArray();
+        int level = store["levels"].Count + 1;
         JsonData row = Row("fb_id", 0);
-        row["level"] = store["levels"].Count + 1;
-        result.Add(row);
+        row["level"] = level;
+        List<JsonData> rows = new List<JsonData> { row };
+        for (int i = 0; i < store["friends"].Count; i++)
+        {
+            rows.Add(store["friends"][i]);
+        }
+        // Friends' rows are ranked by their place (SaRank.ParseRank); the player goes before friends on the same level.
+        row["rank"] = rows.Count(r => JsonHelper.GetInt(r, "level") > level) + 1;
+        JsonData result = NewArray();
+        foreach (JsonData each in rows.OrderByDescending(r => JsonHelper.GetInt(r, "level")))
+        {
+            result.Add(each);
+        }
         Answer(() => eventFridendLeaderboard, result, null, NewObject());
     }
 
@@ -205,11 +219,20 @@ public class SaIServer : SaLocalServer
     }
 
     /// <summary>
-    /// Pushes go to other players, and this server has none.
+    /// Pushes go to the player's friends.
     /// </summary>
     public void RemotePush(JsonData data)
     {
-        Answer(() => eventRemotePush, null, "unknown user " + JsonHelper.GetString(data, "target_fb_id"), data);
+        string target = JsonHelper.GetString(data, "target_fb_id");
+        for (int i = 0; i < store["friends"].Count; i++)
+        {
+            if (target == JsonHelper.GetString(store["friends"][i], "fb_id"))
+            {
+                Answer(() => eventRemotePush, NewObject(), null, data);
+                return;
+            }
+        }
+        Answer(() => eventRemotePush, null, "unknown user " + target, data);
     }
 
     public void QueryRewards()

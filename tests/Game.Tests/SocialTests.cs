@@ -243,6 +243,56 @@ public class SocialTests
     }
 
     [Fact]
+    public void PassingAFriendShowsThePanelOnTheWayBackToTheMapOnlyWhenLoggedIn()
+    {
+        GameRun.Boot();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "game_server.json"),
+            "{\"friends\":[{\"fb_id\":\"ann\",\"name\":\"Ann\",\"picture\":\"https://example.com/ann.png\",\"level\":3},"
+            + "{\"fb_id\":\"bo\",\"name\":\"Bo\",\"picture\":\"https://example.com/bo.png\",\"level\":5}]}");
+        GameRun.Restart();
+        GameRun.ClearLevelsBelow(3);
+        GameRun.Tap("Canvas/TopBar/FacebookLogin", 2f);
+        GameRun.Tap(Dialogs + "ConnectFbSuccessPanel(Clone)/Bg/Close", 2f);
+        GameRun.Restart();
+        foreach (int level in new[] { 3, 5 })
+        {
+            GameObject head = Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == level).friendHeadIcon;
+            Assert.Equal(level == 3 ? "https://example.com/ann.png" : "https://example.com/bo.png", head.GetComponent<FriendIconSet>().avatar.URL);
+        }
+        GameRun.Tap("Canvas/TopBar/LevelRanking", 2f);
+        Assert.Equal("Bo", Text(Dialogs + "FB_LevelRankingPanel(Clone)/Bg/List/Content/rankCell1/Name"));
+        Assert.Equal("3", Text(Dialogs + "FB_LevelRankingPanel(Clone)/Bg/List/Content/rankCell3/Level"));
+        GameRun.Tap(Dialogs + "FB_LevelRankingPanel(Clone)/Bg/Close", 2f);
+
+        bool? pushed = null, shared = null;
+        SaFBData.Current.eventRemotePush += ok => pushed = ok;
+        SaFBData.Current.eventShare += ok => shared = ok;
+        WinLevel(3);
+        CloseUntil<overRankingPanel>();
+        const string panel = Dialogs + "overRankingPanel(Clone)/Bg/";
+        Assert.Equal("2", Text(panel + "Self/Rank"));
+        Assert.Equal("4", Text(panel + "Self/Level"));
+        Assert.Equal("Ann", Text(panel + "Friend/Name"));
+        Assert.Equal("3", Text(panel + "Friend/Rank"));
+        Assert.True(pushed);
+        GameRun.Tap(panel + "Share", 2f);
+        Assert.True(shared);
+        GameRun.Tap(panel + "Close", 3f);
+        Assert.Null(Dialog<overRankingPanel>());
+        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+
+        // Level 4 reaches Bo's level 5 without passing him; logged out, passing him shows nothing.
+        WinLevel(4);
+        Engine.Run(10f);
+        Assert.Null(Dialog<overRankingPanel>());
+        SaFBData.Current.Logout();
+        WinLevel(5);
+        Engine.Run(10f);
+        Assert.Null(Dialog<overRankingPanel>());
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
     public void TheStarTournamentIsEnteredCountsStarsWonAfterEntryAndRanksThePlayer()
     {
         // At level 10 the launch opens the tournament (after the other pop-ups): its introduction, then the board.
