@@ -636,11 +636,16 @@ public class SaUIMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// The flight streak has no panel or animation among the game's scripts (its task never
-    /// unlocks: taskMinLevel 65535), so there is nothing to show and the flow goes on.
+    /// The flight streak has no panel or animation among the game's scripts (the daily list offers
+    /// it from level 25), so there is nothing to show and the flow goes on; a flight not entered
+    /// yet is entered, as the other streaks' panels do on Start.
     /// </summary>
     public void ShowWinningStreakFlightPanel(CloseCallBack close, bool isGameEndShow)
     {
+        if (UITaskWinningStreakFlight.Current.GetTaskStep() == 0)
+        {
+            UITaskWinningStreakFlight.Current.EnterTask();
+        }
         if (close != null)
         {
             close();

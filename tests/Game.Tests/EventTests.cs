@@ -307,16 +307,33 @@ public class EventTests
     public void TheWinningStreakRaceCountsConsecutiveWinsAndResetsOnALoss()
     {
         StartRaceFromTheDailyList();
-        // Only levels 1 to 3 are shipped: the race's next target (level 16) is moved to level 1.
-        PlayerPrefs.SetInt("Task_101_NextTargetLevel", 1);
         int packs = SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1);
-        Play(1, true);
+        Play(16, true);
         Assert.Equal(1, UITaskWinningStreakRace.Current.GetCurrentRecord());
         Assert.Equal(packs + 1, SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1));
-        Play(2, true);
+        Play(17, true);
         Assert.Equal(2, UITaskWinningStreakRace.Current.GetCurrentRecord());
-        Play(3, false);
+        Play(18, false);
         Assert.Equal(0, UITaskWinningStreakRace.Current.GetCurrentRecord());
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheFlightPickedFromTheDailyListIsEnteredAndCountsWins()
+    {
+        GameRun.Boot();
+        ReachLevel(25);
+        if (Engine.FindByPath(Dialogs + "DailyTasksListPanel(Clone)") == null)
+        {
+            GameRun.Tap("Canvas/LeftBar/DailyList(Clone)", 2f);
+        }
+        Object.FindObjectsOfType<DailyTasksListCell>().First(c => c.taskId == UITaskWinningStreakFlight.Current.taskId).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Run(2f);
+        GameRun.Tap(Dialogs + "GuidanceTutorial(Clone)/Coins", 2f);
+        // The flight has no panel to press Start on: it is entered at once, at the player's level.
+        Assert.Equal(1, UITaskWinningStreakFlight.Current.GetTaskStep());
+        Play(25, true);
+        Assert.Equal(1, UITaskWinningStreakFlight.Current.GetCurrentRecord());
         GameRun.NoScriptExceptions();
     }
 }
