@@ -6,7 +6,7 @@ using LitJson;
 /// <summary>
 /// Activities are entered with a duration in hours, so their end times follow the current time.
 /// Requests answer through their events on a later frame. Star scores are the stars the player won
-/// on levels from the requested level on; element scores are the uploaded collections.
+/// on levels from the one the tournament was entered at on; element scores are the uploaded collections.
 /// </summary>
 public class SaActivityMgr : SaLocalServer
 {
@@ -155,7 +155,7 @@ public class SaActivityMgr : SaLocalServer
 
     public void StarLeaderboard2(int level, int timeout = 0)
     {
-        AnswerLeaderboard(true, kStar2, StarsFrom(level));
+        AnswerLeaderboard(true, kStar2, StarsFrom(UITaskStarsRanking.Current.GetAcceptedLevel()));
     }
 
     public void ElementLeaderboard(string activityId, int timeout = 0)
@@ -219,7 +219,7 @@ public class SaActivityMgr : SaLocalServer
 
     public void UpdateCachedStarLeaderboard2()
     {
-        UpdateCachedStars(GetStarLeaderboard2Cache(), UITaskStarsRanking.Current.GetOpenLevel());
+        UpdateCachedStars(GetStarLeaderboard2Cache(), UITaskStarsRanking.Current.GetAcceptedLevel());
     }
 
     #endregion

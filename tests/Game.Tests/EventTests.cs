@@ -180,6 +180,8 @@ public class EventTests
         Assert.Equal(1, UITaskStarsRanking.GetTaskStep());
         // Counted down by the real clock, which may have moved a second on.
         Assert.Matches("^(72:00:00|71:59:5[0-9])$", Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Info/timeBgGreen/Time").GetComponent<UnityEngine.UI.Text>().text);
+        // Entered at level 12, past the tournament's opening level 10: no star is won in it yet.
+        Assert.All(Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)").GetComponentsInChildren<StarsRankingCell>(), c => Assert.Equal("0", c.valueText.text));
         GameRun.NoScriptExceptions();
     }
 

@@ -227,17 +227,7 @@ public class LevelTests
         GameRun.Boot();
         GameRun.ClearLevelsBelow(21);
         for (int i = 0; i < 3; i++) UIUserDatasMgr.GetInstance().SetGuidancedTool(i, true);
-        GameRun.Restart();
-        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 21).GetComponent<Button>().onClick.Invoke();
-        Engine.Run(2f);
-        // The start panel's robot board for the level.
-        Assert.True(Object.FindObjectOfType<FB_LevelScoreRankPannel>().scorllViewPanel.activeSelf);
-        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
-        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
-        Assert.Equal("LV.21", Text("Top/LevelBg/Level"));
-        Level.WinWithTheLastMove();
-        Engine.Run(8f);
-        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        PlayFromTheMapAndWin(21);
         Assert.Equal(22, UIUserDatasMgr.getMaxStageLevel());
 
         // The first level of chapter 2 and one inside chapter 11 (pack 25).
@@ -249,14 +239,35 @@ public class LevelTests
             Assert.All(Cells(), e => Assert.NotNull(e));
         }
 
-        Level.Enter(996);
+        // The last button (996) stands for levels to come: winning 995 brings up its pop-up on the map.
+        GameRun.ClearLevelsBelow(995);
+        // The pet scene's guide seen, so the map goes on to the next level's pop-up.
+        UITaskPetChest.Current.SetGuideIsFinished(true);
+        PlayFromTheMapAndWin(995);
+        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 8f);
+        // After the pop-ups before it (the star tournament opened on the way).
+        for (int i = 0; i < 10 && Object.FindObjectOfType<ShowNewElementPanel>()?.titleTextObj.GetComponent<Text>().text != "More Levels Soon"; i++)
+        {
+            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
+            Engine.Run(3f);
+        }
+        Assert.Equal("More Levels Soon", Object.FindObjectOfType<ShowNewElementPanel>().titleTextObj.GetComponent<Text>().text);
+        GameRun.NoScriptExceptions();
+    }
+
+    /// <summary>After a restart, the level's start panel from its map button (with its robot board), Play, the level won.</summary>
+    static void PlayFromTheMapAndWin(int level)
+    {
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == level).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        Assert.True(Object.FindObjectOfType<FB_LevelScoreRankPannel>().scorllViewPanel.activeSelf);
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Equal("LV." + level, Text("Top/LevelBg/Level"));
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
-        GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
-        Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
-        Assert.True(UIUserDatasMgr.GetStarByStageLevel(996) >= 1);
-        GameRun.NoScriptExceptions();
     }
 
     [Fact]

@@ -135,8 +135,8 @@ public class PetTests
 
         GameRun.Tap(Scene + "Top/PanelMove/ButtonPanel/ChoosePet", 1f);
         ChoiceCell[] cells = Under<ChoiceCell>("ChoicePetPanel(Clone)");
-        Assert.Equal(new[] { "Name : Kitty", "Name : Stripes", "Name : Hops" }, cells.Select(c => c.name.text));
-        Assert.Equal(new[] { true, true, false }, cells.Select(c => c.GetComponent<Button>().interactable));
+        Assert.Equal(new[] { "Name : Kitty", "Name : Stripes", "Name : Hops" }, cells.Take(3).Select(c => c.name.text));
+        Assert.Equal(new[] { true, true, false }, cells.Take(3).Select(c => c.GetComponent<Button>().interactable));
         Assert.True(cells[1].gou.gameObject.activeSelf);
 
         Tap(cells[0], 3f);
@@ -146,6 +146,15 @@ public class PetTests
 
         GameRun.Restart();
         Assert.Equal(1, UIUserDatasMgr.GetCurrentChoicePetId());
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void TheFourthStagesPetSceneShowsItsPetAndTheToolOfItsFirstLevel()
+    {
+        EnterPetCare(146);
+        Assert.Equal("pet4", Engine.FindByPath(Scene + "BgPanel/curBg/Pet").GetComponent<Spine.Unity.SkeletonGraphic>().initialSkinName);
+        Assert.Equal("Apple", Under<GameItem>("Table/Items").Single().gameItemModel.name);
         GameRun.NoScriptExceptions();
     }
 
