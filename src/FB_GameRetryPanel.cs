@@ -198,10 +198,9 @@ public class FB_GameRetryPanel : SaDialog
         if (bNeedUpdateStartButton)
         {
             timer += Time.deltaTime;
-            // Re-checks roughly once a second, and only while hearts are below 1, so the button
-            // swaps to normal as soon as a life regenerates. The timer keeps accumulating while
-            // hearts are 1 or more.
-            if (timer >= 1 && SaGameData.ShareInstance.Hearts < 1)
+            // Re-checks roughly once a second, so the button swaps to normal as soon as a life
+            // regenerates or lives are bought.
+            if (timer >= 1)
             {
                 timer = 0;
                 setReplayButtonInfo();

@@ -648,8 +648,8 @@ public class TaskMapLogic : MonoBehaviour, HallItemDelegate
         {
             fbFriendsIcon.Clear();
         }
-        // The cache is read again instead of the ranks argument; this path does not leave out the
-        // player's own entry the way Start does.
+        // The cache is read again instead of the ranks argument; the player's own entry is left
+        // out as in Start.
         SaRank[] tmpranks = SaFBData.Current.GetFriendLeaderboardCache();
         if (tmpranks != null)
         {
@@ -660,7 +660,10 @@ public class TaskMapLogic : MonoBehaviour, HallItemDelegate
                     fbFriendsIcon = new Dictionary<int, string>();
                 }
 
-                fbFriendsIcon[(int)rank.score] = rank.picture;
+                if (!SaFBData.Current.Account.uid.Equals(rank.uid))
+                {
+                    fbFriendsIcon[(int)rank.score] = rank.picture;
+                }
             }
         }
 

@@ -299,6 +299,14 @@ public class SaIServer : SaLocalServer
         Answer(() => eventDeleteMail, NewObject(), null, post);
     }
 
+    /// <summary>
+    /// The player's friends, who are the Facebook stand-in's friends too.
+    /// </summary>
+    public JsonData Friends()
+    {
+        return store["friends"];
+    }
+
     public void GetTime()
     {
         JsonData result = NewObject();

@@ -1,7 +1,7 @@
 // Stand-in for the native Facebook bridge (Java class com.cocos2d.fendetec.template.UnityFB, reached by DGFacebook_Android):
 // a local sign-in. The player of this machine logs in with a token made on the spot and kept in a file of the save folder,
 // as the SDK keeps its session; answers come through the messenger (Platform.UnityMessenger) on a later frame. No network:
-// the player has no friends here, and requests and shares are answered sent.
+// the player's friends are the local game server's (SaIServer), and requests and shares are answered sent.
 using System;
 using LitJson;
 using UnityEngine;
@@ -110,19 +110,41 @@ public class JavaUnityFB : SaLocalServer
         Answer(m => m.onFBGraphRequest(result));
     }
 
+    /// <summary>
+    /// The friends who play: the game server's friends, as {id, name, picture: {data: {url}}}.
+    /// </summary>
     static void fetchFriends(int limits, string param)
     {
-        Answer(m => m.onFBFriends("[]"));
+        JsonData friends = NewArray();
+        JsonData known = SaIServer.Current.Friends();
+        for (int i = 0; i < known.Count; i++)
+        {
+            JsonData friend = NewObject();
+            friend["id"] = JsonHelper.GetString(known[i], "fb_id");
+            friend["name"] = JsonHelper.GetString(known[i], "name");
+            friend["picture"] = NewObject();
+            friend["picture"]["data"] = NewObject();
+            friend["picture"]["data"]["url"] = JsonHelper.GetString(known[i], "picture");
+            friends.Add(friend);
+        }
+        string result = friends.ToJson();
+        Answer(m => m.onFBFriends(result));
     }
 
     /// <summary>
-    /// Sent to the recipients named (a JSON array of ids), none when the player has no friends to pick.
+    /// Sent to the recipients named (a JSON array of ids), else to every friend (the player picks them all).
     /// </summary>
     static void sendRequest(string title, string message, string recipients, int filter)
     {
         JsonData answer = NewObject();
         answer["request"] = Guid.NewGuid().ToString("N");
-        answer["to"] = string.IsNullOrEmpty(recipients) ? NewArray() : JsonMapper.ToObject(recipients);
+        JsonData to = NewArray();
+        JsonData known = SaIServer.Current.Friends();
+        for (int i = 0; i < known.Count; i++)
+        {
+            to.Add(JsonHelper.GetString(known[i], "fb_id"));
+        }
+        answer["to"] = string.IsNullOrEmpty(recipients) ? to : JsonMapper.ToObject(recipients);
         string result = answer.ToJson();
         Answer(m => m.onFBGameRequest(result));
     }

@@ -289,6 +289,16 @@ public class LevelTests
         }
         Assert.NotNull(Engine.FindByPath(Ui + "FB_GameRetryPanel(Clone)"));
         Assert.Equal(hearts - 1, SaGameData.ShareInstance.Hearts);
+
+        // With no life left its Retry asks for lives, until a life comes back.
+        UIUserDatasMgr.SetHeart(0);
+        double later = 0;
+        SaRecovery.Current.nowTimeStampDelegate = () => DG.Utils.ConvertToUnixTimestamp(System.DateTime.Now) + later;
+        Engine.Run(1.5f);
+        Assert.True(Engine.FindByPath(Ui + "FB_GameRetryPanel(Clone)/Bg/RetryNoLife").activeSelf);
+        later = 1810;
+        Engine.Run(1.5f);
+        Assert.True(Engine.FindByPath(Ui + "FB_GameRetryPanel(Clone)/Bg/Retry").activeSelf);
     }
 
     static string Text(string path)

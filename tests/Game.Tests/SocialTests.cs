@@ -165,11 +165,12 @@ public class SocialTests
     }
 
     [Fact]
-    public void ALifeFromAFriendsMailIsAcceptedAndAskingFriendsIsAnsweredSent()
+    public void ALifeFromAFriendsMailIsAcceptedAndAskingAndSendingLivesGoToTheFriends()
     {
         GameRun.Boot();
         string server = Path.Combine(Application.persistentDataPath, "game_server.json");
-        File.WriteAllText(server, "{\"mails\":[{\"id\":\"m1\",\"type\":2,\"from\":\"friend-1\",\"attachment_type\":2,\"attachment_num\":1}]}");
+        File.WriteAllText(server, "{\"mails\":[{\"id\":\"m1\",\"type\":2,\"from\":\"friend-1\",\"attachment_type\":2,\"attachment_num\":1}],"
+            + "\"friends\":[{\"fb_id\":\"ann\",\"name\":\"Ann\",\"level\":1},{\"fb_id\":\"bo\",\"name\":\"Bo\",\"level\":2}]}");
         GameRun.Restart();
         int hearts = SaGameData.ShareInstance.Hearts;
         GameRun.Tap("Canvas/TopBar/Mail", 2f);
@@ -180,12 +181,18 @@ public class SocialTests
         Assert.Equal(1, SaFBData.Current.Account.Accepts);
         Assert.DoesNotContain("m1", File.ReadAllText(server));
 
-        // Asking needs Facebook: the first tap logs in, the next sends the request.
-        bool answered = false;
+        // Asking needs Facebook: the first tap logs in, the next sends the request to the friends (all picked).
+        string[] asked = null, given = null;
         GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/AskLives", 2f);
-        SaFBData.Current.eventGameRequest += users => answered = true;
+        SaFBData.Current.eventGameRequest += users => asked = asked ?? users;
         GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/AskLives", 2f);
-        Assert.True(answered);
+        SaFBData.Current.eventGameRequest += users => given = users;
+        GameRun.Tap(Dialogs + "MailBoxPanel(Clone)/Bg/SendLives", 2f);
+        Assert.Equal(new[] { "ann", "bo" }, asked);
+        Assert.Equal(new[] { "ann", "bo" }, given);
+        // The friends asked and given today are left out of the next ask and gift.
+        Assert.Empty(SaFBData.Current.FriendsReq);
+        Assert.Empty(SaFBData.Current.FriendsGive);
     }
 
     [Fact]
@@ -246,6 +253,8 @@ public class SocialTests
     public void PassingAFriendShowsThePanelOnTheWayBackToTheMapOnlyWhenLoggedIn()
     {
         GameRun.Boot();
+        // Sharing opens from the install day on (see the level share test).
+        SaGameConfig.OnAppLaunch();
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "game_server.json"),
             "{\"friends\":[{\"fb_id\":\"ann\",\"name\":\"Ann\",\"picture\":\"https://example.com/ann.png\",\"level\":3},"
             + "{\"fb_id\":\"bo\",\"name\":\"Bo\",\"picture\":\"https://example.com/bo.png\",\"level\":5}]}");
@@ -280,6 +289,8 @@ public class SocialTests
         GameRun.Tap(panel + "Close", 3f);
         Assert.Null(Dialog<overRankingPanel>());
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
+        // The board fetched on the way holds the player's own row at level 4: no friend's avatar is made of it.
+        Assert.Null(Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 4).friendHeadIcon.GetComponent<FriendIconSet>().avatar.URL);
 
         // Level 4 reaches Bo's level 5 without passing him; logged out, passing him shows nothing.
         WinLevel(4);
