@@ -206,8 +206,13 @@ static class Program
         string name = e.GetType().Name;
         if (piece == null) return name.StartsWith("CRG") ? name.Substring(3, 1) : name.Substring(0, 1);
         string kind = piece.bombType == BombType.Not ? "" : piece.bombType.ToString().Substring(0, 1);
-        // Active bombs (ActHor, ActVer, ActArea) join no line and go off when swiped: h, v, a.
-        if (piece.bombType.ToString().StartsWith("Act")) kind = piece.bombType.ToString().Substring(3, 1).ToLower();
+        // Active bombs join no line and go off when swiped: h, v, a.
+        switch (piece.bombType)
+        {
+            case BombType.ActHor: kind = "h"; break;
+            case BombType.ActVer: kind = "v"; break;
+            case BombType.ActArea: kind = "a"; break;
+        }
         return piece.typeIndex + kind;
     }
 

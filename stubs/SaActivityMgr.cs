@@ -153,6 +153,9 @@ public class SaActivityMgr : SaLocalServer
         AnswerLeaderboard(true, kStar, StarsFrom(level));
     }
 
+    /// <summary>
+    /// Counts from the level the tournament was entered at, whatever level is passed (the game passes its opening level).
+    /// </summary>
     public void StarLeaderboard2(int level, int timeout = 0)
     {
         AnswerLeaderboard(true, kStar2, StarsFrom(UITaskStarsRanking.Current.GetAcceptedLevel()));

@@ -167,9 +167,9 @@ public class SaIServer : SaLocalServer
         JsonData row = Row("fb_id", 0);
         row["level"] = level;
         List<JsonData> rows = new List<JsonData> { row };
-        for (int i = 0; i < store["friends"].Count; i++)
+        for (int i = 0; i < Friends().Count; i++)
         {
-            rows.Add(store["friends"][i]);
+            rows.Add(Friends()[i]);
         }
         // Friends' rows are ranked by their place (SaRank.ParseRank); the player goes before friends on the same level.
         row["rank"] = rows.Count(r => JsonHelper.GetInt(r, "level") > level) + 1;
@@ -224,13 +224,10 @@ public class SaIServer : SaLocalServer
     public void RemotePush(JsonData data)
     {
         string target = JsonHelper.GetString(data, "target_fb_id");
-        for (int i = 0; i < store["friends"].Count; i++)
+        if (Array.IndexOf(FriendIds(), target) >= 0)
         {
-            if (target == JsonHelper.GetString(store["friends"][i], "fb_id"))
-            {
-                Answer(() => eventRemotePush, NewObject(), null, data);
-                return;
-            }
+            Answer(() => eventRemotePush, NewObject(), null, data);
+            return;
         }
         Answer(() => eventRemotePush, null, "unknown user " + target, data);
     }
@@ -299,14 +296,6 @@ public class SaIServer : SaLocalServer
         Answer(() => eventDeleteMail, NewObject(), null, post);
     }
 
-    /// <summary>
-    /// The player's friends, who are the Facebook stand-in's friends too.
-    /// </summary>
-    public JsonData Friends()
-    {
-        return store["friends"];
-    }
-
     public void GetTime()
     {
         JsonData result = NewObject();
@@ -362,6 +351,25 @@ public class SaIServer : SaLocalServer
     private JsonData User()
     {
         return store["user"];
+    }
+
+    /// <summary>
+    /// The player's friends, who are the Facebook stand-in's friends too.
+    /// </summary>
+    public JsonData Friends()
+    {
+        return store["friends"];
+    }
+
+    public string[] FriendIds()
+    {
+        JsonData friends = Friends();
+        string[] ids = new string[friends.Count];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            ids[i] = JsonHelper.GetString(friends[i], "fb_id");
+        }
+        return ids;
     }
 
     /// <summary>

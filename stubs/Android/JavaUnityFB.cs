@@ -138,13 +138,7 @@ public class JavaUnityFB : SaLocalServer
     {
         JsonData answer = NewObject();
         answer["request"] = Guid.NewGuid().ToString("N");
-        JsonData to = NewArray();
-        JsonData known = SaIServer.Current.Friends();
-        for (int i = 0; i < known.Count; i++)
-        {
-            to.Add(JsonHelper.GetString(known[i], "fb_id"));
-        }
-        answer["to"] = string.IsNullOrEmpty(recipients) ? to : JsonMapper.ToObject(recipients);
+        answer["to"] = JsonMapper.ToObject(string.IsNullOrEmpty(recipients) ? JsonMapper.ToJson(SaIServer.Current.FriendIds()) : recipients);
         string result = answer.ToJson();
         Answer(m => m.onFBGameRequest(result));
     }

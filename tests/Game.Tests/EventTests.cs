@@ -181,7 +181,7 @@ public class EventTests
         // Counted down by the real clock, which may have moved a second on.
         Assert.Matches("^(72:00:00|71:59:5[0-9])$", Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)/Bg/Info/timeBgGreen/Time").GetComponent<UnityEngine.UI.Text>().text);
         // Entered at level 12, past the tournament's opening level 10: no star is won in it yet.
-        Assert.All(Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)").GetComponentsInChildren<StarsRankingCell>(), c => Assert.Equal("0", c.valueText.text));
+        Assert.Equal("0", Assert.Single(Engine.FindByPath(Dialogs + "StarsRankingPanel(Clone)").GetComponentsInChildren<StarsRankingCell>()).valueText.text);
         GameRun.NoScriptExceptions();
     }
 
@@ -325,10 +325,7 @@ public class EventTests
     {
         GameRun.Boot();
         ReachLevel(25);
-        if (Engine.FindByPath(Dialogs + "DailyTasksListPanel(Clone)") == null)
-        {
-            GameRun.Tap("Canvas/LeftBar/DailyList(Clone)", 2f);
-        }
+        GameRun.Tap("Canvas/LeftBar/DailyList(Clone)", 2f);
         Object.FindObjectsOfType<DailyTasksListCell>().First(c => c.taskId == UITaskWinningStreakFlight.Current.taskId).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Engine.Run(2f);
         GameRun.Tap(Dialogs + "GuidanceTutorial(Clone)/Coins", 2f);

@@ -212,11 +212,7 @@ public class LevelTests
         Assert.Equal(6, UIUserDatasMgr.getMaxStageLevel());
 
         // Back on the map, the new-player pack follows the pop-ups before it.
-        for (int i = 0; i < 10 && Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)") == null; i++)
-        {
-            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
-            Engine.Run(2f);
-        }
+        CloseDialogsUntil(() => Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)") != null);
         Assert.NotNull(Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)"));
         GameRun.NoScriptExceptions();
     }
@@ -246,28 +242,9 @@ public class LevelTests
         PlayFromTheMapAndWin(995);
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 8f);
         // After the pop-ups before it (the star tournament opened on the way).
-        for (int i = 0; i < 10 && Object.FindObjectOfType<ShowNewElementPanel>()?.titleTextObj.GetComponent<Text>().text != "More Levels Soon"; i++)
-        {
-            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
-            Engine.Run(3f);
-        }
+        CloseDialogsUntil(() => Object.FindObjectOfType<ShowNewElementPanel>()?.titleTextObj.GetComponent<Text>().text == "More Levels Soon");
         Assert.Equal("More Levels Soon", Object.FindObjectOfType<ShowNewElementPanel>().titleTextObj.GetComponent<Text>().text);
         GameRun.NoScriptExceptions();
-    }
-
-    /// <summary>After a restart, the level's start panel from its map button (with its robot board), Play, the level won.</summary>
-    static void PlayFromTheMapAndWin(int level)
-    {
-        GameRun.Restart();
-        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == level).GetComponent<Button>().onClick.Invoke();
-        Engine.Run(2f);
-        Assert.True(Object.FindObjectOfType<FB_LevelScoreRankPannel>().scorllViewPanel.activeSelf);
-        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
-        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
-        Assert.Equal("LV." + level, Text("Top/LevelBg/Level"));
-        Level.WinWithTheLastMove();
-        Engine.Run(8f);
-        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
     }
 
     [Fact]
@@ -325,6 +302,31 @@ public class LevelTests
     static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    /// <summary>After a restart, the level's start panel from its map button (with its robot board), Play, the level won.</summary>
+    static void PlayFromTheMapAndWin(int level)
+    {
+        GameRun.Restart();
+        Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == level).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2f);
+        Assert.True(Object.FindObjectOfType<FB_LevelScoreRankPannel>().scorllViewPanel.activeSelf);
+        GameRun.Tap(PathOf(Object.FindObjectOfType<FB_GameTaskPanel>().transform) + "/Middle/StartParent/Play", 4f);
+        GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
+        Assert.Equal("LV." + level, Text("Top/LevelBg/Level"));
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+    }
+
+    /// <summary>Closes the map's pop-ups in front (each by its Close or button) until the awaited one shows.</summary>
+    static void CloseDialogsUntil(System.Func<bool> shown)
+    {
+        for (int i = 0; i < 10 && !shown(); i++)
+        {
+            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
+            Engine.Run(3f);
+        }
     }
 }
 

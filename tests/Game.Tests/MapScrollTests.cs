@@ -24,7 +24,7 @@ public class MapScrollTests
         RectTransform canvas = (RectTransform)Engine.FindByPath("Canvas").transform;
         Assert.True(canvas.rect.Contains(canvas.InverseTransformPoint(current.transform.position)));
         // Behind it, chapter 1's background (the map's foot).
-        Assert.All(Object.FindObjectsOfType<MapBgSetCell>(), c => Assert.Equal("map_bg_1", c.bgImage.sprite.name));
+        Assert.Equal("map_bg_1", Assert.Single(Object.FindObjectsOfType<MapBgSetCell>()).bgImage.sprite.name);
         // Won and current levels show their numbers, locked ones don't.
         Assert.All(buttons, b => Assert.Equal(b.buttonId <= 30, b.buttonText.activeInHierarchy));
         Assert.All(buttons.Where(b => b.buttonId <= 30), b => Assert.Equal(b.buttonId.ToString(), b.buttonText.GetComponent<ArtText>().text));

@@ -128,16 +128,17 @@ public class PetTests
     [Fact]
     public void TheChosenPetReplacesTheShownOneAndIsKeptAfterARestart()
     {
-        // Level 49 opens the second stage, whose pet the scene shows.
-        EnterPetCare(49);
+        // Level 145 opens the fourth stage, whose pet the scene shows with the tool of its first level.
+        EnterPetCare(146);
         var pet = Engine.FindByPath(Scene + "BgPanel/curBg/Pet").GetComponent<Spine.Unity.SkeletonGraphic>();
-        Assert.Equal("tiger", pet.initialSkinName);
+        Assert.Equal("pet4", pet.initialSkinName);
+        Assert.Equal("Apple", Under<GameItem>("Table/Items").Single().gameItemModel.name);
 
         GameRun.Tap(Scene + "Top/PanelMove/ButtonPanel/ChoosePet", 1f);
         ChoiceCell[] cells = Under<ChoiceCell>("ChoicePetPanel(Clone)");
-        Assert.Equal(new[] { "Name : Kitty", "Name : Stripes", "Name : Hops" }, cells.Take(3).Select(c => c.name.text));
-        Assert.Equal(new[] { true, true, false }, cells.Take(3).Select(c => c.GetComponent<Button>().interactable));
-        Assert.True(cells[1].gou.gameObject.activeSelf);
+        Assert.Equal(new[] { "Name : Kitty", "Name : Stripes", "Name : Hops", "Name : Pet 4" }, cells.Take(4).Select(c => c.name.text));
+        Assert.Equal(new[] { true, true, true, true, false }, cells.Take(5).Select(c => c.GetComponent<Button>().interactable));
+        Assert.True(cells[3].gou.gameObject.activeSelf);
 
         Tap(cells[0], 3f);
         Assert.Null(Engine.FindByPath(Scene + "ChoicePetPanel(Clone)"));
@@ -146,15 +147,6 @@ public class PetTests
 
         GameRun.Restart();
         Assert.Equal(1, UIUserDatasMgr.GetCurrentChoicePetId());
-        GameRun.NoScriptExceptions();
-    }
-
-    [Fact]
-    public void TheFourthStagesPetSceneShowsItsPetAndTheToolOfItsFirstLevel()
-    {
-        EnterPetCare(146);
-        Assert.Equal("pet4", Engine.FindByPath(Scene + "BgPanel/curBg/Pet").GetComponent<Spine.Unity.SkeletonGraphic>().initialSkinName);
-        Assert.Equal("Apple", Under<GameItem>("Table/Items").Single().gameItemModel.name);
         GameRun.NoScriptExceptions();
     }
 

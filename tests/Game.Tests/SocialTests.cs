@@ -292,7 +292,7 @@ public class SocialTests
         // The board fetched on the way holds the player's own row at level 4: no friend's avatar is made of it.
         Assert.Null(Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 4).friendHeadIcon.GetComponent<FriendIconSet>().avatar.URL);
 
-        // Level 4 reaches Bo's level 5 without passing him; logged out, passing him shows nothing.
+        // Level 4 reaches Bo's level 5 without passing him; logged out (the board dropped), passing him shows nothing.
         WinLevel(4);
         Engine.Run(10f);
         Assert.Null(Dialog<overRankingPanel>());
