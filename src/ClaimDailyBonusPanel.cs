@@ -210,6 +210,11 @@ public class ClaimDailyBonusPanel : SaDialog
             selectedState = clickType.Claim;
             collectTool();
             PlayerPrefs.SetInt("kLoadDayCount", loadDaysCurentCount);
+            // A week's last day claimed: the weeks after it take the config's second list.
+            if (loadDaysCurentCount == 7)
+            {
+                UIUserDatasMgr.setDailyCliamTimes(UIUserDatasMgr.getDailyCliamTimes() + 1);
+            }
             SaAppMgr.SavePrefs();
             
             UIUserDatasMgr.setLatestLoadTime(SaTime.Current.ServerTime.ToString());

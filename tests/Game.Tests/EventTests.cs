@@ -95,6 +95,16 @@ public class EventTests
         GameRun.Tap(Panel + "/Bg/Video", 5f);
         GameRun.Tap(Panel + "/Bg/Claim", 3f);
         Assert.Equal(before + 2, SaUiRewardMgr.Current.getCountByPropId(BrPropId.BombHV2));
+
+        // Days 3 to 7 claimed, the next week takes the second list (DailyBonus2nd): day 1 is 100 coins.
+        for (int day = 3; day <= 8; day++)
+        {
+            UIUserDatasMgr.setLatestLoadTime((double.Parse(UIUserDatasMgr.getLatestLoadTime()) - 86400).ToString());
+            GameRun.Restart();
+            coins = UIUserDatasMgr.GetInstance().Coins;
+            GameRun.Tap(Panel + "/Bg/Claim", 3f);
+        }
+        Assert.Equal(coins + 100, UIUserDatasMgr.GetInstance().Coins);
         GameRun.NoScriptExceptions();
     }
 
