@@ -4,8 +4,9 @@ namespace DG
 {
     /// <summary>
     /// Base of every dialog. NewInstance puts new dialogs under currentParent (set by each scene's
-    /// logic in Awake) and raises eventPop; a dialog's destruction raises eventDestroy, which the
-    /// game scene uses to pause and resume.
+    /// logic in Awake) and raises eventPop; a dialog's destruction raises eventDestroy unless a popped
+    /// dialog is still open (a panel opened from another's close outlives it), which the game scene
+    /// uses to pause and resume.
     /// </summary>
     public class UIDialog : MonoBehaviour
     {
@@ -16,12 +17,21 @@ namespace DG
 
         public static Transform currentParent = null;
 
+        private static int poppedOpen = 0;
+        private bool popped;
+
         public OnDialogDismiss delegateDismiss = null;
 
         public static GameObject NewInstance(GameObject prefab, Transform parent = null, bool pop = true)
         {
             GameObject go = Instantiate(prefab) as GameObject;
             go.transform.SetParent(parent != null ? parent : currentParent, false);
+            UIDialog dialog = go.GetComponent<UIDialog>();
+            if (pop && dialog != null)
+            {
+                dialog.popped = true;
+                poppedOpen++;
+            }
             if (pop && eventPop != null)
             {
                 eventPop();
@@ -47,7 +57,11 @@ namespace DG
 
         protected virtual void OnDestroy()
         {
-            if (eventDestroy != null)
+            if (popped)
+            {
+                poppedOpen--;
+            }
+            if (poppedOpen == 0 && eventDestroy != null)
             {
                 eventDestroy();
             }

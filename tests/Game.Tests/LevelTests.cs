@@ -266,6 +266,8 @@ public class LevelTests
         }
         Assert.NotNull(Engine.FindByPath(Ui + "FB_GameRetryPanel(Clone)"));
         Assert.Equal(hearts - 1, SaGameData.ShareInstance.Hearts);
+        // The board stays paused under it (the panel before it closed after it opened).
+        Assert.True(CRMgrGame.Instance.isGamePause);
 
         // With no life left its Retry asks for lives, until a life comes back.
         UIUserDatasMgr.SetHeart(0);
