@@ -706,6 +706,7 @@ public class PetGameLogic : MonoBehaviour
 
     private void UseItemEnd()
     {
+        skipButton.SetActive(false);
         var itemvt = topUiMove.transform.localPosition;
         var itt = topUiMove.GetComponent<ItweenUI>();
         itt.PostionYChange(itemvt.y, 0f, "easeInOutSine", 0.5f, 0.3f, "time");

@@ -52,6 +52,8 @@ public class PetTests
 
         Tap(toy, 8f);
         Assert.True(UIUserDatasMgr.GetInstance().GetUserPetToolIsUsed(1, 5));
+        // Its use played out, the Skip shown over it is gone.
+        Assert.False(Engine.FindByPath(Scene + "Skip").activeSelf);
         Assert.Equal(1, Exp);
         Assert.Equal(0.1f, Energy, 3);
         Assert.Equal("0", Under<GameCategory>("Table/Categories")[1].toolNumText.text);
