@@ -355,7 +355,8 @@ public class SaUIMgr : MonoBehaviour
 
     public void showIAPPanel(SaStaIapPageId pageId)
     {
-        OpenPanel<UIIAPPanel>("IAPPanel").pageId = pageId;
+        // Not a dialog (no destroy event), so it is opened without pausing the game.
+        OpenPanel(SaConst.kAssetBundlePublicUI, "IAPPanel", false).GetComponent<UIIAPPanel>().pageId = pageId;
     }
 
     public void showGoldReservePanel(CloseCallBack close, SaStaIapPageId pageId)

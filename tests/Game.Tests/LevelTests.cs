@@ -251,11 +251,15 @@ public class LevelTests
     public void OutOfMovesOffersAContinueForCoinsOrEndsWithALifeLess()
     {
         int hearts = Level.Start(1);
-        UIUserDatasMgr.SetCoin(1000, true, true);
         Level.SpendLastMove();
+        // Too few coins: PlayOn opens the coin shop; after it, coins in hand buy the continue and the board plays on.
+        GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/PlayOn");
+        GameRun.Tap(Ui + "IAPPanel(Clone)/Bg/TopBg/Close", 2f);
+        UIUserDatasMgr.SetCoin(1000, true, true);
         GameRun.Tap(Ui + "ContinueGamePanel(Clone)/Bg/PlayOn");
         Assert.Equal(5, CRMrgGameTask.Instance.totleCount);
         Assert.Equal(100, UIUserDatasMgr.GetInstance().Coins);
+        Assert.False(CRMgrGame.Instance.isGamePause);
 
         Level.SpendLastMove();
         // With a video ready, the panel offers Free and Close (End stands in its place otherwise).
