@@ -353,16 +353,24 @@ public class SaUIMgr : MonoBehaviour
         panel.callback = close;
     }
 
+    /// <summary>
+    /// The coin shop: not a dialog (no destroy event), so it is opened without pausing the game.
+    /// </summary>
+    UIIAPPanel OpenShop(SaStaIapPageId pageId)
+    {
+        UIIAPPanel panel = OpenPanel(SaConst.kAssetBundlePublicUI, "IAPPanel", false).GetComponent<UIIAPPanel>();
+        panel.pageId = pageId;
+        return panel;
+    }
+
     public void showIAPPanel(SaStaIapPageId pageId)
     {
-        // Not a dialog (no destroy event), so it is opened without pausing the game.
-        OpenPanel(SaConst.kAssetBundlePublicUI, "IAPPanel", false).GetComponent<UIIAPPanel>().pageId = pageId;
+        OpenShop(pageId);
     }
 
     public void showGoldReservePanel(CloseCallBack close, SaStaIapPageId pageId)
     {
-        UIIAPPanel panel = OpenPanel<UIIAPPanel>("IAPPanel");
-        panel.pageId = pageId;
+        UIIAPPanel panel = OpenShop(pageId);
         panel.closeCallBack = close;
         panel.AddGoldReserve();
     }
