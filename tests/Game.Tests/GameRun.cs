@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is one static world, so the tests run one at a time.
@@ -74,6 +76,19 @@ public static class GameRun
     public static void NoScriptExceptions()
     {
         Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+    }
+
+    /// <summary>Closes the map's pop-ups in front, each by its last Close (or a pop-up's Button), until the awaited one shows.</summary>
+    public static void CloseDialogsUntil(Func<bool> shown)
+    {
+        for (int i = 0; i < 10 && !shown(); i++)
+        {
+            Button close = Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button");
+            Assert.NotNull(close);
+            close.onClick.Invoke();
+            Engine.Run(3f);
+        }
+        Assert.True(shown());
     }
 
     /// <summary>Taps a button by its object path, as the host does, and lets a second pass.</summary>

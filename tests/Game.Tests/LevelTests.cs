@@ -212,7 +212,7 @@ public class LevelTests
         Assert.Equal(6, UIUserDatasMgr.getMaxStageLevel());
 
         // Back on the map, the new-player pack follows the pop-ups before it.
-        CloseDialogsUntil(() => Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)") != null);
+        GameRun.CloseDialogsUntil(() => Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)") != null);
         Assert.NotNull(Engine.FindByPath("Canvas/Dialogs/BuyIAPNewPlayerPanelContent(Clone)"));
         GameRun.NoScriptExceptions();
     }
@@ -242,7 +242,7 @@ public class LevelTests
         PlayFromTheMapAndWin(995);
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 8f);
         // After the pop-ups before it (the star tournament opened on the way).
-        CloseDialogsUntil(() => Object.FindObjectOfType<ShowNewElementPanel>()?.titleTextObj.GetComponent<Text>().text == "More Levels Soon");
+        GameRun.CloseDialogsUntil(() => Object.FindObjectOfType<ShowNewElementPanel>()?.titleTextObj.GetComponent<Text>().text == "More Levels Soon");
         Assert.Equal("More Levels Soon", Object.FindObjectOfType<ShowNewElementPanel>().titleTextObj.GetComponent<Text>().text);
         GameRun.NoScriptExceptions();
     }
@@ -323,16 +323,6 @@ public class LevelTests
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
-    }
-
-    /// <summary>Closes the map's pop-ups in front (each by its Close or button) until the awaited one shows.</summary>
-    static void CloseDialogsUntil(System.Func<bool> shown)
-    {
-        for (int i = 0; i < 10 && !shown(); i++)
-        {
-            Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close" || b.name == "Button")?.onClick.Invoke();
-            Engine.Run(3f);
-        }
     }
 }
 

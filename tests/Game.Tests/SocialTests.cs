@@ -36,14 +36,7 @@ public class SocialTests
     /// <summary>Closes the launch pop-ups in front of the one awaited, each by its Close button.</summary>
     static void CloseUntil<T>() where T : Component
     {
-        for (int i = 0; i < 10 && Dialog<T>() == null; i++)
-        {
-            Button close = Engine.FindByPath("Canvas/Dialogs").GetComponentsInChildren<Button>().LastOrDefault(b => b.name == "Close");
-            Assert.NotNull(close);
-            close.onClick.Invoke();
-            Engine.Run(2f);
-        }
-        Assert.NotNull(Dialog<T>());
+        GameRun.CloseDialogsUntil(() => Dialog<T>() != null);
     }
 
     /// <summary>Plays the level and wins it (its goal met but for the next match, on its last move), back to the map.</summary>
