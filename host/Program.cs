@@ -203,8 +203,8 @@ static class Program
     static string CellText(GIElement e)
     {
         CRGElement piece = e.gElement;
-        string name = e.GetType().Name;
-        if (piece == null) return name.StartsWith("CRG") ? name.Substring(3, 1) : name.Substring(0, 1);
+        if (piece == null) return Letter(e);
+        if (e.GetComponent<CRGButterfly>() != null) return "Y";
         string kind = piece.bombType == BombType.Not ? "" : piece.bombType.ToString().Substring(0, 1);
         // Active bombs join no line and go off when swiped: h, v, a.
         switch (piece.bombType)
@@ -214,6 +214,30 @@ static class Program
             case BombType.ActArea: kind = "a"; break;
         }
         return piece.typeIndex + kind;
+    }
+
+    /// <summary>Each kind on the board by a letter of its own (the README lists them).</summary>
+    static string Letter(GIElement e)
+    {
+        switch (e)
+        {
+            case CRGWoodIceSoil w:
+                if (w.type == 0) return w.isQuestion ? "Q" : w.isWhite ? "U" : "W";
+                return w.type == 1 ? "I" : w.type == 5 ? "K" : w.type == 6 ? "P" : w.type == 7 ? "X" : "W";
+            case CRGChain: return "C";
+            case CRGLeaf: return "L";
+            case CRGWall: return "E";
+            case CRGWater: return "R";
+            case CRGBubble: return "B";
+            case CRGBubbleBox: return "O";
+            case CRGBag: return "G";
+            case CRGZhenzi: return "Z";
+            case CRGMeadow: return "M";
+            case CRGFlower: return "F";
+            case CRGDrinkBottle: return "D";
+        }
+        string name = e.GetType().Name;
+        return name.Substring(0, 1);
     }
 
     static void Print(IEnumerable<Transform> level, string parent, StringBuilder sb)
