@@ -3225,10 +3225,10 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
             return;
         }
         GIElement g = gList[0];
-        if (gList[0].GetComponent<CRGWall>() != null)
+        if (gList[0].GetComponent<CRGWall>() != null && gList.Count > 1)
         {
-            // Under a wall the movable element is expected at index 1, so a wall with no content
-            // would be out of range here.
+            // Under a wall the movable element is expected at index 1; a wall alone stays g and
+            // is not exchanged.
             g = gList[1];
         }
         if (g.exchanged == false)

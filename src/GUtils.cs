@@ -31,6 +31,8 @@ public static class GUtils
     // Row and column offsets of a cell itself (index 0) and of its four neighbours.
     private static readonly int[] crossRow = { 0, -1, 1, 0, 0 };
     private static readonly int[] crossColumn = { 0, 0, 0, -1, 1 };
+    // The wall edges that face the centre cell in each of those cells (all the centre's own edges).
+    private static readonly GSeatPass[] crossWallSide = { GSeatPass.All, GSeatPass.Down, GSeatPass.Up, GSeatPass.Right, GSeatPass.Left };
 
     private static bool InBoard(int row, int column)
     {
@@ -722,7 +724,7 @@ public static class GUtils
     }
 
     /// <summary>
-    /// Walls next to broken pieces take a hit (their own transfer logic handles the life).
+    /// Walls next to broken pieces take a hit on the edges facing them (their own transfer logic handles the life).
     /// </summary>
     public static void CheckBreakWall(List<GIElement> list)
     {
@@ -746,7 +748,7 @@ public static class GUtils
                 {
                     if (cell[n] != null && cell[n].GetComponent<CRGWall>() != null)
                     {
-                        cell[n].BrokeEffectProcess(cell[n]);
+                        cell[n].GetComponent<CRGWall>().BreakWall(crossWallSide[k]);
                     }
                 }
             }

@@ -305,6 +305,102 @@ public class LevelTests
         }
     }
 
+    [Fact]
+    public void LevelFoursBiscuitsTakeALifeAHitAndTheQuestionBiscuitsRowBombBreaksTheWhiteOnes()
+    {
+        Level.Start(4);
+        CRGWoodIceSoil[] row6 = Enumerable.Range(2, 5).Select(c => (CRGWoodIceSoil)Top(6, c)).ToArray();
+        Assert.True(row6[0].life == 2 && row6[1].isWhite && row6[2].isQuestion && row6[3].isWhite);
+        // A biscuit is not swapped.
+        Level.Swipe(6, 2, 5, 2);
+        Assert.Equal("20", Text("Top/Moves"));
+        Hammer(6, 2);
+        Assert.Equal(1, row6[0].life);
+        // The question biscuit leaves a row bomb: its blast breaks the hit biscuit (goal 16) and the white ones (34).
+        Hammer(6, 4);
+        Assert.Equal(new[] { 1, 2 }, CRMrgGameTask.Instance.getTaskElementNumFlag.Take(2));
+        WinAndCheck();
+    }
+
+    [Fact]
+    public void LevelSevensIceLocksItsPieceTillHitAndItsCheeseCountsEachHit()
+    {
+        Level.Start(7);
+        CRGWoodIceSoil cheese = (CRGWoodIceSoil)Top(7, 2);
+        Assert.Equal(new[] { 1, 5 }, new[] { ((CRGWoodIceSoil)Top(4, 3)).type, cheese.type });
+        Level.Swipe(4, 3, 5, 3);
+        Assert.Equal("22", Text("Top/Moves"));
+        Hammer(4, 3);
+        Hammer(7, 2);
+        // The ice broken (goal 23) and the cheese's first of two lives (9).
+        Assert.Equal(new[] { 1, 1 }, CRMrgGameTask.Instance.getTaskElementNumFlag.Take(2));
+        Assert.True(Level.Colour(4, 3) >= 0 && cheese.life == 1);
+        WinAndCheck();
+    }
+
+    [Fact]
+    public void LevelEightsPaperBoxHidesItsPieceTillBrokenAndItsColourBoxCounts()
+    {
+        Level.Start(8);
+        Assert.Equal(new[] { 6, 7 }, new[] { ((CRGWoodIceSoil)Top(6, 1)).type, ((CRGWoodIceSoil)Top(6, 3)).type });
+        GIElement hidden = CRMgrGame.Instance.elements[6][1][1];
+        Assert.Equal(Vector3.zero, hidden.transform.localScale);
+        Level.Swipe(6, 1, 5, 1);
+        Assert.Equal("25", Text("Top/Moves"));
+        // Two lives: the second hit shows the piece.
+        Hammer(6, 1);
+        Assert.IsType<CRGWoodIceSoil>(Top(6, 1));
+        Hammer(6, 1);
+        Assert.Equal(Vector3.one, hidden.transform.localScale);
+        Hammer(6, 3);
+        Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
+        WinAndCheck();
+    }
+
+    [Fact]
+    public void LevelNinesChainLeafAndWallsRefuseSwipesAndABombWearsAWallEdge()
+    {
+        Level.Start(9);
+        Assert.True(Top(3, 3) is CRGChain && Top(5, 1) is CRGLeaf && Top(8, 4) is CRGWall);
+        // From a chained piece, into a leaf, across a wall's edge, from a wall alone: refused.
+        Level.Swipe(3, 3, 3, 4);
+        Level.Swipe(4, 1, 5, 1);
+        Level.Swipe(4, 2, 4, 1);
+        Level.Swipe(8, 4, 8, 3);
+        Assert.Equal("25", Text("Top/Moves"));
+        Hammer(3, 3);
+        Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
+        // A four in row 3 makes a row bomb over the wall; set off, it breaks the other chain and wears the wall's top edge.
+        int[] four = Level.FindSwap(4, 4);
+        Level.Swipe(four[0], four[1], four[2], four[3]);
+        Hammer(3, 2);
+        Assert.Equal(2, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
+        Assert.Equal(1, CRMgrGame.Instance.elements[4][2].Select(e => e.GetComponent<CRGWall>()).Single(w => w != null).lifes[0]);
+        WinAndCheck();
+    }
+
+    static void Hammer(int row, int col)
+    {
+        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
+        GameRun.Tap(Ui + "Props/Hammer");
+        Input.SimulateTap(Level.Point(row, col));
+        Engine.Run(4f);
+    }
+
+    static GIElement Top(int row, int col)
+    {
+        return CRMgrGame.Instance.elements[row][col].FirstOrDefault();
+    }
+
+    /// <summary>The goals met but for the last move's match: the level is won, with no script exception on the way.</summary>
+    static void WinAndCheck()
+    {
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        Assert.NotNull(Engine.FindByPath(Ui + "ShowWinGetCrown(Clone)"));
+        GameRun.NoScriptExceptions();
+    }
+
     static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
