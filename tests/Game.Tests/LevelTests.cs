@@ -358,14 +358,13 @@ public class LevelTests
     }
 
     [Fact]
-    public void LevelNinesChainLeafAndWallsRefuseSwipesAndABombWearsAWallEdge()
+    public void LevelNinesChainAndWallsRefuseSwipesABombWearsAWallEdgeAndALeafCarriesAPiece()
     {
         Level.Start(9);
-        Assert.True(Top(3, 3) is CRGChain && Top(5, 1) is CRGLeaf && Top(8, 4) is CRGWall);
-        // From a chained piece, into a leaf, across a wall's edge, from a wall alone: refused.
-        Level.Swipe(3, 3, 3, 4);
-        Level.Swipe(4, 1, 5, 1);
-        Level.Swipe(4, 2, 4, 1);
+        Assert.True(Top(3, 3) is CRGChain && Top(5, 7) is CRGLeaf && Top(8, 4) is CRGWall);
+        // Each would match, but from a chained piece and across a wall's edge (and from a wall alone) it is refused.
+        Level.Swipe(3, 5, 4, 5);
+        Level.Swipe(6, 2, 6, 3);
         Level.Swipe(8, 4, 8, 3);
         Assert.Equal("25", Text("Top/Moves"));
         Hammer(3, 3);
@@ -376,6 +375,10 @@ public class LevelTests
         Hammer(3, 2);
         Assert.Equal(2, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         Assert.Equal(1, CRMgrGame.Instance.elements[4][2].Select(e => e.GetComponent<CRGWall>()).Single(w => w != null).lifes[0]);
+        // A piece moved onto a leaf matches there; the leaf stays.
+        Level.Swipe(4, 7, 5, 7);
+        Assert.Equal("24", Text("Top/Moves"));
+        Assert.IsType<CRGLeaf>(Top(5, 7));
         WinAndCheck();
     }
 
