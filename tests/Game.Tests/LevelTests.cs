@@ -328,7 +328,8 @@ public class LevelTests
         Level.Start(7);
         CRGWoodIceSoil cheese = (CRGWoodIceSoil)Top(7, 2);
         Assert.Equal(new[] { 1, 5 }, new[] { ((CRGWoodIceSoil)Top(4, 3)).type, cheese.type });
-        Level.Swipe(4, 3, 5, 3);
+        // Its piece is not swapped (here it would line up with the two to its right).
+        Level.Swipe(4, 5, 3, 5);
         Assert.Equal("22", Text("Top/Moves"));
         Hammer(4, 3);
         Hammer(7, 2);
