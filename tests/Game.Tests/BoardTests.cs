@@ -165,4 +165,95 @@ public class BoardTests
         piece.DeleteElement();
         CRMgrGame.Instance.PutCandy(piece.gameObject);
     }
+
+    // The obstacles' boards (levels 10 to 13): each kind on the board, its rule by play, its goal, the level won.
+
+    static IEnumerable<GIElement> All()
+    {
+        return CRMgrGame.Instance.elements.SelectMany(row => row).Where(cell => cell != null).SelectMany(cell => cell);
+    }
+
+    /// <summary>Three pieces from (row, col) rightwards painted one colour and the board settled: a match beside what lies around them.</summary>
+    static void Match(int row, int col)
+    {
+        Paint(row, col, 3); Paint(row, col + 1, 3); Paint(row, col + 2, 3);
+        Settle();
+    }
+
+    static void Won()
+    {
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        Assert.NotNull(Engine.FindByPath("Canvas/UIContent/ShowWinGetCrown(Clone)"));
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void BubblesLockTheirPiecesAndPopBesideAMatchAndABoxBlowsOneAfterAMove()
+    {
+        // Level 10: bubbles over the pieces at (3,2), (3,4), (3,6), (5,3), (5,5); goal 1 is eight bubbles.
+        Level.Start(10);
+        GIElement piece = CRMgrGame.Instance.elements[3][2][1];
+        Level.Swipe(3, 2, 4, 2);
+        Assert.Same(piece, CRMgrGame.Instance.elements[3][2][1]);
+        Assert.Equal(25, CRMrgGameTask.Instance.totleCount);
+
+        Match(2, 2);
+        Assert.Equal(3, All().OfType<CRGBubble>().Count());
+        Assert.Equal(2, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
+        // A move that pops none: a box blows a bubble over a plain piece.
+        Paint(7, 1, 0); Paint(7, 2, 0); Paint(6, 3, 0);
+        Level.Swipe(6, 3, 7, 3);
+        Assert.Equal(4, All().OfType<CRGBubble>().Count());
+        Won();
+    }
+
+    [Fact]
+    public void ABagEmptiedBesideAMatchOpensIntoItsBomb()
+    {
+        // Level 11: a bag of one life at (2,2) holds a row bomb; goal 1 is three bags.
+        Level.Start(11);
+        Match(3, 1);
+        Assert.Equal(2, All().OfType<CRGBag>().Count());
+        Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
+        Assert.Contains(All(), e => e.gElement?.bombType == BombType.Hor);
+        Won();
+    }
+
+    [Fact]
+    public void BeansNutsAndWoodBoxesTakeLivesBesideAMatchTheBoxLeavesAPlaneAndTheTopRowRefillsThem()
+    {
+        // Level 12: a bean at (2,2), a nut of two lives at (3,4), a wood box with a plane at (4,2).
+        Level.Start(12);
+        Match(3, 1);
+        Assert.Equal(new[] { 1, 0, 0, 1 }, CRMrgGameTask.Instance.getTaskElementNumFlag);
+        Assert.Equal(1, ((CRGZhenzi)CRMgrGame.Instance.elements[3][4][0]).life);
+        GIElement plane = All().Single(e => e.gElement?.bombType == BombType.Plane);
+        // Swiped, the plane flies off.
+        Level.Swipe(plane.row, plane.column, plane.row + 1, plane.column);
+        Engine.Run(3f);
+        Assert.DoesNotContain(All(), e => e.gElement?.bombType == BombType.Plane);
+        // After a move the top row drops one of its column's kind.
+        int[] hit = Level.FindSwap(3, 3);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Assert.Contains(All(), e => e is CRGZhenzi && e.name.EndsWith("(Clone)"));
+        Won();
+    }
+
+    [Fact]
+    public void MeadowsBreakUnderMatchesTheDwarfUnderThemIsFoundAndTheBoxSpillsCheese()
+    {
+        // Level 13: meadows under rows 5 (two lives) and 6, columns 2 to 4; a dwarf under columns 2 and 3; a box above column 6.
+        Level.Start(13);
+        Match(6, 2);
+        // The box's column held no meadow: cheese is spilled down it.
+        Assert.All(Enumerable.Range(1, 8), r => Assert.Contains(CRMgrGame.Instance.elements[r][6], e => e is CRGMeadow));
+        Match(5, 2);
+        Assert.Single(CRMgrGame.Instance.dwarfList);
+        Match(5, 2);
+        Assert.Empty(CRMgrGame.Instance.dwarfList);
+        Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[1]);
+        Assert.InRange(CRMrgGameTask.Instance.getTaskElementNumFlag[0], 6, 12);
+        Won();
+    }
 }
