@@ -180,13 +180,13 @@ static class Program
 
     /// <summary>
     /// The level's cells from top to bottom: the colour of a piece (0-6), with its bomb kind
-    /// (H row, V column, A area, R rainbow...); other pieces by the first letter of their class
-    /// after "CRG" (CRGWoodIceSoil: W); '.' an empty cell, ' ' no cell.
+    /// (H row, V column, A area, R rainbow...); other kinds by their letter, and a kind under the
+    /// top one (a meadow, wall or water under a piece) by its letter after it; '.' an empty cell, ' ' no cell.
     /// </summary>
     static void PrintBoard(CRMgrGame game, StringBuilder sb)
     {
         sb.AppendLine("board:");
-        sb.AppendLine("   " + string.Concat(Enumerable.Range(0, GData.COLS).Select(c => c.ToString().PadRight(3))).TrimEnd());
+        sb.AppendLine("   " + string.Concat(Enumerable.Range(0, GData.COLS).Select(c => c.ToString().PadRight(4))).TrimEnd());
         for (int r = 0; r < GData.ROWS; r++)
         {
             var line = new StringBuilder();
@@ -194,7 +194,8 @@ static class Program
             {
                 List<GIElement> cell = game.seats[r][c] != null ? game.elements[r][c] : null;
                 string s = cell == null ? "" : cell.Count == 0 || cell[0] == null ? "." : CellText(cell[0]);
-                line.Append(s.PadRight(3));
+                if (cell != null && cell.Count > 1 && cell[cell.Count - 1].gElement == null) s += Letter(cell[cell.Count - 1]);
+                line.Append(s.PadRight(4));
             }
             if (line.ToString().Trim().Length > 0) sb.AppendLine(r.ToString().PadRight(3) + line.ToString().TrimEnd());
         }
