@@ -410,6 +410,9 @@ public class SaUIBridgeImp : IBridgeUI
         {
             UIUserDatasMgr.setGoldByLevel(level, true);
         }
+        // The saved win fetches the chapter's board, whose cache the crown board after the win shows.
+        SaFBData.Current.eventLevelDataUpdate -= OnLevelDataUpdate;
+        SaFBData.Current.eventLevelDataUpdate += OnLevelDataUpdate;
         UIUserDatasMgr.SaveGameLevelData(level, game.GetStars(), (int)game.GetScore(), bFirstPlay);
         DGSta.OnLevelEnd(level, true, game.GetMoves(), string.Empty);
         UITasksMgr.GetInstance().LevelCompletedProcess();
@@ -420,6 +423,15 @@ public class SaUIBridgeImp : IBridgeUI
         // The win panel plays the win full-screen ad when the remote config asks for one.
         UIUserDatasMgr.showFullAtGameEnd = SaGameConfig.IsFullAdWin();
         SaUIMgr.Current.showWinGetCrownPanel(ShowTaskMajorBonus, false);
+    }
+
+    void OnLevelDataUpdate(bool success)
+    {
+        SaFBData.Current.eventLevelDataUpdate -= OnLevelDataUpdate;
+        if (success)
+        {
+            SaFBData.Current.ChapterLeaderBoard(UIUserDatasMgr.GetStageIdByLevel(GetCurrentLevelId()));
+        }
     }
 
     void ShowTaskMajorBonus()

@@ -48,6 +48,7 @@ public class EventTests
             Level.WinWithTheLastMove();
             Engine.Run(8f);
             GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+            Level.CloseCrownBoard();
             GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
             CloseLevelStartPanel();
         }
@@ -149,9 +150,6 @@ public class EventTests
     {
         GameRun.Boot();
         ReachLevel(6, true);
-        // The chapter's board fetched, as the ranking's crown tab does.
-        SaFBData.Current.ChapterLeaderBoard(UIUserDatasMgr.GetStageIdByLevel(5));
-        Engine.Run(1f);
         Level.Enter(5);
         const string Ui = "Canvas/UIContent/";
         Level.WinWithTheLastMove();

@@ -208,6 +208,7 @@ public class LevelTests
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        Level.CloseCrownBoard();
         GameRun.Tap(Ui + "GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal(6, UIUserDatasMgr.getMaxStageLevel());
 
@@ -323,6 +324,7 @@ public class LevelTests
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
+        Level.CloseCrownBoard();
     }
 }
 
@@ -352,6 +354,12 @@ public static class Level
         {
             GameRun.Tap("Canvas/UIContent/GetCrownTipPanel(Clone)", 2f);
         }
+    }
+
+    /// <summary>Closes the chapter's crown board that a win from level 5 on shows after the win panel.</summary>
+    public static void CloseCrownBoard()
+    {
+        if (Engine.FindByPath("Canvas/UIContent/CrownRanking(Clone)") != null) GameRun.Tap("Canvas/UIContent/CrownRanking(Clone)/Bg/OK", 3f);
     }
 
     public static Vector2 Point(int row, int col)

@@ -48,6 +48,7 @@ public class SocialTests
         Level.WinWithTheLastMove();
         Engine.Run(8f);
         GameRun.Tap("Canvas/UIContent/ShowWinGetCrown(Clone)/Continue", 8f);
+        Level.CloseCrownBoard();
         GameRun.Tap("Canvas/UIContent/GameAccountAdPanel(Clone)/Bg/Close", 6f);
         Assert.Equal("TaskMap", SceneManager.GetActiveScene().name);
     }
