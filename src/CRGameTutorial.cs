@@ -120,11 +120,8 @@ public class CRGameTutorial : MonoBehaviour
         game.gTutorial = null;
         game.remindList.Clear();
         game.tutorialTimes++;
-        if (game.tutorialTimes < game.tutorialCount)
-        {
-            game.NextTutorial();
-        }
-        else
+        // The next step follows when the board settles (CRMgrGame.WaitUser calls NextTutorial).
+        if (game.tutorialTimes >= game.tutorialCount)
         {
             game.tutorialStatus = 2;
             if (game.GameState == -2)

@@ -13,6 +13,8 @@ public class LevelTests
     public void PlayOnTheStartPanelEntersTheLevel()
     {
         GameRun.Boot();
+        // Its tutorial seen (played in LevelTests' tutorial test).
+        PlayerPrefs.SetInt(GData.tutorialKey + 1, 1);
         // Level 1 on the map opens its start panel.
         Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
         Engine.Run(2f);
@@ -31,6 +33,7 @@ public class LevelTests
     {
         GameRun.Boot();
         PlayerPrefs.SetInt("KeyReWardProp25Count", 1);
+        PlayerPrefs.SetInt(GData.tutorialKey + 1, 1);
         GameRun.Restart();
         Object.FindObjectsOfType<TaskButtonSet>().First(b => b.buttonId == 1).GetComponent<Button>().onClick.Invoke();
         Engine.Run(2f);
@@ -127,12 +130,12 @@ public class LevelTests
         foreach (var (button, prop) in new[] { ("Train", BrPropId.GTrain), ("Rocket", BrPropId.GRocket), ("ColorBomb", BrPropId.GBombColors) })
         {
             SaUiRewardMgr.Current.SetCountByPropId(prop, 1);
-            GIElement hit = CRMgrGame.Instance.elements[5][3][0];
+            GIElement hit = CRMgrGame.Instance.elements[5][4][0];
             GameRun.Tap(Ui + "Props/" + button);
-            Input.SimulateTap(Level.Point(5, 3));
+            Input.SimulateTap(Level.Point(5, 4));
             Engine.Run(6f);
             Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(prop));
-            Assert.NotSame(hit, CRMgrGame.Instance.elements[5][3][0]);
+            Assert.NotSame(hit, CRMgrGame.Instance.elements[5][4][0]);
         }
         GameRun.NoScriptExceptions();
     }
@@ -249,6 +252,58 @@ public class LevelTests
     }
 
     [Fact]
+    public void LevelOnesTutorialTakesOnlyTheFingersSwipesStepByStepAndIsNotTaughtOnceWon()
+    {
+        GameRun.Boot();
+        Level.Enter(1, true);
+        Assert.Equal("Swipe the piece the finger shows to line up three of a colour.", Engine.FindByPath("Canvas/tutorial(Clone)/Tip").GetComponent<Text>().text);
+        Assert.NotNull(Object.FindObjectOfType<CRGameTutorial>().fingerObj);
+        // A swipe elsewhere or the other way spends no move; the finger's makes its line, then the next step comes.
+        int[] hit = Level.FindSwap(3, 3);
+        Assert.NotEqual(7, hit[0]);
+        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Level.Swipe(8, 3, 7, 3);
+        Assert.Equal("20", Text("Top/Moves"));
+        Level.Swipe(7, 3, 8, 3);
+        Assert.Equal("19", Text("Top/Moves"));
+        Assert.Single(Object.FindObjectsOfType<CRGameTutorial>());
+        Level.Swipe(8, 6, 8, 7);
+        Assert.Equal("18", Text("Top/Moves"));
+        Assert.Null(Object.FindObjectOfType<CRGameTutorial>());
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+
+        Level.WinWithTheLastMove();
+        Engine.Run(8f);
+        Level.Enter(1, true);
+        Assert.Null(Object.FindObjectOfType<CRGameTutorial>());
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
+    public void LevelTwosFreeHammerStepTakesOnlyItsCellAndLevelThreesGuidePageComesBeforePlay()
+    {
+        GameRun.Boot();
+        Level.Enter(2, true);
+        Assert.NotNull(GameObject.Find("fingerBg(Clone)"));
+        GameRun.Tap(Ui + "GuideProps/Hammer/Icon");
+        GIElement other = CRMgrGame.Instance.elements[4][4][0], marked = CRMgrGame.Instance.elements[5][4][0];
+        Input.SimulateTap(Level.Point(4, 4));
+        Engine.Run(3f);
+        Assert.Same(other, CRMgrGame.Instance.elements[4][4][0]);
+        Input.SimulateTap(Level.Point(5, 4));
+        Engine.Run(4f);
+        Assert.NotSame(marked, CRMgrGame.Instance.elements[5][4][0]);
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+
+        Level.Enter(3, true);
+        Assert.NotEqual(1, CRMgrGame.Instance.GameState);
+        GameRun.Tap("Canvas/GuideSpinePanel(Clone)/Close");
+        Assert.Equal(1, CRMgrGame.Instance.GameState);
+        GameRun.NoScriptExceptions();
+    }
+
+    [Fact]
     public void OutOfMovesOffersAContinueForCoinsOrEndsWithALifeLess()
     {
         int hearts = Level.Start(1);
@@ -341,10 +396,11 @@ public static class Level
         return hearts;
     }
 
-    /// <summary>Opens the level's game scene and closes its goal panel (and the crown tip before it, from level 5).</summary>
-    public static void Enter(int level)
+    /// <summary>Opens the level's game scene and closes its goal panel (and the crown tip before it, from level 5); its tutorial seen, as a win marks it, unless played.</summary>
+    public static void Enter(int level, bool tutorial = false)
     {
         UIUserDatasMgr.SetCurrentStageLevel(level);
+        if (!tutorial) PlayerPrefs.SetInt(GData.tutorialKey + level, 1);
         // The same board every run.
         Random.InitState(1);
         BridgeMgr.Instance.GameBridgeImp.LoadGameScene();
