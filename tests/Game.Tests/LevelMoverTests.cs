@@ -1,0 +1,122 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Levels: the movers, spawners and collectors of job 7.</summary>
+public class LevelMoverTests
+{
+    [Fact]
+    public void LevelFourteensFlowersLetOutLeafPiecesBeansAndALineBomb()
+    {
+        Level.Start(14);
+        int[] got = CRMrgGameTask.Instance.getTaskElementNumFlag;
+        // Three matches beside the leaf flower: three leaf pieces; the hammer on one counts it.
+        PlayBeside(4, 2, () => Pieces().Count(g => g.typeIndex == 6) == 3);
+        CRGElement leaf = Pieces().First(g => g.typeIndex == 6);
+        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
+        GameRun.Tap("Canvas/UIContent/Props/Hammer");
+        Input.SimulateTap(Level.Point(leaf.row, leaf.column));
+        Engine.Run(3f);
+        Assert.Equal(1, got[0]);
+        // The bean flower's beans come out and a match beside one collects it.
+        PlayBeside(4, 6, () => got[1] > 0);
+        PlayBeside(6, 4, () => Object.FindObjectsOfType<CRGBombs>().Any(b => b.bombType == BombType.ActHor && b.row == 6 && b.column == 4));
+        Win();
+    }
+
+    [Fact]
+    public void LevelFifteensFlowersLetOutCandiesBubblesAndStrawberries()
+    {
+        Level.Start(15);
+        int[] got = CRMrgGameTask.Instance.getTaskElementNumFlag;
+        // A match beside the candy flower lets a candy of its colour go; the bubble flower sends bubbles over pieces
+        // until a match pops one; the strawberry flower gives a strawberry.
+        PlayBeside(4, 3, () => got[0] > 0);
+        PlayBeside(7, 2, () => got[1] > 0);
+        PlayBeside(7, 6, () => got[2] > 0);
+        Win();
+    }
+
+    static void Win()
+    {
+        Level.WinWithTheLastMove();
+        Engine.Run(20f);
+        Assert.NotNull(Engine.FindByPath("Canvas/UIContent/ShowWinGetCrown(Clone)"));
+        GameRun.NoScriptExceptions();
+    }
+
+    static System.Collections.Generic.IEnumerable<CRGElement> Pieces()
+    {
+        return Object.FindObjectsOfType<CRGElement>().Where(g => g.row >= 0);
+    }
+
+    /// <summary>Plays matches beside (row, col), or elsewhere when there is none, until done() holds.</summary>
+    static void PlayBeside(int row, int col, System.Func<bool> done)
+    {
+        for (int i = 0; i < 12 && !done(); i++)
+        {
+            if (!MatchBeside(row, col))
+            {
+                int[] any = Level.FindSwap(3, 3);
+                Level.Swipe(any[0], any[1], any[2], any[3]);
+            }
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>Swipes two pieces when that lines up three or more with one of them beside (row, col).</summary>
+    static bool MatchBeside(int row, int col)
+    {
+        int[,] b = new int[GData.ROWS, GData.COLS];
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++) b[r, c] = Colour(r, c);
+        }
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
+                {
+                    int r2 = r + d[0], c2 = c + d[1];
+                    if (Colour(r, c) < 0 || Colour(r2, c2) < 0) continue;
+                    (b[r, c], b[r2, c2]) = (b[r2, c2], b[r, c]);
+                    bool beside = Beside(b, r, c, row, col) || Beside(b, r2, c2, row, col);
+                    (b[r, c], b[r2, c2]) = (b[r2, c2], b[r, c]);
+                    if (beside)
+                    {
+                        Level.Swipe(r, c, r2, c2);
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>Whether the run of three or more through (r, c) in a row or a column has a cell beside (row, col).</summary>
+    static bool Beside(int[,] b, int r, int c, int row, int col)
+    {
+        foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
+        {
+            int lo = 0, hi = 0;
+            while (Same(b, r, c, r - d[0] * (lo + 1), c - d[1] * (lo + 1))) lo++;
+            while (Same(b, r, c, r + d[0] * (hi + 1), c + d[1] * (hi + 1))) hi++;
+            for (int k = -lo; lo + hi >= 2 && k <= hi; k++)
+            {
+                if (System.Math.Abs(r + d[0] * k - row) + System.Math.Abs(c + d[1] * k - col) == 1) return true;
+            }
+        }
+        return false;
+    }
+
+    static bool Same(int[,] b, int r, int c, int r2, int c2)
+    {
+        return r2 >= 0 && c2 >= 0 && r2 < GData.ROWS && c2 < GData.COLS && b[r2, c2] == b[r, c];
+    }
+
+    static int Colour(int r, int c)
+    {
+        return r < 0 || c < 0 || r >= GData.ROWS || c >= GData.COLS ? -1 : Level.Colour(r, c);
+    }
+}
