@@ -160,6 +160,9 @@ public class CRGTrRiver : GITransfer
 					} else {
 						for (int k = 0; k < curTransElements.Count; k++) {
 							GIElement element2 = curTransElements [k];
+							// The leaf heads its cell's moving pieces (GUtils.getTransedElements); a second move of it
+							// would stop its first, whose end the board waits for.
+							if (element2 == element) continue;
 							element2.MoveToProcess (nextRow, nextCol, time, true);
 						}
 					}

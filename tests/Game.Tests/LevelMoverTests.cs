@@ -37,6 +37,41 @@ public class LevelMoverTests
         Win();
     }
 
+    [Fact]
+    public void LevelSixteensRiverCarriesItsLeavesAndTheDoorTakesPiecesAcross()
+    {
+        Level.Start(16);
+        // A move: the river (row 8, cells 1-6) shifts its leaves one cell on.
+        GIElement leaf = CRMgrGame.Instance.elements[8][2][0];
+        int[] any = Level.FindSwap(3, 3);
+        Level.Swipe(any[0], any[1], any[2], any[3]);
+        Assert.Equal(new[] { 8, 3 }, new[] { leaf.row, leaf.column });
+        Assert.Same(leaf, CRMgrGame.Instance.elements[8][3][0]);
+        // The hammer under the door (column 7): the piece on its entry (3,7) comes out at its exit (5,7).
+        GIElement entry = CRMgrGame.Instance.elements[3][7][0];
+        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
+        GameRun.Tap("Canvas/UIContent/Props/Hammer");
+        Input.SimulateTap(Level.Point(8, 7));
+        Engine.Run(3f);
+        Assert.Equal(new[] { 5, 7 }, new[] { entry.row, entry.column });
+        Win();
+    }
+
+    static string Dump()
+    {
+        var sb = new System.Text.StringBuilder();
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                var l = CRMgrGame.Instance.elements[r][c];
+                sb.Append(l == null ? " " : l.Count == 0 ? "." : l[0].gElement != null ? l[0].gElement.typeIndex.ToString() : l[0].GetType().Name.Substring(3, 1));
+            }
+            sb.Append('\n');
+        }
+        return sb.ToString();
+    }
+
     static void Win()
     {
         Level.WinWithTheLastMove();
