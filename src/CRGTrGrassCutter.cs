@@ -28,15 +28,15 @@ public class CRGTrGrassCutter : GITransfer
 	private void Start()
 	{
 		Vector3 pos = transform.position;
-		// Row and column always start at zero here, and the object is moved to the world origin
-		// whatever its scene position was.
+		// The grid cell is taken from the level position (a cell with no seat beside the board), as
+		// the fist glove does, and the pieces of its colour broken from now on charge it.
 		int r = 0;
 		int c = 0;
-		Vector3 vzero = Vector3.zero;
+		GUtils.CalcIndex(ref pos, out r, out c);
 
 		row = r;
 		column = c;
-		transform.position = vzero;
+		CRMgrGame.Instance.cutters.Add(this);
 
 		setGrassCutterPic ();
 		SetCutterProgress ();
@@ -129,7 +129,7 @@ public class CRGTrGrassCutter : GITransfer
 	public override bool Transfer()
 	{
 		// Fires only when fully charged, and only once, because it is taken out of the cutter list
-		// and the transfer list.
+		// and its count is reset.
 		if(getElemNum >= needEle)
 		{
 			float time = GetGrassCutCanMoveTime();
@@ -146,7 +146,8 @@ public class CRGTrGrassCutter : GITransfer
 				}
 			}
 
-			CRMgrGame.Instance.RemoveTransfer(this);
+			// Left in the transfer list until its destruction (GITransfer.OnDisable): taken out here,
+			// inside CRMgrGame.DoTransfer's loop over that list, the loop read past its end.
 
 			getElemNum = 0;
 

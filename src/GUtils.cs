@@ -598,6 +598,14 @@ public static class GUtils
         if (isCollect)
         {
             CollectElement(elem);
+            // A fist glove of the piece's colour charges (CRMgrGame.WaitUser launches it when full).
+            foreach (CRGFistGlove glove in CRMgrGame.Instance.fistGloveList)
+            {
+                if (elem.gElement != null && glove.colorIndex == elem.gElement.typeIndex)
+                {
+                    glove.CollectElement(0.3f);
+                }
+            }
         }
         if (!isDestroy)
         {

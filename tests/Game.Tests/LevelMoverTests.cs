@@ -57,19 +57,24 @@ public class LevelMoverTests
         Win();
     }
 
-    static string Dump()
+    [Fact]
+    public void LevelNineteensGrassCutterAndFistGloveChargeFromBrokenPiecesAndSweepTheirLines()
     {
-        var sb = new System.Text.StringBuilder();
-        for (int r = 0; r < GData.ROWS; r++)
+        Level.Start(19);
+        CRGTrGrassCutter cutter = Object.FindObjectOfType<CRGTrGrassCutter>();
+        CRGFistGlove glove = Object.FindObjectOfType<CRGFistGlove>();
+        Assert.Equal(new[] { 0, 3 }, new[] { cutter.row, cutter.column });
+        // Matches: broken pieces of colour 0 fly into the cutter, those of colour 1 charge the glove; with five each
+        // sweeps its column and is gone.
+        for (int i = 0; i < 20 && (cutter != null || glove != null); i++)
         {
-            for (int c = 0; c < GData.COLS; c++)
-            {
-                var l = CRMgrGame.Instance.elements[r][c];
-                sb.Append(l == null ? " " : l.Count == 0 ? "." : l[0].gElement != null ? l[0].gElement.typeIndex.ToString() : l[0].GetType().Name.Substring(3, 1));
-            }
-            sb.Append('\n');
+            int[] any = Level.FindSwap(3, 3);
+            Level.Swipe(any[0], any[1], any[2], any[3]);
         }
-        return sb.ToString();
+        Assert.True(cutter == null && glove == null);
+        Assert.Empty(CRMgrGame.Instance.cutters);
+        Assert.Empty(CRMgrGame.Instance.fistGloveList);
+        Win();
     }
 
     static void Win()
