@@ -18,7 +18,8 @@ public class LevelMoverTests
         Input.SimulateTap(Level.Point(leaf.row, leaf.column));
         Engine.Run(3f);
         Assert.Equal(1, got[0]);
-        // The bean flower's beans come out and a match beside one collects it.
+        // The bean flower's beans come out and a match beside one collects it; the line-bomb flower turns into an
+        // active row bomb.
         PlayBeside(4, 6, () => got[1] > 0);
         PlayBeside(6, 4, () => Object.FindObjectsOfType<CRGBombs>().Any(b => b.bombType == BombType.ActHor && b.row == 6 && b.column == 4));
         Win();
