@@ -1000,6 +1000,7 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
 
         if (isVanished)
         {
+            fillRule.DoFillButterFly(elementLayer);
             if (canInsectMove)
             {
                 canInsectMove = false;
@@ -1741,6 +1742,7 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
         {
             fillBombIndex++;
             fillDropIndex++;
+            fillBFIndex++;
             isVanished = false;
             isMoved = false;
         }

@@ -639,7 +639,9 @@ public static class GUtils
 
     private static void CollectElement(GIElement elem)
     {
-        int taskId = elem.GetTaskId();
+        // A ladybird's piece counts for the ladybird's goal, not its colour's.
+        CRGButterfly bird = elem.GetComponent<CRGButterfly>();
+        int taskId = bird != null ? bird.GetTaskId() : elem.GetTaskId();
         int taskIndex = GetTaskIndex(taskId);
         if (taskIndex < 0)
         {
@@ -669,7 +671,7 @@ public static class GUtils
             CRMgrGame.Instance.fairyCollectNum++;
             FairyBallProcess();
         }
-        CRElememtUi ui = FlyToTask(elem.transform.position, elem.GetTaskUiIconId(), elem.collectIndex, taskIndex);
+        CRElememtUi ui = FlyToTask(elem.transform.position, bird != null ? taskId : elem.GetTaskUiIconId(), elem.collectIndex, taskIndex);
         ui.elem = elem;
     }
 
@@ -1620,6 +1622,11 @@ public static class GUtils
             return;
         }
         string[] anims = { "daiji", "teshu", "lianji", "shouji", "shengli", "shibai", "shifang" };
+        // The release plays to its event (FairyReleaseEvent): a combo or idle turn in the meantime does not cut it.
+        if (type != FairyAnimType.Release && BridgeMgr.Instance.SpineBridgeImp.SG_GetAnimName(fairy, 0) == anims[(int)FairyAnimType.Release])
+        {
+            return;
+        }
         BridgeMgr.Instance.SpineBridgeImp.SG_SetAnimation(fairy, 0, anims[(int)type], false);
         BridgeMgr.Instance.SpineBridgeImp.SG_AddAnimation(fairy, 0, anims[0], true, 0f);
     }

@@ -397,7 +397,7 @@ public static class Level
     {
         var cell = CRMgrGame.Instance.elements[row][col];
         CRGElement e = cell != null && cell.Count > 0 ? cell[0].gElement : null;
-        return e != null && e.bombType == BombType.Not ? e.typeIndex : -1;
+        return e != null && e.bombType == BombType.Not && cell[0].vanished ? e.typeIndex : -1;
     }
 
     /// <summary>A swap of two plain neighbours whose longest run afterwards is within [min, max] (max 2: no match).</summary>
