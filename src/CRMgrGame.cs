@@ -995,6 +995,7 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
         if (fairyRelease == true)
         {
             fairyRelease = false;
+            isFairyReleasing = true;
             GUtils.DoFairyAnim(FairyAnimType.Release);
         }
 

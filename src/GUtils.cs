@@ -1652,6 +1652,9 @@ public static class GUtils
                 break;
         }
         game.ChangeRandomElemToBomb(bt);
+        // Touches wait for the release; the hint is looked for again on the changed board.
+        game.isFairyReleasing = false;
+        game.CheckFrozen(true);
         game.fairyCollectTimes++;
         FairyBallProcess();
     }
