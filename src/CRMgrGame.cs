@@ -995,11 +995,13 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
         if (fairyRelease == true)
         {
             fairyRelease = false;
+            isFairyReleasing = true;
             GUtils.DoFairyAnim(FairyAnimType.Release);
         }
 
         if (isVanished)
         {
+            fillRule.DoFillButterFly(elementLayer);
             if (canInsectMove)
             {
                 canInsectMove = false;
@@ -1741,6 +1743,7 @@ public class CRMgrGame : MonoBehaviour, LoadingTransitionDelegate
         {
             fillBombIndex++;
             fillDropIndex++;
+            fillBFIndex++;
             isVanished = false;
             isMoved = false;
         }
