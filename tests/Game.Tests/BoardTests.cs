@@ -180,14 +180,6 @@ public class BoardTests
         Settle();
     }
 
-    static void Won()
-    {
-        Level.WinWithTheLastMove();
-        Engine.Run(8f);
-        Assert.NotNull(Engine.FindByPath("Canvas/UIContent/ShowWinGetCrown(Clone)"));
-        GameRun.NoScriptExceptions();
-    }
-
     [Fact]
     public void BubblesLockTheirPiecesAndPopBesideAMatchAndABoxBlowsOneAfterAMove()
     {
@@ -205,7 +197,7 @@ public class BoardTests
         Paint(7, 1, 0); Paint(7, 2, 0); Paint(6, 3, 0);
         Level.Swipe(6, 3, 7, 3);
         Assert.Equal(4, All().OfType<CRGBubble>().Count());
-        Won();
+        Level.Won();
     }
 
     [Fact]
@@ -217,7 +209,7 @@ public class BoardTests
         Assert.Equal(2, All().OfType<CRGBag>().Count());
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         Assert.Contains(All(), e => e.gElement?.bombType == BombType.Hor);
-        Won();
+        Level.Won();
     }
 
     [Fact]
@@ -234,10 +226,9 @@ public class BoardTests
         Engine.Run(3f);
         Assert.DoesNotContain(All(), e => e.gElement?.bombType == BombType.Plane);
         // After a move the top row drops one of its column's kind.
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Level.Move();
         Assert.Contains(All(), e => e is CRGZhenzi && e.name.EndsWith("(Clone)"));
-        Won();
+        Level.Won();
     }
 
     [Fact]
@@ -254,6 +245,6 @@ public class BoardTests
         Assert.Empty(CRMgrGame.Instance.dwarfList);
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[1]);
         Assert.InRange(CRMrgGameTask.Instance.getTaskElementNumFlag[0], 6, 12);
-        Won();
+        Level.Won();
     }
 }

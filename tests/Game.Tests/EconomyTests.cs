@@ -231,8 +231,7 @@ public class EconomyTests
         int shown = DDJni_Android.InterstitialsShown;
         CRMrgGameTask.Instance.getTaskElementNumFlag[0] = 10;
         CRMrgGameTask.Instance.getTaskElementNum[0] = 10;
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Level.Move();
         Engine.Run(10f);
         GameRun.Tap("Canvas/UIContent/ShowWinGetCrown(Clone)/Continue", 8f);
 

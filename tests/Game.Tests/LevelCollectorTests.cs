@@ -14,14 +14,14 @@ public class LevelCollectorTests
         CRMgrGame game = CRMgrGame.Instance;
         // Two from the start fill, on the spawn seats of row 6; they climb a cell a move.
         Assert.Equal(new[] { 6, 6 }, Rows());
-        Move();
+        Level.Move();
         Assert.Equal(new[] { 5, 5 }, Rows());
         // The first to fly off from row 1 counts for the goal, and a new one comes up on its spawn seat.
-        for (int i = 0; i < 10 && game.getbFlyNum == 0; i++) Move();
+        for (int i = 0; i < 10 && game.getbFlyNum == 0; i++) Level.Move();
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         Assert.Contains(6, Rows());
         // Four flown: the level is won.
-        for (int i = 0; i < 15 && game.GameState == 1; i++) Move();
+        for (int i = 0; i < 15 && game.GameState == 1; i++) Level.Move();
         // The moves left go off as bombs first.
         Engine.Run(16f);
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
@@ -35,16 +35,13 @@ public class LevelCollectorTests
         Level.Start(18);
         CRGDrinkBottle insect = Object.FindObjectsOfType<CRGDrinkBottle>().Single(d => d.dType == DrinkType.Insect);
         Assert.Equal(DrinkType.Apple, CRMgrGame.Instance.elements[5][4][0].GetComponent<CRGDrinkBottle>().dType);
-        Move();
+        Level.Move();
         Assert.Equal(4, insect.row);
 
         // The piece under the apple hammered: it falls onto the exit and is taken there; the refill drops the next fruit.
-        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
-        GameRun.Tap(Ui + "Props/Hammer");
-        Input.SimulateTap(Level.Point(6, 4));
-        Engine.Run(4f);
+        Level.Hammer(6, 4);
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
-        Move();
+        Level.Move();
         Assert.Equal(1, CRMgrGame.Instance.curPearNum);
         Assert.Contains(Object.FindObjectsOfType<CRGDrinkBottle>(), d => d.dType == DrinkType.Pear && d.row > 0);
         // The match beside it broke the insect.
@@ -59,11 +56,11 @@ public class LevelCollectorTests
         CRMgrGame game = CRMgrGame.Instance;
         float empty = game.fairyBallGO.transform.localScale.x;
         // The first move's six goal pieces fill her ball, and her release (on its Spine event) leaves the bomb.
-        Move();
+        Level.Move();
         Assert.Equal(1, game.fairyCollectTimes);
         Assert.Contains(game.elements.SelectMany(r => r).Where(l => l != null && l.Count > 0), l => l[0].gElement != null && l[0].gElement.bombType == BombType.Area);
         // The next move's goal pieces fill it again.
-        Move();
+        Level.Move();
         Assert.True(game.fairyBallGO.transform.localScale.x > empty);
         GameRun.NoScriptExceptions();
     }
@@ -71,11 +68,5 @@ public class LevelCollectorTests
     static int[] Rows()
     {
         return CRMgrGame.Instance.butterflyList.Select(b => b.GetComponent<GIElement>().row).ToArray();
-    }
-
-    static void Move()
-    {
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
     }
 }

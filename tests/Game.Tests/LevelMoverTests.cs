@@ -13,16 +13,13 @@ public class LevelMoverTests
         // Three matches beside the leaf flower: three leaf pieces; the hammer on one counts it.
         PlayBeside(4, 2, () => Pieces().Count(g => g.typeIndex == 6) == 3);
         CRGElement leaf = Pieces().First(g => g.typeIndex == 6);
-        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
-        GameRun.Tap("Canvas/UIContent/Props/Hammer");
-        Input.SimulateTap(Level.Point(leaf.row, leaf.column));
-        Engine.Run(3f);
+        Level.Hammer(leaf.row, leaf.column);
         Assert.Equal(1, got[0]);
         // The bean flower's beans come out and a match beside one collects it; the line-bomb flower turns into an
         // active row bomb.
         PlayBeside(4, 6, () => got[1] > 0);
         PlayBeside(6, 4, () => Object.FindObjectsOfType<CRGBombs>().Any(b => b.bombType == BombType.ActHor && b.row == 6 && b.column == 4));
-        Win();
+        Level.Won();
     }
 
     [Fact]
@@ -35,7 +32,7 @@ public class LevelMoverTests
         PlayBeside(4, 3, () => got[0] > 0);
         PlayBeside(7, 2, () => got[1] > 0);
         PlayBeside(7, 6, () => got[2] > 0);
-        Win();
+        Level.Won();
     }
 
     [Fact]
@@ -44,18 +41,14 @@ public class LevelMoverTests
         Level.Start(16);
         // A move: the river (row 8, cells 1-6) shifts its leaves one cell on.
         GIElement leaf = CRMgrGame.Instance.elements[8][2][0];
-        int[] any = Level.FindSwap(3, 3);
-        Level.Swipe(any[0], any[1], any[2], any[3]);
+        Level.Move();
         Assert.Equal(new[] { 8, 3 }, new[] { leaf.row, leaf.column });
         Assert.Same(leaf, CRMgrGame.Instance.elements[8][3][0]);
         // The hammer under the door (column 7): the piece on its entry (3,7) comes out at its exit (5,7).
         GIElement entry = CRMgrGame.Instance.elements[3][7][0];
-        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
-        GameRun.Tap("Canvas/UIContent/Props/Hammer");
-        Input.SimulateTap(Level.Point(8, 7));
-        Engine.Run(3f);
+        Level.Hammer(8, 7);
         Assert.Equal(new[] { 5, 7 }, new[] { entry.row, entry.column });
-        Win();
+        Level.Won();
     }
 
     [Fact]
@@ -69,21 +62,12 @@ public class LevelMoverTests
         // sweeps its column and is gone.
         for (int i = 0; i < 20 && (cutter != null || glove != null); i++)
         {
-            int[] any = Level.FindSwap(3, 3);
-            Level.Swipe(any[0], any[1], any[2], any[3]);
+            Level.Move();
         }
         Assert.True(cutter == null && glove == null);
         Assert.Empty(CRMgrGame.Instance.cutters);
         Assert.Empty(CRMgrGame.Instance.fistGloveList);
-        Win();
-    }
-
-    static void Win()
-    {
-        Level.WinWithTheLastMove();
-        Engine.Run(20f);
-        Assert.NotNull(Engine.FindByPath("Canvas/UIContent/ShowWinGetCrown(Clone)"));
-        GameRun.NoScriptExceptions();
+        Level.Won();
     }
 
     static System.Collections.Generic.IEnumerable<CRGElement> Pieces()
@@ -98,8 +82,7 @@ public class LevelMoverTests
         {
             if (!MatchBeside(row, col))
             {
-                int[] any = Level.FindSwap(3, 3);
-                Level.Swipe(any[0], any[1], any[2], any[3]);
+                Level.Move();
             }
         }
         Assert.True(done());

@@ -78,8 +78,7 @@ public class LevelTests
         Assert.Equal(before, Level.Colour(miss[0], miss[1]));
         Assert.Equal("20", Text("Top/Moves"));
 
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Level.Move();
         Assert.Equal("19", Text("Top/Moves"));
         Assert.True(CRMgrGame.Instance.gameScore > 0);
         Assert.All(Cells(), e => Assert.NotNull(e));
@@ -177,8 +176,7 @@ public class LevelTests
         // The goal (ten pieces of colour 0) is met but for what the next match brings.
         CRMrgGameTask.Instance.getTaskElementNumFlag[0] = 10;
         CRMrgGameTask.Instance.getTaskElementNum[0] = 10;
-        int[] hit = Level.FindSwap(3, 3);
-        Level.Swipe(hit[0], hit[1], hit[2], hit[3]);
+        Level.Move();
         Engine.Run(10f);
         // The end panel's stars fall in (their animation's last event shows its Close).
         GameRun.Tap(Ui + "ShowWinGetCrown(Clone)/Continue", 8f);
@@ -370,12 +368,12 @@ public class LevelTests
         // A biscuit is not swapped.
         Level.Swipe(6, 2, 5, 2);
         Assert.Equal("20", Text("Top/Moves"));
-        Hammer(6, 2);
+        Level.Hammer(6, 2);
         Assert.Equal(1, row6[0].life);
         // The question biscuit leaves a row bomb: its blast breaks the hit biscuit (goal 16) and the white ones (34).
-        Hammer(6, 4);
+        Level.Hammer(6, 4);
         Assert.Equal(new[] { 1, 2 }, CRMrgGameTask.Instance.getTaskElementNumFlag.Take(2));
-        WinAndCheck();
+        Level.Won();
     }
 
     [Fact]
@@ -387,12 +385,12 @@ public class LevelTests
         // Its piece is not swapped (here it would line up with the two to its right).
         Level.Swipe(4, 5, 3, 5);
         Assert.Equal("22", Text("Top/Moves"));
-        Hammer(4, 3);
-        Hammer(7, 2);
+        Level.Hammer(4, 3);
+        Level.Hammer(7, 2);
         // The ice broken (goal 23) and the cheese's first of two lives (9).
         Assert.Equal(new[] { 1, 1 }, CRMrgGameTask.Instance.getTaskElementNumFlag.Take(2));
         Assert.True(Level.Colour(4, 3) >= 0 && cheese.life == 1);
-        WinAndCheck();
+        Level.Won();
     }
 
     [Fact]
@@ -405,13 +403,13 @@ public class LevelTests
         Level.Swipe(6, 1, 5, 1);
         Assert.Equal("25", Text("Top/Moves"));
         // Two lives: the second hit shows the piece.
-        Hammer(6, 1);
+        Level.Hammer(6, 1);
         Assert.IsType<CRGWoodIceSoil>(Top(6, 1));
-        Hammer(6, 1);
+        Level.Hammer(6, 1);
         Assert.Equal(Vector3.one, hidden.transform.localScale);
-        Hammer(6, 3);
+        Level.Hammer(6, 3);
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
-        WinAndCheck();
+        Level.Won();
     }
 
     [Fact]
@@ -424,41 +422,24 @@ public class LevelTests
         Level.Swipe(6, 2, 6, 3);
         Level.Swipe(8, 4, 8, 3);
         Assert.Equal("25", Text("Top/Moves"));
-        Hammer(3, 3);
+        Level.Hammer(3, 3);
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         // A four in row 3 makes a row bomb over the wall; set off, it breaks the other chain and wears the wall's top edge.
         int[] four = Level.FindSwap(4, 4);
         Level.Swipe(four[0], four[1], four[2], four[3]);
-        Hammer(3, 2);
+        Level.Hammer(3, 2);
         Assert.Equal(2, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         Assert.Equal(1, CRMgrGame.Instance.elements[4][2].Select(e => e.GetComponent<CRGWall>()).Single(w => w != null).lifes[0]);
         // A piece moved onto a leaf matches there; the leaf stays.
         Level.Swipe(4, 7, 5, 7);
         Assert.Equal("24", Text("Top/Moves"));
         Assert.IsType<CRGLeaf>(Top(5, 7));
-        WinAndCheck();
-    }
-
-    static void Hammer(int row, int col)
-    {
-        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
-        GameRun.Tap(Ui + "Props/Hammer");
-        Input.SimulateTap(Level.Point(row, col));
-        Engine.Run(4f);
+        Level.Won();
     }
 
     static GIElement Top(int row, int col)
     {
         return CRMgrGame.Instance.elements[row][col].FirstOrDefault();
-    }
-
-    /// <summary>The goals met but for the last move's match: the level is won, with no script exception on the way.</summary>
-    static void WinAndCheck()
-    {
-        Level.WinWithTheLastMove();
-        Engine.Run(8f);
-        Assert.NotNull(Engine.FindByPath(Ui + "ShowWinGetCrown(Clone)"));
-        GameRun.NoScriptExceptions();
     }
 
     static string PathOf(Transform t)
@@ -548,13 +529,37 @@ public static class Level
         SpendLastMove();
     }
 
+    /// <summary>The goals met but for the last move's match: the level is won, with no script exception on the way.</summary>
+    public static void Won()
+    {
+        WinWithTheLastMove();
+        Engine.Run(20f);
+        Assert.NotNull(Engine.FindByPath("Canvas/UIContent/ShowWinGetCrown(Clone)"));
+        GameRun.NoScriptExceptions();
+    }
+
     /// <summary>Plays the last move (a plain match) with the goal unmet, so the moves run out.</summary>
     public static void SpendLastMove()
     {
         CRMrgGameTask.Instance.totleCount = 1;
+        Move();
+        Engine.Run(2f);
+    }
+
+    /// <summary>A plain match of three.</summary>
+    public static void Move()
+    {
         int[] hit = FindSwap(3, 3);
         Swipe(hit[0], hit[1], hit[2], hit[3]);
-        Engine.Run(2f);
+    }
+
+    /// <summary>The in-level hammer, given free, on (row, col).</summary>
+    public static void Hammer(int row, int col)
+    {
+        SaUiRewardMgr.Current.SetCountByPropId(BrPropId.GHammer, 1);
+        GameRun.Tap("Canvas/UIContent/Props/Hammer");
+        Input.SimulateTap(Point(row, col));
+        Engine.Run(4f);
     }
 
     public static int Colour(int row, int col)
