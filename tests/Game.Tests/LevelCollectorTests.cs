@@ -58,7 +58,7 @@ public class LevelCollectorTests
         // The first move's six goal pieces fill her ball, and her release (on its Spine event) leaves the bomb.
         Level.Move();
         Assert.Equal(1, game.fairyCollectTimes);
-        Assert.Contains(game.elements.SelectMany(r => r).Where(l => l != null && l.Count > 0), l => l[0].gElement != null && l[0].gElement.bombType == BombType.Area);
+        Assert.Contains(Level.Cells(), e => e?.gElement != null && e.gElement.bombType == BombType.Area);
         // The next move's goal pieces fill it again.
         Level.Move();
         Assert.True(game.fairyBallGO.transform.localScale.x > empty);

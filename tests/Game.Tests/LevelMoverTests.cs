@@ -91,31 +91,10 @@ public class LevelMoverTests
     /// <summary>Swipes two pieces when that lines up three or more with one of them beside (row, col).</summary>
     static bool MatchBeside(int row, int col)
     {
-        int[,] b = new int[GData.ROWS, GData.COLS];
-        for (int r = 0; r < GData.ROWS; r++)
-        {
-            for (int c = 0; c < GData.COLS; c++) b[r, c] = Colour(r, c);
-        }
-        for (int r = 0; r < GData.ROWS; r++)
-        {
-            for (int c = 0; c < GData.COLS; c++)
-            {
-                foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
-                {
-                    int r2 = r + d[0], c2 = c + d[1];
-                    if (Colour(r, c) < 0 || Colour(r2, c2) < 0) continue;
-                    (b[r, c], b[r2, c2]) = (b[r2, c2], b[r, c]);
-                    bool beside = Beside(b, r, c, row, col) || Beside(b, r2, c2, row, col);
-                    (b[r, c], b[r2, c2]) = (b[r2, c2], b[r, c]);
-                    if (beside)
-                    {
-                        Level.Swipe(r, c, r2, c2);
-                        return true;
-                    }
-                }
-            }
-        }
-        return false;
+        int[] swap = Level.FindSwap((b, r, c, r2, c2) => Beside(b, r, c, row, col) || Beside(b, r2, c2, row, col));
+        if (swap == null) return false;
+        Level.Swipe(swap[0], swap[1], swap[2], swap[3]);
+        return true;
     }
 
     /// <summary>Whether the run of three or more through (r, c) in a row or a column has a cell beside (row, col).</summary>
@@ -137,10 +116,5 @@ public class LevelMoverTests
     static bool Same(int[,] b, int r, int c, int r2, int c2)
     {
         return r2 >= 0 && c2 >= 0 && r2 < GData.ROWS && c2 < GData.COLS && b[r2, c2] == b[r, c];
-    }
-
-    static int Colour(int r, int c)
-    {
-        return r < 0 || c < 0 || r >= GData.ROWS || c >= GData.COLS ? -1 : Level.Colour(r, c);
     }
 }

@@ -25,7 +25,7 @@ public class LevelTests
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage");
         Assert.Equal(1, CRMgrGame.Instance.GameState);
         Assert.Equal(20, CRMrgGameTask.Instance.totleCount);
-        Assert.All(Cells(), e => Assert.NotNull(e));
+        Assert.All(Level.Cells(), e => Assert.NotNull(e));
     }
 
     [Fact]
@@ -45,7 +45,7 @@ public class LevelTests
         Assert.Equal(0, SaUiRewardMgr.Current.getCountByPropId(BrPropId.WinningCarPack1));
         // The pack's small bomb lands on the board.
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
-        Assert.Contains(Cells(), e => e?.gElement != null && e.gElement.bombType == BombType.Squib);
+        Assert.Contains(Level.Cells(), e => e?.gElement != null && e.gElement.bombType == BombType.Squib);
     }
 
     [Fact]
@@ -65,7 +65,7 @@ public class LevelTests
         Assert.Equal(ads + 1, DDJni_Android.InterstitialsShown);
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
-        Assert.Contains(Cells(), e => e?.gElement != null && e.gElement.bombType != BombType.Not);
+        Assert.Contains(Level.Cells(), e => e?.gElement != null && e.gElement.bombType != BombType.Not);
     }
 
     [Fact]
@@ -81,7 +81,7 @@ public class LevelTests
         Level.Move();
         Assert.Equal("19", Text("Top/Moves"));
         Assert.True(CRMgrGame.Instance.gameScore > 0);
-        Assert.All(Cells(), e => Assert.NotNull(e));
+        Assert.All(Level.Cells(), e => Assert.NotNull(e));
         Assert.True(CRMgrGame.Instance.bPaused);
     }
 
@@ -91,7 +91,7 @@ public class LevelTests
         Level.Start(1);
         int[] four = Level.FindSwap(4, 4);
         Level.Swipe(four[0], four[1], four[2], four[3]);
-        CRGElement bomb = Cells().Select(e => e?.gElement).First(g => g != null && (g.bombType == BombType.Hor || g.bombType == BombType.Ver));
+        CRGElement bomb = Level.Cells().Select(e => e?.gElement).First(g => g != null && (g.bombType == BombType.Hor || g.bombType == BombType.Ver));
         int score = CRMgrGame.Instance.gameScore;
 
         // Set off with the hammer.
@@ -101,7 +101,7 @@ public class LevelTests
         Engine.Run(5f);
         Assert.False(((CRGBombs)bomb).isbombing);
         Assert.True(CRMgrGame.Instance.gameScore >= score + 200);
-        Assert.All(Cells(), e => Assert.NotNull(e));
+        Assert.All(Level.Cells(), e => Assert.NotNull(e));
     }
 
     [Fact]
@@ -204,7 +204,7 @@ public class LevelTests
         GameRun.Tap(Ui + "GameStartTargetPanel(Clone)/BgImage", 3f);
         Assert.Equal("22", Text("Top/Moves"));
         Assert.Equal("12", Text("Top/TaskBg/Task2/Num"));
-        Assert.All(Cells(), e => Assert.NotNull(e));
+        Assert.All(Level.Cells(), e => Assert.NotNull(e));
 
         Level.WinWithTheLastMove();
         Engine.Run(8f);
@@ -234,7 +234,7 @@ public class LevelTests
             Level.Enter(level);
             Assert.Equal(1, CRMgrGame.Instance.GameState);
             Assert.True(CRMrgGameTask.Instance.totleCount > 0);
-            Assert.All(Cells(), e => Assert.NotNull(e));
+            Assert.All(Level.Cells(), e => Assert.NotNull(e));
         }
 
         // The last button (996) stands for levels to come: winning 995 brings up its pop-up on the map.
@@ -346,17 +346,6 @@ public class LevelTests
     static string Music()
     {
         return Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<AudioSource>()).Single(a => a.loop && a.isPlaying).clip.name;
-    }
-
-    static System.Collections.Generic.IEnumerable<GIElement> Cells()
-    {
-        for (int r = 0; r < GData.ROWS; r++)
-        {
-            for (int c = 0; c < GData.COLS; c++)
-            {
-                if (CRMgrGame.Instance.seats[r][c] != null) yield return CRMgrGame.Instance.elements[r][c].FirstOrDefault();
-            }
-        }
     }
 
     [Fact]
@@ -499,6 +488,18 @@ public static class Level
         if (Engine.FindByPath("Canvas/UIContent/CrownRanking(Clone)") != null) GameRun.Tap("Canvas/UIContent/CrownRanking(Clone)/Bg/OK", 3f);
     }
 
+    /// <summary>The top of each cell with a seat (null where it is empty).</summary>
+    public static System.Collections.Generic.IEnumerable<GIElement> Cells()
+    {
+        for (int r = 0; r < GData.ROWS; r++)
+        {
+            for (int c = 0; c < GData.COLS; c++)
+            {
+                if (CRMgrGame.Instance.seats[r][c] != null) yield return CRMgrGame.Instance.elements[r][c].FirstOrDefault();
+            }
+        }
+    }
+
     public static Vector2 Point(int row, int col)
     {
         return Camera.main.WorldToScreenPoint(CRMgrGame.Instance.basePostion[row, col]);
@@ -572,6 +573,18 @@ public static class Level
     /// <summary>A swap of two plain neighbours whose longest run afterwards is within [min, max] (max 2: no match).</summary>
     public static int[] FindSwap(int min, int max)
     {
+        int[] swap = FindSwap((b, r, c, r2, c2) =>
+        {
+            int run = System.Math.Max(Run(b, r, c), Run(b, r2, c2));
+            return run >= min && run <= max;
+        });
+        if (swap == null) Assert.Fail("no swap making a run of " + min + " to " + max);
+        return swap;
+    }
+
+    /// <summary>The first swap of two plain neighbours (r, c) and (r2, c2) for which ok holds on the colours after it, or null.</summary>
+    public static int[] FindSwap(System.Func<int[,], int, int, int, int, bool> ok)
+    {
         for (int r = 0; r < GData.ROWS; r++)
         {
             for (int c = 0; c < GData.COLS; c++)
@@ -582,12 +595,10 @@ public static class Level
                     if (r2 >= GData.ROWS || c2 >= GData.COLS || Colour(r, c) < 0 || Colour(r2, c2) < 0) continue;
                     int[,] b = Board();
                     int t = b[r, c]; b[r, c] = b[r2, c2]; b[r2, c2] = t;
-                    int run = System.Math.Max(Run(b, r, c), Run(b, r2, c2));
-                    if (run >= min && run <= max) return new[] { r, c, r2, c2 };
+                    if (ok(b, r, c, r2, c2)) return new[] { r, c, r2, c2 };
                 }
             }
         }
-        Assert.Fail("no swap making a run of " + min + " to " + max);
         return null;
     }
 
