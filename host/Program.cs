@@ -180,8 +180,9 @@ static class Program
 
     /// <summary>
     /// The level's cells from top to bottom: the colour of a piece (0-6), with its bomb kind
-    /// (H row, V column, A area, R rainbow...); other kinds by their letter, and a kind under the
-    /// top one (a meadow, wall or water under a piece) by its letter after it; '.' an empty cell, ' ' no cell.
+    /// (H row, V column, A area, R rainbow...); other kinds by their letter, the piece under a chain or
+    /// ice after its letter, and a kind under the top one (a meadow, wall or water under a piece) by its
+    /// letter after it; '.' an empty cell, ' ' no cell.
     /// </summary>
     static void PrintBoard(CRMgrGame game, StringBuilder sb)
     {
@@ -194,6 +195,9 @@ static class Program
             {
                 List<GIElement> cell = game.seats[r][c] != null ? game.elements[r][c] : null;
                 string s = cell == null ? "" : cell.Count == 0 || cell[0] == null ? "." : CellText(cell[0]);
+                // A chain or ice is followed by the piece under it, which its lines take (C2).
+                GIElement under = cell != null && (cell.FirstOrDefault() is CRGChain || cell.FirstOrDefault() is CRGWoodIceSoil { type: 1 }) ? cell[0].GetMoveElement() : null;
+                if (under != null) s += CellText(under);
                 if (cell != null && cell.Count > 1 && cell[cell.Count - 1].gElement == null) s += Letter(cell[cell.Count - 1]);
                 line.Append(s.PadRight(4));
             }
@@ -228,7 +232,7 @@ static class Program
             case CRGChain: return "C";
             case CRGLeaf: return "L";
             case CRGWall: return "E";
-            case CRGWater: return "R";
+            case CRGWater: return "w";
             case CRGBubble: return "B";
             case CRGBubbleBox: return "O";
             case CRGBag: return "G";

@@ -101,14 +101,14 @@ public class GIVanish : GIPriority
                 }
             }
             // Also marks the board as vanished and due for analysis.
-            GUtils.VanishChainProcess(group, false, false);
+            GUtils.VanishChainProcess(group.ConvertAll(GMapAnalysis.GetCover), false, false);
         }
         return true;
     }
 
     /// <summary>
     /// The new bomb appears where the player's swap ended when that piece is in the group, else in
-    /// the middle of the group.
+    /// the middle of the group (or on its first uncovered piece).
     /// </summary>
     private GIElement GetBombPlace(List<GIElement> group, GIElement touch, GIElement touchTo)
     {
@@ -120,6 +120,8 @@ public class GIVanish : GIPriority
         {
             return touchTo;
         }
-        return group[group.Count / 2];
+        // Not on a piece under a chain or ice, which stays.
+        GIElement middle = group[group.Count / 2];
+        return GMapAnalysis.GetCover(middle) == middle ? middle : group.Find(e => GMapAnalysis.GetCover(e) == e);
     }
 }

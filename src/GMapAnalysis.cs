@@ -21,9 +21,10 @@ public class GMapAnalysis
     private List<bool> lastRunIsRow = new List<bool>();
 
     /// <summary>
-    /// The piece at the top of a cell that can take part in a line, or null. Only plain pieces and
-    /// coloured passive bombs match, and never while they move; pieces flying to their cells in a
-    /// shuffle (isBrokenFrozen) already count there, so the shuffle can test its swaps.
+    /// The piece at the top of a cell, or under its chain or ice, that can take part in a line, or
+    /// null. Only plain pieces and coloured passive bombs match, and never while they move; pieces
+    /// flying to their cells in a shuffle (isBrokenFrozen) already count there, so the shuffle can
+    /// test its swaps.
     /// </summary>
     public static GIElement GetMatchElement(int row, int column)
     {
@@ -36,7 +37,8 @@ public class GMapAnalysis
         {
             return null;
         }
-        GIElement elem = list[0].GetVanishElement();
+        // Under a chain or ice the piece lines up; the line's clear hits its cover (GetCover).
+        GIElement elem = IsCover(list[0]) ? list[0].GetMoveElement() : list[0].GetVanishElement();
         if (elem == null || elem.gElement == null || elem.isLogicLock)
         {
             return null;
@@ -46,6 +48,22 @@ public class GMapAnalysis
             return null;
         }
         return elem;
+    }
+
+    static bool IsCover(GIElement top)
+    {
+        CRGWoodIceSoil ice = top.GetComponent<CRGWoodIceSoil>();
+        return top.GetComponent<CRGChain>() != null || (ice != null && ice.type == 1);
+    }
+
+    /// <summary>
+    /// The chain or ice over a lined-up piece, which the line's clear hits in the piece's place as the
+    /// rainbow does (CRGBombs); else the piece.
+    /// </summary>
+    public static GIElement GetCover(GIElement elem)
+    {
+        GIElement top = CRMgrGame.Instance.elements[elem.row][elem.column][0];
+        return top != elem && IsCover(top) ? top : elem;
     }
 
     public void DoAnalysis(int num)

@@ -402,28 +402,69 @@ public class LevelTests
     }
 
     [Fact]
-    public void LevelNinesChainAndWallsRefuseSwipesABombWearsAWallEdgeAndALeafCarriesAPiece()
+    public void LevelNinesChainAndWallsRefuseSwipesABombWearsAWallEdgeAndALeafTakesNoPiece()
     {
         Level.Start(9);
-        Assert.True(Top(3, 3) is CRGChain && Top(5, 7) is CRGLeaf && Top(8, 4) is CRGWall);
-        // Each would match, but from a chained piece and across a wall's edge (and from a wall alone) it is refused.
+        Assert.True(Top(3, 3) is CRGChain && Top(8, 7) is CRGLeaf);
+        // The first two would match, but from a chained piece and across a wall's edge they are refused; a leaf takes no piece.
         Level.Swipe(3, 5, 4, 5);
-        Level.Swipe(6, 2, 6, 3);
-        Level.Swipe(8, 4, 8, 3);
+        Level.Swipe(6, 3, 6, 4);
+        Level.Swipe(8, 6, 8, 7);
         Assert.Equal("25", Text("Top/Moves"));
+        Assert.IsType<CRGLeaf>(Top(8, 7));
         Level.Hammer(3, 3);
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
-        // A four in row 3 makes a row bomb over the wall; set off, it breaks the other chain and wears the wall's top edge.
-        int[] four = Level.FindSwap(4, 4);
-        Level.Swipe(four[0], four[1], four[2], four[3]);
-        Level.Hammer(3, 2);
-        Assert.Equal(2, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
-        Assert.Equal(1, CRMgrGame.Instance.elements[4][2].Select(e => e.GetComponent<CRGWall>()).Single(w => w != null).lifes[0]);
-        // A piece moved onto a leaf matches there; the leaf stays.
-        Level.Swipe(4, 7, 5, 7);
-        Assert.Equal("24", Text("Top/Moves"));
-        Assert.IsType<CRGLeaf>(Top(5, 7));
+        // A four in row 4 makes a row bomb; its blast leaves a column bomb beside the wall of 4 3, which set off wears the wall's right edge.
+        Level.Swipe(5, 5, 4, 5);
+        Level.Hammer(4, 5);
+        Level.Hammer(4, 4);
+        Assert.Equal(1, CRMgrGame.Instance.elements[4][3].Select(e => e.GetComponent<CRGWall>()).Single(w => w != null).lifes[3]);
         Level.Won();
+    }
+
+    [Fact]
+    public void APieceUnderAChainOrIceLinesUpAndTheLineBreaksItsCoverInItsPlace()
+    {
+        // Level 9's chain at 3 3 (goal 25) and level 7's ice at 4 4 (goal 23), with the moves each level starts with.
+        foreach (int[] t in new[] { new[] { 9, 3, 3, 25 }, new[] { 7, 4, 4, 22 } })
+        {
+            Level.Start(t[0]);
+            GIElement cover = Top(t[1], t[2]), piece = cover.GetMoveElement();
+            int[] swap = Level.FindSwap((b, r, c, r2, c2) =>
+            {
+                b[t[1], t[2]] = piece.gElement.typeIndex;
+                return Level.Run(b, t[1], t[2]) == 3;
+            });
+            Level.Swipe(swap[0], swap[1], swap[2], swap[3]);
+            Assert.Equal((t[3] - 1).ToString(), Text("Top/Moves"));
+            // The cover broken and counted (a cascade may line up the others); its piece still on the board.
+            Assert.DoesNotContain(cover, CRMgrGame.Instance.elements[t[1]][t[2]]);
+            Assert.True(CRMrgGameTask.Instance.getTaskElementNumFlag[0] >= 1);
+            Assert.Contains(piece, Level.Cells());
+        }
+    }
+
+    [Fact]
+    public void LevelNinePlayedOutByLinesLeavesNoCellEmpty()
+    {
+        Level.Start(9);
+        for (int move = 0; move < 25 && CRMgrGame.Instance.GameState == 1; move++)
+        {
+            int[] swap = Level.FindSwap((b, r, c, r2, c2) =>
+                GUtils.GetWallInPath(r, c, r2, c2, out GSeatPass side) == null && System.Math.Max(Level.Run(b, r, c), Level.Run(b, r2, c2)) >= 3);
+            Level.Swipe(swap[0], swap[1], swap[2], swap[3]);
+            Engine.Run(6f);
+            // Every cell but a leaf's holds a piece.
+            for (int r = 0; r < GData.ROWS; r++)
+            {
+                for (int c = 0; c < GData.COLS; c++)
+                {
+                    if (CRMgrGame.Instance.seats[r][c] != null) Assert.Contains(CRMgrGame.Instance.elements[r][c], e => e.gElement != null || e is CRGLeaf);
+                }
+            }
+        }
+        // Played out: won or lost.
+        Assert.NotEqual(1, CRMgrGame.Instance.GameState);
     }
 
     static GIElement Top(int row, int col)
@@ -612,7 +653,7 @@ public static class Level
         return b;
     }
 
-    static int Run(int[,] b, int r, int c)
+    public static int Run(int[,] b, int r, int c)
     {
         int best = 0;
         foreach (int[] d in new[] { new[] { 0, 1 }, new[] { 1, 0 } })
