@@ -196,7 +196,7 @@ static class Program
                 List<GIElement> cell = game.seats[r][c] != null ? game.elements[r][c] : null;
                 string s = cell == null ? "" : cell.Count == 0 || cell[0] == null ? "." : CellText(cell[0]);
                 // A chain or ice is followed by the piece under it, which its lines take (C2).
-                GIElement under = cell != null && (cell.FirstOrDefault() is CRGChain || cell.FirstOrDefault() is CRGWoodIceSoil { type: 1 }) ? cell[0].GetMoveElement() : null;
+                GIElement under = cell != null && cell.Count > 0 && GMapAnalysis.IsCover(cell[0]) ? cell[0].GetMoveElement() : null;
                 if (under != null) s += CellText(under);
                 if (cell != null && cell.Count > 1 && cell[cell.Count - 1].gElement == null) s += Letter(cell[cell.Count - 1]);
                 line.Append(s.PadRight(4));

@@ -50,7 +50,8 @@ public class GMapAnalysis
         return elem;
     }
 
-    static bool IsCover(GIElement top)
+    /// <summary>A chain or ice (CRGWoodIceSoil type 1): a cover whose piece lines up.</summary>
+    public static bool IsCover(GIElement top)
     {
         CRGWoodIceSoil ice = top.GetComponent<CRGWoodIceSoil>();
         return top.GetComponent<CRGChain>() != null || (ice != null && ice.type == 1);

@@ -455,13 +455,7 @@ public class LevelTests
             Level.Swipe(swap[0], swap[1], swap[2], swap[3]);
             Engine.Run(6f);
             // Every cell but a leaf's holds a piece.
-            for (int r = 0; r < GData.ROWS; r++)
-            {
-                for (int c = 0; c < GData.COLS; c++)
-                {
-                    if (CRMgrGame.Instance.seats[r][c] != null) Assert.Contains(CRMgrGame.Instance.elements[r][c], e => e.gElement != null || e is CRGLeaf);
-                }
-            }
+            Assert.All(Level.Cells(), e => Assert.True(e is CRGLeaf || (e != null && CRMgrGame.Instance.elements[e.row][e.column].Exists(x => x.gElement != null))));
         }
         // Played out: won or lost.
         Assert.NotEqual(1, CRMgrGame.Instance.GameState);
