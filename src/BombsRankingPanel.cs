@@ -293,7 +293,7 @@ public class BombsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
 		int n2 = Mathf.CeilToInt(tbHeight/cellHeight);
 		if(n2==n1)
 		{	
-			bottomY = tbHeight + (selfIndex-n2)*cellHeight;
+			bottomY = (selfIndex + 1) * cellHeight - tbHeight;
 		}
 		else
 		{
@@ -645,6 +645,7 @@ public class BombsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
 			else
 			{
 				GetSelfCell(up).gameObject.SetActive(true);
+				cellSelf.SetData(ref ranksData[selfIndex], 300);
 			}
 		}
 		else if( (!up&&(pos.y<topY || Mathf.Abs(pos.y-topY)<1f)) || (up&&pos.y>bottomY) )
