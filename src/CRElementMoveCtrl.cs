@@ -118,6 +118,7 @@ public class CRElementMoveCtrl : MonoBehaviour
             if (_y <= toPos.y)
             {
                 ResetPos = new Vector3(toPos.x, toPos.y, transForm.position.z);
+                transForm.position = ResetPos;
                 isInTheEnd = true;
             }
 
