@@ -991,7 +991,10 @@ public class CRGFillRand : GIFill
                         // The piece already in the cell is broken before the ladybug takes its
                         // place. The weighted index is also used to pick the prefab, so it must be
                         // below butterflyP.Length.
-                        eList[0].BrokeEffectProcess(eList[0]);
+                        if (eList.Count > 0)
+                        {
+                            eList[0].BrokeEffectProcess(eList[0]);
+                        }
                         int ranIndex = CreateElementIndex(false);
                         GameObject clone = GUtils.CreateElememtBasePerFabs(parent, butterflyP[ranIndex], ranIndex, row, column);
                         CRGButterfly belm = clone.GetComponent<CRGButterfly>();
