@@ -72,7 +72,7 @@ public class ConnectFbSuccessPanel : SaDialog
         UIUserDatasMgr.SetCoin(oldCoinNum, true, false);
         UIUserDatasMgr.SetCoin(oldCoinNum + 500, true,true);
         Vector3 pos = new Vector3(0, 0, 0);
-        mapTop = TaskMapPanel.Current.gameObject;
+        mapTop = TaskMapPanel.Current != null ? TaskMapPanel.Current.gameObject : null;
         // With no task map, the shared top bar is shown only long enough to give the flying coins
         // a target, and afterMoveAnimation hides it again.
         if (mapTop == null)
