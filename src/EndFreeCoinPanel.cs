@@ -34,6 +34,7 @@ public class EndFreeCoinPanel : SaDialog
     // If no ad result comes back within 2 seconds, the button is enabled again; a result cancels
     // this timer.
     this.Invoke("OpenVideoButton", 2f);
+    SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
     SaAdManagers.GetInstance().eventVideoAdResult += new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
   }
 
