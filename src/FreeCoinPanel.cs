@@ -46,6 +46,7 @@ public class FreeCoinPanel : SaDialog
     this.videoButton.interactable = false;
     // If no ad result comes back within 2 seconds, the button is enabled again.
     this.Invoke("OpenVideoButton", 2f);
+    SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
     SaAdManagers.GetInstance().eventVideoAdResult += new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
   }
 

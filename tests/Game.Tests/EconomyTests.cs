@@ -205,6 +205,8 @@ public class EconomyTests
         ReachLevel(12);
         GameRun.Tap("Canvas/RightBar/WatchVideo(Clone)");
         int cap = SaGameConfig.GetVideoDailyNums();
+        // The button comes back before the ad's result; a second tap still counts and pays one video.
+        GameRun.Tap(Dialogs + "FreeCoinPanel(Clone)/Bg/Video", 2.2f);
         for (int i = 1; i <= cap; i++)
         {
             int coins = Coins;
