@@ -91,9 +91,8 @@ public class FullScreenListAnimation : MonoBehaviour
     void playEnterSound()
     {
         SaSFX.Current.PlayBubbleSound();
-        // With no visible cells, index never equals -1, so the sound repeats until the object is
-        // destroyed.
-        if (index == useCells.Count - 1)
+        // With no visible cells, the first sound also stops the repeating.
+        if (index >= useCells.Count - 1)
         {
             CancelInvoke();
 
