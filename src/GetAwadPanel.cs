@@ -13,6 +13,7 @@ public class GetAwadPanel : MonoBehaviour
   public GameObject awadImage;
   public GameObject awadText;
   public SkeletonDataAsset[] spineAsset;
+  private Vector3 awadStartPos;
 
   private void Start()
   {
@@ -47,14 +48,14 @@ public class GetAwadPanel : MonoBehaviour
     // done.
     if (!(e.data.name == "out"))
       return;
+    this.awadStartPos = this.awadImage.transform.localPosition;
     iTween.ValueTo(this.gameObject, iTween.Hash((object) "from", (object) 0, (object) "to", (object) 1, (object) "onupdatetarget", (object) this.gameObject, (object) "onupdate", (object) "ImageChange", (object) "easeType", (object) "easeOutSine", (object) "time", (object) 0.2f, (object) "oncomplete", (object) "ShowButton"));
   }
 
   private void ImageChange(float t)
   {
-    // Reads the world position but writes localPosition, so each tween step places the image
-    // relative to its current position.
-    Vector3 position = this.awadImage.transform.position;
+    // Places the image relative to the local position it had when the reveal started.
+    Vector3 position = this.awadStartPos;
     this.awadImage.transform.localPosition = new Vector3(position.x, Mathf.Lerp(position.y, position.y + 40f, t), position.z);
     float num = Mathf.Lerp(0.0f, 1f, t);
     Color color1 = this.awadImage.transform.GetComponent<Image>().color;
