@@ -128,6 +128,7 @@ public class GetChestPanel : MonoBehaviour
     }
     public void SureLevelUp()
     {
+        claimButton.GetComponent<Button>().onClick.RemoveListener(SureLevelUp);
         Animator levelUpAni = levelUp.GetComponent<Animator>();
         levelUpAni.enabled = false;
         iTween.ValueTo(gameObject, iTween.Hash("from", 1, "to", 0, "onupdatetarget", gameObject, "onupdate", "LevelUpUIAppear", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "DisLevelUpShowBox"));

@@ -92,7 +92,10 @@ public class PetTests
         // The first level-up starts the prize wheel's countdown.
         Assert.Equal(1, UITaskPetPrizes.Current.GetTaskStep());
 
+        // A second tap while the first one's tween runs opens no second chest.
+        GameRun.Tap(chest + "Claim", 0.05f);
         GameRun.Tap(chest + "Claim", 3f);
+        Assert.Single(Engine.FindByPath(Scene + "GetChestPanel(Clone)").transform.Cast<Transform>(), c => c.name.EndsWith("(Clone)"));
         GameRun.Tap(chest + "Claim", 3f);
         // The first chest's booster comes without a video.
         GameRun.Tap(chest + "Video", 4f);
