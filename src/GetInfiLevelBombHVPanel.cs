@@ -15,6 +15,8 @@ public class GetInfiLevelBombHVPanel : MonoBehaviour {
 	public GameObject boxSpine;
 
 	private bool isFirst;
+	private bool isClaimed;
+	private Vector3 imageStartPos;
 
 	void Start () {
 		// The delay gives the object a frame or so to be set up before the animation starts and
@@ -45,14 +47,14 @@ public class GetInfiLevelBombHVPanel : MonoBehaviour {
 
 	private void AniEvent (TrackEntry trackIndex, Spine.Event e) {
 		if (e.Data.Name == "out") {
+			imageStartPos = boxSpine.transform.Find("Image").localPosition;
 			iTween.ValueTo (gameObject, iTween.Hash ("from", 0 , "to", 1 ,"onupdatetarget" , gameObject, "onupdate", "ImageChange", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "ShowButton"));
 		}
 	}
 	
 	void ImageChange (float t) {
-		Vector3 pos = boxSpine.transform.Find("Image").position;
-		// A world-space y is mixed with localPosition here; the result depends on the parent
-		// transform.
+		Vector3 pos = imageStartPos;
+		// The rise is measured in local space from the position recorded when the tween started.
 		float y = Mathf.Lerp(pos.y, pos.y + 100f, t);
 		boxSpine.transform.Find("Image").localPosition = new Vector3(pos.x, y, pos.z);
 
@@ -74,6 +76,10 @@ public class GetInfiLevelBombHVPanel : MonoBehaviour {
 	}
 
 	public void Claim () {
+		if (isClaimed) {
+			return;
+		}
+		isClaimed = true;
 		SaUiRewardMgr.Current.SaveLocalRewardProp(prop, false);
 		// The reward is saved before the scale animation starts, so closing early does not lose
 		// the claim.
