@@ -224,14 +224,16 @@ public class InfiLevelBombHVPanel : MonoBehaviour {
 		float value2 = 0.58f;
 		float value3 = 1.0f;
 		int pass = currentLevel - startLevel;
-		// Once all intervals are passed, no branch matches and progressValue keeps its previous
-		// value. The integer interval is promoted to float, so the division does not truncate.
+		// Once all intervals are passed, the slider is full. The integer interval is promoted to
+		// float, so the division does not truncate.
 		if (levelIntervals[0] > pass) {
 			progressValue = value1 / levelIntervals[0] * pass;
 		} else if (levelIntervals[0] + levelIntervals[1] > pass) {
 			progressValue = value1 + (value2 - value1) / levelIntervals[1] * (pass - levelIntervals[0]);
 		} else if (levelIntervals[0] + levelIntervals[1] + levelIntervals[2] > pass) {
 			progressValue = value2 + (value3 - value2) / levelIntervals[2] * (pass - levelIntervals[0] - levelIntervals[1]);
+		} else {
+			progressValue = value3;
 		}
 	}
 #endregion
