@@ -232,18 +232,22 @@ public class ItweenUI: MonoBehaviour{
 		
 		// No oncomplete, so callBackNoKey is not called when the coin count finishes.
 		iTween.ValueTo(this.gameObject, iTween.Hash(
-			"from",(int)oldCoin,
-			"to",(int)oldCoin+resultNum,
+			"from",(float)oldCoin,
+			"to",(float)(oldCoin+resultNum),
 			"delay",delay,
 			"time",upTime,
 			"easeType",easeType,
-			"onupdate","CoinUp",
+			"onupdate","CoinUpNum",
 			"onupdatetarget", this.gameObject
 			));
 	}
 
 	private void CoinUp(int coin){
 		UIUserDatasMgr.SetCoin(coin,true,true);
+	}
+
+	private void CoinUpNum(float coin){
+		CoinUp(Mathf.RoundToInt(coin));
 	}
 
 	public void ScaleButtonAni(){
