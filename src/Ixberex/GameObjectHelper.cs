@@ -18,9 +18,9 @@ namespace Ixberex
                 return null;
             }
 
-            // The root argument is not used; the walk always starts with GameObject.Find on the
-            // first segment.
-            return FindGameObject((GameObject)null, subPath, 0, build , dontDestroy);
+            // The walk starts under root, or with GameObject.Find on the first segment when root
+            // is null.
+            return FindGameObject(root, subPath, 0, build , dontDestroy);
         }
 
         public static GameObject FindGameObject(GameObject root , string[] subPath , int index , bool build , bool dontDestroy)
