@@ -506,6 +506,7 @@ public class PetPrizesPanel : MonoBehaviour
     void OnVideoDismiss(bool result)
     {
         this.CancelInvoke("OpenVideoButton");
+        OpenVideoButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)
         {
