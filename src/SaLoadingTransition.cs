@@ -217,10 +217,14 @@ public class SaLoadingTransition : MonoBehaviour {
 	/// </summary>
 	public void Cancel() {
 		CancelInvoke ("LoadingSceneAsync");
+		ABMgr.Current.eventPreload -= BundlesDidPreload;
 		AlphaChage (false);
 		if (null != newSceneName)
 		{
-			SceneManager.UnloadSceneAsync(newSceneName);
+			if (SceneManager.GetSceneByName(newSceneName).isLoaded)
+			{
+				SceneManager.UnloadSceneAsync(newSceneName);
+			}
 			newSceneName = null; 
 		}
         sceneLoadingOperation = null;
