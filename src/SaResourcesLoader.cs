@@ -186,7 +186,10 @@ public class SaResourcesLoader {
             if(group.request.Equals(abCreateReq))
             {
                 AssetBundle ab = abCreateReq.assetBundle;
-                assetBundles[group.abName] = ab;
+                if (ab)
+                {
+                    assetBundles[group.abName] = ab;
+                }
                 LoadABAsyncCompleted targetAction = group.completed;
 
                 // Removed before the callback runs, since the callback may start requests that add
