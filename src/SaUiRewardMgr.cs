@@ -122,7 +122,7 @@ public class SaUiRewardMgr : MonoBehaviour
     {
         if (localProps != null && localProps.Count > 0)
         {
-            localProps = null;
+            localProps.Clear();
         }
     }
 
