@@ -76,6 +76,11 @@ public class SettingPanel : SaDialog
 	{
 		base.OnDestroy();
 
+		if (null != SaFBData.Current)
+		{
+			SaFBData.Current.eventLoginAccount -= this.OnLoginResult;
+		}
+
 		TSingleton<EventSystem>.S.Send(eUILevelMapMessage.SHOW_SIDE_MENU);
 	}
 
