@@ -580,7 +580,7 @@ public class StarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
             if (ranksData == null || ranksData.Length == 0)
             {
                 SaActivityMgr.Instance.eventStarLeaderBoard += OnChapterLeaderBoard;
-                SaActivityMgr.Instance.StarLeaderboard(UITaskStarsRanking.Current.GetOpenLevel(), isGameEndShow ? 10 : 0);
+                SaActivityMgr.Instance.StarLeaderboard(UITaskStarsRanking.Current.GetAcceptedLevel(), isGameEndShow ? 10 : 0);
             }
             else
             {
