@@ -499,6 +499,10 @@ public class TaskMapPanel : MonoBehaviour, UITableViewDataSource, UITableViewDel
 
 	private void RoadDownOpen(Spine.TrackEntry trackEntry) {
 		GameObject go = GetNeedSpineByStateAniId(13);
+		if (go == null) {
+			RoadOpen(trackEntry);
+			return;
+		}
 		go.transform.localScale = new Vector3(1, 1, 1);
 		Spine.AnimationState animationState = go.GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState;
 		animationState.ClearTracks();
@@ -693,7 +697,9 @@ public class TaskMapPanel : MonoBehaviour, UITableViewDataSource, UITableViewDel
 				if (nextToolData.nextToolLevel == mapBtn.buttonId && !UIUserDatasMgr.GetShowLevelUpProcess()) {
 					BrLevelData levelData = BridgeMgr.Instance.UIBridgeImp.GetLevelData(nextToolData.nextToolLevel);
 					GameItemModel itemModel = UIDatasMgr.GetInstance().GetGameItemById(levelData.tool);
-					mapBtn.OpenTool(itemModel.icon);
+					if (itemModel != null) {
+						mapBtn.OpenTool(itemModel.icon);
+					}
 				}
 			}
 		}
