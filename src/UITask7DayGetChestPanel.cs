@@ -193,6 +193,7 @@ public class UITask7DayGetChestPanel : MonoBehaviour
 
 				// Subscribes only when an ad was actually shown; OnVideoDismiss unsubscribes, so
 				// the handler runs once per ad.
+				SaAdManagers.GetInstance ().eventVideoAdResult -= OnVideoDismiss;
 				SaAdManagers.GetInstance ().eventVideoAdResult += OnVideoDismiss;
 			}
 		}
