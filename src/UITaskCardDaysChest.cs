@@ -939,10 +939,13 @@ public class UITaskCardDaysChest : UICoinsTask
             allPropInfos.Add(brProp);
         }
 
-        allPropInfos.Sort((BrProp a, BrProp b) =>
+        for (int i = allPropInfos.Count - 1; i > 0; i--)
         {
-            return new System.Random().Next(-1, 1);
-        });//排序一遍.
+            int j = UnityEngine.Random.Range(0, i + 1);
+            BrProp temp = allPropInfos[i];
+            allPropInfos[i] = allPropInfos[j];
+            allPropInfos[j] = temp;
+        }//排序一遍.
 
         // Fills the other eight slots in order and skips clickIndex, so all eight shuffled entries
         // are used exactly once.
