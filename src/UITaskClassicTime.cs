@@ -383,7 +383,6 @@ public class UITaskClassicTime : UIBasicTask {
                 SetBonusCountDownFireDate(2, 0);
                 SaActivityMgr.Instance.SetClassicLeaderboardCache(SaClassicModel.Time, SaRankPeriod.Month, null);   
             }
-            return;
         }
 
         bool bIsGoOnCountDown = false;
