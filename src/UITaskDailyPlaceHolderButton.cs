@@ -96,7 +96,7 @@ public class UITaskDailyPlaceHolderButton : MonoBehaviour
         // The object is detached first so it leaves the layout in this frame, before Destroy takes
         // effect.
         transform.parent = null;
-        Object.Destroy(this);
+        Object.Destroy(gameObject);
     }
 
     // 事件
