@@ -75,8 +75,8 @@ public class UITaskIAPSale : UIBasicTask
         eventRefreshCountDown = null;
         eventTaskFinished = null;
         SaActivityMgr.Instance.eventOnSale -= CacheIAPInfoDone;
-        // A failed fetch (3) is retried on every start.
-        if (GetTodayLoadedStatus() == 3)
+        // A failed fetch (3) or one left pending from an earlier run (1) is retried on every start.
+        if (GetTodayLoadedStatus() == 3 || GetTodayLoadedStatus() == 1)
         {
             SetTodayLoadedStatus(0);
         }
@@ -306,7 +306,7 @@ public class UITaskIAPSale : UIBasicTask
 
             discount = UnityEngine.PlayerPrefs.GetInt("Task_" + taskId.ToString() + "_CachedDiscount");
             string cachedItems = UnityEngine.PlayerPrefs.GetString("Task_" + taskId.ToString() + "_CachedItems");
-            string[] split = cachedItems.Split(',');
+            string[] split = cachedItems.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
             items = new System.Collections.Generic.List<int>();
             nums = new System.Collections.Generic.List<int>();
             // Even indexes are prop ids and odd indexes are their counts, matching the order in
