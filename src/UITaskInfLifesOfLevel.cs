@@ -44,6 +44,7 @@ public class UITaskInfLifesOfLevel : UITaskInfPropsOfLevel
     {
         base.ShowStartNotificationUI(finishedCallback);
         var newGainInfo = UIDatasMgr.GetInstance().GetNewGainInfoByTypeAniId("feature", 17);
+        ShowTaskPanel();
     }
 
     private void ShowTaskPanel()
@@ -71,6 +72,7 @@ public class UITaskInfLifesOfLevel : UITaskInfPropsOfLevel
     {
         base.ShowAppLaunchNotificationUI(finishedCallback);
         var newGainInfo = UIDatasMgr.GetInstance().GetNewGainInfoByTypeAniId("feature", 17);
+        ShowAppLaunchNotificationUICall();
     }
 
     private void ShowAppLaunchNotificationUICall()
