@@ -1549,6 +1549,10 @@ public class UITasksMgr
     {
         int finishedTimes = GetTermlyTaskFinishedTimes();
         List<TermlyTaskInfo> termlyTaskInfos = GetTermlyTasksInfo();
+        if (termlyTaskInfos == null)
+        {
+            return null;
+        }
         // Rotates through the configured list by completion count. With 3 entries, finishedTimes 4
         // picks index 1. An empty list would make this a divide by zero.
         int index = finishedTimes % termlyTaskInfos.Count;
@@ -1573,6 +1577,10 @@ public class UITasksMgr
         {
             int finishedTimes = GetTermlyTaskFinishedTimes();
             UITermlyTask termlyTask = GetNewTermlyTask();
+            if (termlyTask == null)
+            {
+                return false;
+            }
             SetUserTermlyTask(termlyTask);
             SetTaskIsAccept(termlyTask);
             return true;
@@ -1587,6 +1595,10 @@ public class UITasksMgr
         // finishedTimes, matching the count OnTermlyTaskCompleted will write.
         int finishedTimes = GetUserTermlyTask() == null ? 0 : GetTermlyTaskFinishedTimes() + 1;
         List<TermlyTaskInfo> termlyTaskInfos = GetTermlyTasksInfo();
+        if (termlyTaskInfos == null)
+        {
+            return 0;
+        }
         int index = finishedTimes % termlyTaskInfos.Count;
         TermlyTaskInfo termlyTaskInfo = termlyTaskInfos[index];
         return termlyTaskInfo.taskId;
