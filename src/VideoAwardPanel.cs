@@ -24,14 +24,15 @@ public class VideoAwardPanel : MonoBehaviour
 
 	public void Close()
     {
+		isSelectQuit = true;
 		BgAnimation bgAnimation = (BgAnimation)transform.Find("Bg").GetComponent("BgAnimation");
 		bgAnimation.finishCall = new AnimationFinish(OnExitFinished);
 		bgAnimation.PalyEixtAnimation();
     }
 
     /// <summary>
-    /// isSelectQuit is never set in this class, so it stays false and Claim and Close always run
-    /// the play-on callback.
+    /// isSelectQuit is set by Close and cleared by Claim, so Close runs the give-up callback and
+    /// Claim runs the play-on callback.
     /// </summary>
     void OnExitFinished()
     {
@@ -58,6 +59,7 @@ public class VideoAwardPanel : MonoBehaviour
     public void Claim()
     {
         Close();
+        isSelectQuit = false;
     }
 
     public delegate void Callback();
