@@ -38,6 +38,7 @@ public class playWithPals : SaDialog
     public void noClickCallBack()
     {
         SaUIMgr.Current.PlayButtonSound();
+		SaFBData.Current.eventLoginAccount -= this.OnLoginResult;
 
 		if ( null != closeCall ) closeCall();
 
@@ -115,6 +116,7 @@ public class playWithPals : SaDialog
     public void closeCallBack()
     {
 		connectEnable = true;
+		SaFBData.Current.eventLoginAccount -= this.OnLoginResult;
 
 		if ( null != closeCall ) closeCall();
 
