@@ -81,7 +81,8 @@ public class reward : MonoBehaviour
         }
         else
         {
-            setSelected(!bSelected);
+            bSelected = !bSelected;
+            updateinfo();
         }
 	}
 	public delegate void CellClicked (int index);
