@@ -402,6 +402,7 @@ public class BoxActivityPanel : MonoBehaviour {
         if (SaAdManagers.GetInstance().ShowVideoAd(token)) {
             VideoButton.GetComponent<Button>().interactable = false;
             Invoke("OpenButton", 2);
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -421,6 +422,7 @@ public class BoxActivityPanel : MonoBehaviour {
 
     void OnVideoDismiss(bool result) {
         CancelInvoke("OpenButton");
+        OpenButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result) {
             IsClick = false;

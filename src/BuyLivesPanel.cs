@@ -913,6 +913,7 @@ public class BuyLivesPanel : SaDialog
             videoSender = this;
             videoButton.GetComponent<Button>().interactable = false;
             Invoke("OpenButton",2f);
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -924,11 +925,12 @@ public class BuyLivesPanel : SaDialog
 
     /// <summary>
     /// Only a rewarded result sets the cooldown, stamps today, increments the count and adds the
-    /// lives. Any result re-enables the flow by cancelling the 2 s timer.
+    /// lives. Any result cancels the 2 s timer and re-enables the video button at once.
     /// </summary>
     void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenButton");
+        OpenButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)
         {

@@ -574,8 +574,9 @@ public class CardActivityPanel : MonoBehaviour
         {
             VideoButton.GetComponent<Button>().interactable = false;
             Invoke("OpenButton", 2f);
-            // Subscribed per watch and removed in OnVideoDismiss, so each ad result is handled
-            // once.
+            // Removed before subscribing and again in OnVideoDismiss, so a repeat tap never adds it
+            // twice and each ad result is handled once.
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -596,9 +597,9 @@ public class CardActivityPanel : MonoBehaviour
     void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenButton");
+        OpenButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
-        // A failed or skipped ad unlocks nothing; the button was re-enabled by OpenButton or stays
-        // disabled until the next watch.
+        // A failed or skipped ad unlocks nothing; the button was re-enabled by OpenButton above.
         if (result)
         {
             IsClick = false;

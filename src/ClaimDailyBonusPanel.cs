@@ -398,6 +398,7 @@ public class ClaimDailyBonusPanel : SaDialog
 
             videoButton.GetComponent<Button>().interactable = false;
             Invoke("OpenVideoButton", 2.0f);
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -407,9 +408,10 @@ public class ClaimDailyBonusPanel : SaDialog
     }
     void OnVideoDismiss(bool result)
     {
-        // Cancels the pending re-enable and unsubscribes, so each subscription handles one result;
-        // OnDestroy also unsubscribes if the panel goes first.
+        // Cancels the pending re-enable and re-enables the button at once, then unsubscribes, so
+        // each subscription handles one result; OnDestroy also unsubscribes if the panel goes first.
         CancelInvoke("OpenVideoButton");
+        OpenVideoButton();
 
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)

@@ -142,6 +142,7 @@ public class ContinueClassicPanel : MonoBehaviour
                 // Re-enables the video button after two seconds unless the ad result arrives first
                 // and cancels this.
                 Invoke("OpenButton", 2f);
+                SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
                 SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
             }
     }
@@ -149,6 +150,7 @@ public class ContinueClassicPanel : MonoBehaviour
     private void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenButton");
+        OpenButton();
         // Unsubscribes on every result so one ad grants at most one continue.
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         // A failed or skipped ad leaves the panel open so the player can still pay or decline.

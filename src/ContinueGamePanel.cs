@@ -294,6 +294,7 @@ public class ContinueGamePanel : MonoBehaviour
             // The handler is subscribed only when the ad actually showed. It removes itself when
             // called, and OnDestroy removes it again in case the panel goes away before the result
             // arrives.
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }

@@ -175,6 +175,7 @@ public class DailyActivitesPanel : MonoBehaviour
             // The watch button stays disabled for 2 s after the ad request, so repeated taps
             // cannot stack ads.
             Invoke("OpenButton", 2);
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
         else
@@ -186,6 +187,7 @@ public class DailyActivitesPanel : MonoBehaviour
     private void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenButton");
+        OpenButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         // Only a successful ad result skips the activity. A failed or cancelled result leaves the
         // panel open.

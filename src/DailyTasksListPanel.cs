@@ -193,6 +193,7 @@ public class DailyTasksListPanel : MonoBehaviour, UITableViewDelegate, UITableVi
             // The video button stays disabled for 2 s, so repeated taps cannot request several ads
             // at once.
             Invoke("OpenVideoButton", 2);
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -207,6 +208,7 @@ public class DailyTasksListPanel : MonoBehaviour, UITableViewDelegate, UITableVi
         // The dismiss handler cancels the pending re-enable and unsubscribes, so one ad result is
         // handled only once.
         CancelInvoke("OpenVideoButton");
+        OpenVideoButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)
         {

@@ -46,6 +46,7 @@ public class EndFreeCoinPanel : SaDialog
   private void OnVideoDismiss(bool result)
   {
     this.CancelInvoke("OpenVideoButton");
+    this.OpenVideoButton();
     // Unsubscribes at once so each ad result is handled only once.
     SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
     if (!result)

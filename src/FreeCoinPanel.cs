@@ -58,6 +58,7 @@ public class FreeCoinPanel : SaDialog
   private void OnVideoDismiss(bool result)
   {
     this.CancelInvoke("OpenVideoButton");
+    this.OpenVideoButton();
     SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
     if (!result)
       return;

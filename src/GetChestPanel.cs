@@ -361,6 +361,7 @@ public class GetChestPanel : MonoBehaviour
 
                 // Subscribed only after the ad actually starts, and removed again in
                 // OnVideoDismiss and OnDestroy so a closed panel is not called back.
+                SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
                 SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
             }
         }
@@ -374,6 +375,7 @@ public class GetChestPanel : MonoBehaviour
     void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenButton");
+        OpenButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)
         {

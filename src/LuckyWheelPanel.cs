@@ -569,6 +569,7 @@ public class LuckyWheelPanel : MonoBehaviour
                 getButton.GetComponent<Button>().interactable = false;
                 // If no ad result arrives within 2 s, OpenButton brings the buttons back.
                 Invoke("OpenButton",2f);
+                SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
                 SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
             }    
         }

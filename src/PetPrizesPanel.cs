@@ -486,6 +486,7 @@ public class PetPrizesPanel : MonoBehaviour
             this.Invoke("OpenVideoButton", 2f);
             // Subscribed only after the ad has actually started, and unsubscribed on the first
             // result or in OnDestroy.
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }

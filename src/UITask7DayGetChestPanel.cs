@@ -200,9 +200,10 @@ public class UITask7DayGetChestPanel : MonoBehaviour
 	}
 
 	void OnVideoDismiss(bool result){
-		// The ad result makes the timed re-enable unnecessary; a failed ad leaves the button
-		// disabled.
+		// The ad result makes the timed re-enable unnecessary, so the button is re-enabled here
+		// at once; a failed ad leaves it usable for a retry.
 		CancelInvoke ("OpenVideoButton");
+		OpenVideoButton ();
 		SaAdManagers.GetInstance ().eventVideoAdResult -= OnVideoDismiss;
 		if (result) {
 			videoButton.SetActive (false);

@@ -259,8 +259,10 @@ public class UITaskCardDayGetChestPanel : MonoBehaviour
             // Turns the button back on after 2s in case the result event never comes.
             // OnVideoDismiss cancels this timer.
             Invoke("OpenVideoButton", 2f);
-            // Subscribes only when the ad actually started. OnVideoDismiss and OnDestroy both
-            // unsubscribe, so the handler runs at most once per ad.
+            // Subscribes only when the ad actually started. Any earlier subscription is removed
+            // first, and OnVideoDismiss and OnDestroy both unsubscribe, so the handler runs at most
+            // once per ad.
+            SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
             SaAdManagers.GetInstance().eventVideoAdResult += OnVideoDismiss;
         }
     }
@@ -268,6 +270,7 @@ public class UITaskCardDayGetChestPanel : MonoBehaviour
     private void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenVideoButton");
+        OpenVideoButton();
         SaAdManagers.GetInstance().eventVideoAdResult -= OnVideoDismiss;
         if (result)
         {

@@ -236,9 +236,10 @@ public class TheBonusActivitesPanel : MonoBehaviour
         {
             videoSender = this;
             // The button is disabled for 2 seconds to stop double taps. OnVideoDismiss cancels the
-            // re-enable, so after a result the button stays disabled until the panel is reopened.
+            // timer and re-enables the button at once if a result arrives sooner.
             this.watchButton.GetComponent<Button>().interactable = false;
             Invoke("OpenVideoButton", 2.0f);
+            SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
             SaAdManagers.GetInstance().eventVideoAdResult += new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
         }
         else
@@ -252,6 +253,7 @@ public class TheBonusActivitesPanel : MonoBehaviour
     private void OnVideoDismiss(bool result)
     {
         CancelInvoke("OpenVideoButton");
+        OpenVideoButton();
         // Unsubscribes on every result, so each successful start receives only one callback.
         SaAdManagers.GetInstance().eventVideoAdResult -= new SaAdManagers.OnVideoAdCallback(this.OnVideoDismiss);
         if (result)
