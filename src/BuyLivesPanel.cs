@@ -995,7 +995,7 @@ public class BuyLivesPanel : SaDialog
     }
 
     /// <summary>
-    /// Unsubscribes both external events so they never call into a destroyed dialog.
+    /// Unsubscribes the external events so they never call into a destroyed dialog.
     /// </summary>
     void OnDestroy()
     {
@@ -1003,6 +1003,7 @@ public class BuyLivesPanel : SaDialog
         if (SaFBData.Current != null)
         {
             SaFBData.Current.eventShare -= OnShareFinished;
+            SaFBData.Current.eventLoginAccount -= OnLoginResult;
         }
         base.OnDestroy();
         Ixberex.TSingleton<EventSystem>.S.Send<eUILevelMapMessage>(eUILevelMapMessage.SHOW_SIDE_MENU);
