@@ -284,11 +284,11 @@ public class ElementsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDa
         int count = Mathf.FloorToInt(sizeD / height);
         int count1 = Mathf.CeilToInt(sizeD / height);
 
-        // Example: viewport 500, row 100, selfIndex 8 gives count = count1 = 5, so bottomY = 500 +
-        // (8 - 5) * 100 = 800.
+        // Example: viewport 500, row 100, selfIndex 8 gives count = count1 = 5, so bottomY =
+        // (8 + 1) * 100 - 500 = 400.
         if (count1 == count)
         {
-            this.bottomY = sizeD + (selfIndex - count1) * height;
+            this.bottomY = (selfIndex + 1) * height - sizeD;
         }
         else
         {
@@ -621,6 +621,7 @@ public class ElementsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDa
                 else
                 {
                     GetSelfCell(this.up).gameObject.SetActive(true);
+                    cellSelf.SetData(ref ranksData[selfIndex], 300);
                 }
             }
             else if ((!this.up && (pos.y < this.topY || Mathf.Abs(pos.y - this.topY) < 1)) || (this.up && pos.y > this.bottomY))

@@ -251,7 +251,7 @@ public class Leaderboard : SaDialog, UITableViewDelegate, UITableViewDataSource
             int numCell = Mathf.CeilToInt(hTv / height);
             if (numCell == numFloor)
             {
-                this.bottomY = hTv + (this.selfIndex - numCell) * height;
+                this.bottomY = (this.selfIndex + 1) * height - hTv;
             }
             else
             {

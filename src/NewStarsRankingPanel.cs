@@ -419,7 +419,7 @@ public class NewStarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDa
         int ceil = Mathf.CeilToInt(height / h);
         if (ceil == floor)
         {
-            this.bottomY = height + (this.selfIndex - ceil) * h; // shift from below
+            this.bottomY = (this.selfIndex + 1) * h - height; // shift from below
         }
         else
         {
@@ -760,6 +760,7 @@ public class NewStarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDa
                 {
                     var cell = GetSelfCell(up);
                     cell.gameObject.SetActive(true);
+                    this.cellSelf.SetData(ref this.ranksData[this.selfIndex], 300);
                 }
             }
             else if ((!up && (pos.y < this.topY || Mathf.Abs(pos.y - this.topY) < 1)) ||

@@ -304,8 +304,8 @@ public class StarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
         {
             // The view holds a whole number of rows, so bottomY is the offset at which the
             // player's row sits right at the bottom edge. Example: height 100, view 400, selfIndex
-            // 10 gives 400 + 6*100 = 1000.
-            this.bottomY = y + (float)(this.selfIndex - num2) * height;
+            // 10 gives 11*100 - 400 = 700.
+            this.bottomY = (float)(this.selfIndex + 1) * height - y;
         }
         else
         {
@@ -644,8 +644,8 @@ public class StarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
             if ((up && pos.y > this.topY) || (!up && pos.y < this.bottomY))
             {
                 // The first time, ShowSelf creates the pinned cell and fills in its data. After
-                // that the same cell is only moved and shown again, so its data is not refreshed
-                // here.
+                // that the same cell is moved, shown again and refilled, since the board may have
+                // been re-fetched.
                 if (null == this.cellSelf)
                 {
                     this.ShowSelf (up);
@@ -654,6 +654,7 @@ public class StarsRankingPanel : SaDialog, UITableViewDelegate, UITableViewDataS
                 {
                     StarsRankingCell cell = this.GetSelfCell (up);
                     cell.gameObject.SetActive (true);
+                    this.cellSelf.SetData (ref this.ranksData [this.selfIndex], 300);
                 }
             }
             else if ((!up && (pos.y < this.topY || Mathf.Abs(pos.y - this.topY) < 1)) || (up && pos.y > this.bottomY))
