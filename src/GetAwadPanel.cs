@@ -79,6 +79,8 @@ public class GetAwadPanel : MonoBehaviour
 
   public void SureButton()
   {
+    if (this.IsInvoking("ClosePanel"))
+      return;
     // Saves the reward and marks the crown bonus as collected before the close is scheduled. The
     // panel closes 0.3 s later, after the life icon starts flying.
     SaUiRewardMgr.Current.SaveLocalRewardProp(this.prop, false);

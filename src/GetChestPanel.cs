@@ -32,6 +32,7 @@ public class GetChestPanel : MonoBehaviour
     public GameObject unlockItem;
 
     Vector3 p0, p1, p2, p3;
+    Vector3 coinStartPos, videoStartPos;
     private GameObject boxSpine;
     private GameObject coinAwad;
     private GameObject coinAwadText;
@@ -207,14 +208,14 @@ public class GetChestPanel : MonoBehaviour
 
         if (e.Data.Name == "out")
         {
+            coinStartPos = coinAwad.transform.localPosition;
             iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "onupdatetarget", gameObject, "onupdate", "ImageChange", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "ShowButton"));
         }
     }
     void ImageChange(float t)
     {
-        // Reads the world position but writes localPosition, so the coin's offset depends on how
-        // those two spaces line up in the canvas.
-        Vector3 orginPosition = coinAwad.transform.position;
+        // Rises from the local position the coin had when the reveal started.
+        Vector3 orginPosition = coinStartPos;
         float y = Mathf.Lerp(orginPosition.y, orginPosition.y + 100, t);
         coinAwad.transform.localPosition = new Vector3(orginPosition.x, y, orginPosition.z);
         Color imageColor = coinAwad.GetComponent<Image>().color;
@@ -237,6 +238,7 @@ public class GetChestPanel : MonoBehaviour
     }
     public void NextBox()
     {
+        claimButton.GetComponent<Button>().onClick.RemoveListener(NextBox);
         SaSFX.Current.PlayButtonClose();
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "onupdatetarget", gameObject, "onupdate", "CoinMove", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "videoAwadShow"));
     }
@@ -278,13 +280,14 @@ public class GetChestPanel : MonoBehaviour
         brProp.propNum = 1;
         videoAwadText.GetComponent<Text>().text = "x" + 1;
 
+        videoStartPos = videoAwad.transform.localPosition;
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "onupdatetarget", gameObject, "onupdate", "VedeoImageChange", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "VideoButtonShow"));
         claimButton.GetComponent<Button>().onClick.RemoveListener(NextBox);
         claimButton.GetComponent<Button>().onClick.AddListener(ClosePanel);
     }
     void VedeoImageChange(float t)
     {
-        Vector3 orginPosition = videoAwad.transform.position;
+        Vector3 orginPosition = videoStartPos;
         float y = Mathf.Lerp(orginPosition.y, orginPosition.y + 100, t);
         videoAwad.transform.localPosition = new Vector3(orginPosition.x, y, orginPosition.z);
         Color imageColor = videoAwad.GetComponent<Image>().color;
