@@ -66,7 +66,7 @@ public class FacebookInviteRewardPanel : SaDialog
 
         // The coins fly to the map's coin object when there is one. Otherwise the common top panel
         // is shown for a moment and its coin icon is the target.
-        mapTop = TaskMapPanel.Current.TempCoinObj;
+        mapTop = TaskMapPanel.Current != null ? TaskMapPanel.Current.TempCoinObj : null;
 
         if (mapTop == null)
         {
