@@ -140,8 +140,7 @@ public class InfinityLifeIntroductionPanel : MonoBehaviour
 			actLevel = UITaskInfLifesOfLevel.Current.GetTaskAcceptLevel ();
 		}
 		int donelevel = curLevel - actLevel;
-		// Exactly three milestones are assumed; past the last one no branch applies and the slider
-		// keeps its value.
+		// Exactly three milestones are assumed; past the last one the slider is full.
 		if (donelevel < neededLevels [0])
         {
 			fillside.GetComponent<Slider> ().value = (float)donelevel / (float)neededLevels [0] * 0.1f;
@@ -151,6 +150,8 @@ public class InfinityLifeIntroductionPanel : MonoBehaviour
 		} else if ((donelevel - neededLevels [0] - neededLevels [1]) < neededLevels [2])
         {
 			fillside.GetComponent<Slider> ().value = 0.55f + (float)(donelevel - neededLevels [0]-neededLevels[1]) / (float)neededLevels [2] * 0.45f;
+		} else {
+			fillside.GetComponent<Slider> ().value = 1f;
 		}
 	}
 
@@ -316,6 +317,8 @@ public class InfinityLifeIntroductionPanel : MonoBehaviour
 		} else if ((donelevel - neededLevels [0] - neededLevels [1]) < neededLevels [2])
 		{
 			toValue =  0.55f + (float)(donelevel - neededLevels [0]-neededLevels[1]) / (float)neededLevels [2] * 0.45f;
+		} else {
+			toValue = 1f;
 		}
 		iTween.ValueTo(this.gameObject, iTween.Hash("from", fillside.GetComponent<Slider>().value, "to", toValue, "onupdatetarget", this.gameObject, "onupdate", "FillUp", "easeType", "linear", "time", 1f,"oncomplete","FillOver"));
 	}
