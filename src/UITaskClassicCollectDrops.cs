@@ -500,7 +500,6 @@ public class UITaskClassicCollectDrops : UIBasicTask
                 SaActivityMgr.Instance.SetClassicLeaderboardCache(
                         SaClassicModel.Drop, SaRankPeriod.Month, null);
             }
-            return;
         }
 
         bool isFinished = false;
