@@ -468,8 +468,11 @@ public class TaskMapLogic : MonoBehaviour, HallItemDelegate
                                 if (dt.tool > 0)
                                 {
                                     GameItemModel item2 = UIDatasMgr.GetInstance().GetGameItemById(dt.tool);
-                                    toolicon.SetActive(true);
-                                    change2.change(item2.icon);
+                                    if (item2 != null)
+                                    {
+                                        toolicon.SetActive(true);
+                                        change2.change(item2.icon);
+                                    }
                                 }
                             }
                         }
@@ -503,8 +506,11 @@ public class TaskMapLogic : MonoBehaviour, HallItemDelegate
                             BrLevelData data2 = BridgeMgr.Instance.UIBridgeImp.GetLevelData(data.nextToolLevel);
                             GameItemModel item2 = UIDatasMgr.GetInstance().GetGameItemById(data2.tool);
 
-                            toolicon.SetActive(true);
-                            change2.change(item2.icon);
+                            if (item2 != null)
+                            {
+                                toolicon.SetActive(true);
+                                change2.change(item2.icon);
+                            }
                         }
                     }
                 }

@@ -474,6 +474,10 @@ public class TaskMapPanel : MonoBehaviour, UITableViewDataSource, UITableViewDel
 
 	private void UnlockMap() {
 		GameObject go = GetNeedSpineByStateAniId(12);
+		if (go == null) {
+			CloudMove(null);
+			return;
+		}
 		Spine.AnimationState animationState = go.GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState;
 		animationState.ClearTracks();
 		animationState.SetAnimation(0, "animation_open", false);
