@@ -54,6 +54,6 @@ public class DailyTasksListButton : MonoBehaviour
         // Detaching from the parent before Destroy moves the object out of the layout this frame,
         // because Destroy only takes effect at the end of the frame.
         transform.parent = null;
-        Object.Destroy(this);
+        Object.Destroy(gameObject);
     }
 }

@@ -176,8 +176,8 @@ public class UITaskBoxActivityButton : MonoBehaviour
     private void TaskFinished()
     {
         transform.parent = null;
-        // Removes only this component, not the GameObject.
-        Destroy(this);
+        // Destroys the detached button's GameObject.
+        Destroy(gameObject);
     }
 
     public void OnClick()

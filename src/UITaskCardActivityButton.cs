@@ -169,8 +169,8 @@ public class UITaskCardActivityButton : MonoBehaviour
     void TaskFinished()
     {
         transform.parent = null;
-        // Only this component is destroyed; the button's GameObject stays.
-        Destroy(this);
+        // The detached button's GameObject is destroyed.
+        Destroy(gameObject);
     }
     public void OnClick()
     {

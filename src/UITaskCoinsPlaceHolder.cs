@@ -73,13 +73,13 @@ public class CoinsPlaceHolderButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Detaches from the parent first so the button leaves the layout at once. Destroy(this)
-    /// removes only this component, not its GameObject.
+    /// Detaches from the parent first so the button leaves the layout at once, then destroys
+    /// the detached button's GameObject.
     /// </summary>
     private void TaskFinished()
     {
         base.transform.parent = null;
-        UnityEngine.Object.Destroy(this);
+        UnityEngine.Object.Destroy(base.gameObject);
     }
 
     public void OnClick()

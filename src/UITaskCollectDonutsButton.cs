@@ -26,7 +26,7 @@ public class UITaskCollectDonutsButton : MonoBehaviour {
 	private void TaskFinsh()
 	{
 		transform.parent = null;
-		Destroy(this);
+		Destroy(gameObject);
 	}
 	private void RefreshTime() {
 		float time = UITaskCollectDonuts.Current.GetCountDown();

@@ -40,9 +40,9 @@ public class UITaskIAPSaleButton : MonoBehaviour
 
     void TaskFinished()
     {
-        // Detaches the button, then removes this component.
+        // Detaches the button, then destroys it.
         transform.parent = null;
-        Destroy(this);
+        Destroy(gameObject);
     }
 
 	public void OnClick()

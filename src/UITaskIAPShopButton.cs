@@ -38,9 +38,9 @@ public class UITaskIAPShopButton : MonoBehaviour
 
     void TaskFinished()
     {
-        // Detaches the button, then removes this component.
+        // Detaches the button, then destroys it.
         transform.parent = null;
-        Destroy(this);
+        Destroy(gameObject);
     }
 
 	public void OnClick()

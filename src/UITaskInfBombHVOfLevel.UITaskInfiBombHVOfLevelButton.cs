@@ -105,10 +105,10 @@ public class UITaskInfiBombHVOfLevelButton :MonoBehaviour
 
 	void TaskFinished()
     {
-		// Detaching from the parent before destroying the component drops the button out of its
-		// menu layout.
+		// Detaching from the parent before destroying the button drops it out of its menu layout at
+		// once.
 		base.transform.parent = null;
-		Destroy (this);
+		Destroy (base.gameObject);
 	}
 
 	public void OnClick()

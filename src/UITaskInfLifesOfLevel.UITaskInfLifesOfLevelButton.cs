@@ -55,7 +55,7 @@ public class UITaskInfLifesOfLevelButton :MonoBehaviour
 	void TaskFinsh()
     {
 		base.transform.parent = null;
-		Destroy (this);
+		Destroy (base.gameObject);
 	}
 
 	void OnDestroy()
@@ -103,7 +103,7 @@ public class UITaskInfLifesOfLevelButton :MonoBehaviour
 	void TaskFinished()
     {
 		base.transform.parent = null;
-		Destroy (this);
+		Destroy (base.gameObject);
 	}
 
 	public void OnClick()

@@ -89,9 +89,9 @@ public class UITaskInfiBombAreaOfTimeButton : MonoBehaviour {
 
 	void TaskFinished () {
 		transform.parent = null;
-		// Only this component is destroyed, not the button object; detaching from the parent first
-		// takes it out of the layout.
-		Destroy(this);
+		// The button object is destroyed; detaching from the parent first takes it out of the
+		// layout at once.
+		Destroy(gameObject);
 	}
 
 	public void OnClick(){

@@ -85,8 +85,8 @@ public class UITaskInfiBombColorOfTimeButton : MonoBehaviour {
 
 	void TaskFinished () {
 		transform.parent = null;
-		// Removes only this script; the button object itself is detached but not destroyed.
-		Destroy(this);
+		// Destroys the detached button object, not just this script.
+		Destroy(gameObject);
 	}
 
 	public void OnClick(){

@@ -85,7 +85,7 @@ public class UITaskInfiBombHVOfTimeButton :MonoBehaviour
 	void TaskFinished()
     {
 		base.transform.parent = null;
-		Destroy (this);
+		Destroy (base.gameObject);
 	}
 
 	public void OnClick()

@@ -65,10 +65,10 @@ public class UITaskStarsRankingButton : MonoBehaviour {
 	{
 		if (step == 3)
 		{
-			// Step 3 means the reward is collected: the button is detached, and this component is
-			// destroyed rather than the GameObject.
+			// Step 3 means the reward is collected: the button is detached and its GameObject
+			// destroyed.
 			this.transform.parent = null;
-			GameObject.Destroy(this);
+			GameObject.Destroy(this.gameObject);
 		}
 		else if (step != 1 && step != 2)
 		{
