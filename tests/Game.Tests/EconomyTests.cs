@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Lives, coin shop, sale and bundles, month card, coin jar, free coins and ads (jobs 14 to 21).</summary>
+/// <summary>Lives, coin shop, sale and bundles, month card, coin jar, free coins and ads.</summary>
 public class EconomyTests
 {
     const string Dialogs = "Canvas/Dialogs/";

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Daily bonus, crowns and lucky wheel, star tournament, card and box activities, daily list, winning streaks, feature unlock pop-ups (jobs 22 to 24, 26 to 29, 45).</summary>
+/// <summary>Daily bonus, crowns and lucky wheel, star tournament, card and box activities, daily list, winning streaks, feature unlock pop-ups.</summary>
 public class EventTests
 {
     const string Dialogs = "Canvas/Dialogs/";

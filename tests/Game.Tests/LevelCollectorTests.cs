@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Levels: ladybirds, drink bottles and the fairy of job 7.</summary>
+/// <summary>Levels: ladybirds, drink bottles and the fairy.</summary>
 public class LevelCollectorTests
 {
     const string Ui = "Canvas/UIContent/";

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Levels: the movers, spawners and collectors of job 7.</summary>
+/// <summary>Levels: the movers, spawners and collectors.</summary>
 public class LevelMoverTests
 {
     [Fact]

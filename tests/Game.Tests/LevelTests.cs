@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Playing a level: start, swaps, bombs, boosters, pause, win and lose (jobs 6 to 12).</summary>
+/// <summary>Playing a level: start, swaps, bombs, boosters, pause, win and lose.</summary>
 public class LevelTests
 {
     const string Ui = "Canvas/UIContent/";

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The map of a player further on (job 5): it opens scrolled to the player's level.</summary>
+/// <summary>The map of a player further on: it opens scrolled to the player's level.</summary>
 public class MapScrollTests
 {
     // The map data places level 30 at y 3370 above the content's top; the map code (and Unity's layout) needs

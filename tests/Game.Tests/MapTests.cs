@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The map scene: choosing a level (job 5), pop-ups (job 45) and the back key (job 46).</summary>
+/// <summary>The map scene: choosing a level, pop-ups and the back key.</summary>
 public class MapTests
 {
     static GameObject Dialogs => Engine.FindByPath("Canvas/Dialogs");

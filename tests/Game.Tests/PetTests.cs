@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The pet care scene (job 39), choosing a pet (job 40) and the pet prize wheel (job 41).</summary>
+/// <summary>The pet care scene, choosing a pet and the pet prize wheel.</summary>
 public class PetTests
 {
     const string Scene = "Canvas/UIContent/";

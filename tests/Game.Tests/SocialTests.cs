@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Server rewards, rankings, Facebook, invites, lives, sharing, name and icon, test tools (jobs 4, 24, 25, 33 to 38, 47).</summary>
+/// <summary>Server rewards, rankings, Facebook, invites, lives, sharing, name and icon, test tools.</summary>
 public class SocialTests
 {
     const string Dialogs = "Canvas/Dialogs/";

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Bundle and app updates, settings, rating and notifications (jobs 2, 3, 42 to 44).</summary>
+/// <summary>Bundle and app updates, settings, rating and notifications.</summary>
 public class UpdateTests
 {
     const string Settings = "Canvas/Dialogs/SettingPanel(Clone)/Bg/";
