@@ -146,8 +146,8 @@ public class CRGTrGrassCutter : GITransfer
 				}
 			}
 
-			// Left in the transfer list until its destruction (GITransfer.OnDisable): taken out here,
-			// inside CRMgrGame.DoTransfer's loop over that list, the loop read past its end.
+			// Left in the transfer list until its destruction (GITransfer.OnDisable), as this runs
+			// inside CRMgrGame.DoTransfer's loop over that list.
 
 			getElemNum = 0;
 

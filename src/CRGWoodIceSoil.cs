@@ -175,7 +175,7 @@ public class CRGWoodIceSoil : GIElement {
                         if (render != null) {
                             render.enabled = false;
                         }
-                        // Counted toward its goal; the hidden ice is left in place, as before.
+                        // Counted toward its goal; the hidden ice is left in place.
                         GUtils.ElementDestoryByVanish(this, false);
                         AddLifeChangeAnimation("ActionPrefab/E_bingkuai3", this, new Vector3());
                         // 一个冰块被炸掉后，如果该冰块上层有火箭，要清除火箭发光图片
