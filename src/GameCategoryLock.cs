@@ -3,6 +3,6 @@
 /// </summary>
 public class GameCategoryLock
 {
-    public int egoryId;
+    public int categoryId;
     public int lockLevel;
 }

@@ -374,12 +374,12 @@ public class PetGameLogic : MonoBehaviour
             int categoryId = UIDatasMgr.GetInstance().GetGameItemById(toolIdAry[i].tool).categoryId;
             // Keeps one entry per category; the lock level comes from the first tool seen in that
             // category, in toolIdAry order.
-            GameCategoryLock tld = categoryIdAry.Find(x => x.egoryId.Equals(categoryId));
+            GameCategoryLock tld = categoryIdAry.Find(x => x.categoryId.Equals(categoryId));
            
                 if (tld == null)
                 {
                     GameCategoryLock temp = new GameCategoryLock();
-                    temp.egoryId = categoryId;
+                    temp.categoryId = categoryId;
 
                     temp.lockLevel = toolIdAry[i].levelId;
                     categoryIdAry.Add(temp);
@@ -388,7 +388,7 @@ public class PetGameLogic : MonoBehaviour
         }
 
         for (int i = 0; i != categoryIdAry.Count;i++) {
-            GameCategoryModel gameCategory = gameCategories[categoryIdAry[i].egoryId-1];
+            GameCategoryModel gameCategory = gameCategories[categoryIdAry[i].categoryId-1];
 
             GameObject categoryObj = GameObject.Instantiate(gameCategoryPrefab);
             GameCategory category = categoryObj.GetComponent("GameCategory") as GameCategory;
