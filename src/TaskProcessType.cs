@@ -12,7 +12,7 @@ public enum TaskProcessType
 
 public static class TaskProcessTypeExt
 {
-    public static int i(this TaskProcessType type)
+    public static int ToInt(this TaskProcessType type)
     {
         return (int)type;
     }

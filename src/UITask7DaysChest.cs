@@ -123,13 +123,13 @@ public class UITask7DaysChest : UICoinsTask
             return;
         }
 
-        if (GetTaskStep() == TaskProcessType.INPROGRESS.i() || GetTaskStep() == TaskProcessType.CANOPEN.i())
+        if (GetTaskStep() == TaskProcessType.INPROGRESS.ToInt() || GetTaskStep() == TaskProcessType.CANOPEN.ToInt())
         {
             long curTime = UITasksMgr.GetInstance().GetCountDownFireDate(taskId);
             double serverTime = SaTime.Current.ServerTime;
             if (curTime <= serverTime)
             {
-                SetTaskStep(TaskProcessType.COMPLETED.i());
+                SetTaskStep(TaskProcessType.COMPLETED.ToInt());
             }
 
             // Only reached while the task is in progress or can open; once the day count reaches
@@ -303,7 +303,7 @@ public class UITask7DaysChest : UICoinsTask
         get
         {
 
-            if (GetTaskStep() == TaskProcessType.FINISHED.i())
+            if (GetTaskStep() == TaskProcessType.FINISHED.ToInt())
             {
                 return false;
             }
@@ -329,7 +329,7 @@ public class UITask7DaysChest : UICoinsTask
                 return false;
             }
             // 第一次接受任务
-            if (GetTaskStep() != TaskProcessType.IDLE.i())
+            if (GetTaskStep() != TaskProcessType.IDLE.ToInt())
             {
                 return false;
             }
@@ -349,7 +349,7 @@ public class UITask7DaysChest : UICoinsTask
                 return false;
             }
             // 第一次接受任务
-            if (GetTaskStep() != TaskProcessType.IDLE.i())
+            if (GetTaskStep() != TaskProcessType.IDLE.ToInt())
             {
                 return false;
             }
@@ -373,7 +373,7 @@ public class UITask7DaysChest : UICoinsTask
     private void ShowAppBoxActivityPanel()
     {
         EnterTask();
-        if (GetTaskStep() == TaskProcessType.INPROGRESS.i())
+        if (GetTaskStep() == TaskProcessType.INPROGRESS.ToInt())
         {
             UITasksMgr.GetInstance().SetupCoinsTaskOpenNotification(taskId);
         }
@@ -404,7 +404,7 @@ public class UITask7DaysChest : UICoinsTask
         // EnterTask only acts while the step is IDLE, so the open notification is set up only if
         // it actually started.
         EnterTask();
-        if (GetTaskStep() == TaskProcessType.INPROGRESS.i())
+        if (GetTaskStep() == TaskProcessType.INPROGRESS.ToInt())
         {
             UITasksMgr.GetInstance().SetupCoinsTaskOpenNotification(taskId);
         }
@@ -465,7 +465,7 @@ public class UITask7DaysChest : UICoinsTask
             }
         }
 
-        if (GetTaskStep() == TaskProcessType.IDLE.i())
+        if (GetTaskStep() == TaskProcessType.IDLE.ToInt())
         {
             return;
         }
@@ -505,7 +505,7 @@ public class UITask7DaysChest : UICoinsTask
         // locked state.
         if (GetCanOpenBoxTimes() == 0)
         {
-            SetTaskStep(TaskProcessType.CANOPEN.i());
+            SetTaskStep(TaskProcessType.CANOPEN.ToInt());
         }
         //刷新箱子数据
         RefreshBoxInfo();
@@ -535,7 +535,7 @@ public class UITask7DaysChest : UICoinsTask
     }
     public void CloseTask()
     {
-        SetTaskStep(TaskProcessType.FINISHED.i());
+        SetTaskStep(TaskProcessType.FINISHED.ToInt());
         TaskFinished();
         UITasksMgr.GetInstance().SetTaskIsFinished(taskId, false);
         UITasksMgr.GetInstance().OnCoinsTaskCompleted(taskId, false);
@@ -554,7 +554,7 @@ public class UITask7DaysChest : UICoinsTask
         SetTaskAcceptLevel(UIUserDatasMgr.getMaxStageLevel());
         InitCanOpenBoxTimes();
         Load7DaysBoxInfo();
-        SetTaskStep(TaskProcessType.INPROGRESS.i());
+        SetTaskStep(TaskProcessType.INPROGRESS.ToInt());
 
         // On the last day, notifications point to the next coins task instead of this one.
         if (TaskProgressDay() == GetTaskDay())
@@ -573,7 +573,7 @@ public class UITask7DaysChest : UICoinsTask
     public override bool EnterTask()
     {
         // 避免重复开启
-        if (GetTaskStep() != TaskProcessType.IDLE.i())
+        if (GetTaskStep() != TaskProcessType.IDLE.ToInt())
         {
             return false;
         }
@@ -587,12 +587,12 @@ public class UITask7DaysChest : UICoinsTask
             Load7DaysBoxInfo();
             // Fire date is server time plus the activity length, e.g. now + 86400 for one day.
             UITasksMgr.GetInstance().SetCountDownFireDate(taskId, (long)SaTime.Current.ServerTime + GetActivityTime());
-            SetTaskStep(TaskProcessType.INPROGRESS.i());
+            SetTaskStep(TaskProcessType.INPROGRESS.ToInt());
             return true;
         }
         else
         {
-            SetTaskStep(TaskProcessType.IDLE.i());
+            SetTaskStep(TaskProcessType.IDLE.ToInt());
             return false;
         }
     }

@@ -45,7 +45,7 @@ public class UITaskBoxActivityButton : MonoBehaviour
 
     private void initProgress()
     {
-        if (UITask7DaysChest.Current.GetTaskStep() == TaskProcessType.CANOPEN.i())
+        if (UITask7DaysChest.Current.GetTaskStep() == TaskProcessType.CANOPEN.ToInt())
         {
             return;
         }

@@ -283,7 +283,7 @@ public class EventTests
                 GameRun.Tap(Panel + "Close", 2f);
             }
         }
-        Skip(Button, Panel, box.GetTaskStep, TaskProcessType.CANOPEN.i(), box.GetWatchVideoTimes);
+        Skip(Button, Panel, box.GetTaskStep, TaskProcessType.CANOPEN.ToInt(), box.GetWatchVideoTimes);
         GameRun.NoScriptExceptions();
     }
 
