@@ -65,7 +65,7 @@ public class CRGameTutorial : MonoBehaviour
     /// </summary>
     public GameObject ShowSemiBlacks(float left, float top, float right, float bottom)
     {
-        GameObject panel = (GameObject)Instantiate(semiBlack, transform);
+        GameObject panel = Instantiate(semiBlack, transform);
         RectTransform rt = panel.GetComponent<RectTransform>();
         rt.offsetMin = new Vector2(left, bottom);
         rt.offsetMax = new Vector2(-right, -top);

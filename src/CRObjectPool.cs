@@ -11,6 +11,6 @@ public class CRObjectPool : MonoBehaviour
 
     public GameObject GetObject()
     {
-        return (GameObject)Instantiate(prefab, parent != null ? parent : transform);
+        return Instantiate(prefab, parent != null ? parent : transform);
     }
 }

@@ -27,7 +27,7 @@ public class CRObjectPoolsRL : MonoBehaviour
                 }
             }
         }
-        GameObject obj = (GameObject)Instantiate(prefabs[index], transform);
+        GameObject obj = Instantiate(prefabs[index], transform);
         obj.SetActive(true);
         return obj;
     }

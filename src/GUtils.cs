@@ -1072,7 +1072,7 @@ public static class GUtils
     /// </summary>
     public static GameObject CreateElememtBasePerFabs(GameObject parent, GameObject prefab, int index, int row, int column)
     {
-        GameObject go = (GameObject)Object.Instantiate(prefab, parent.transform);
+        GameObject go = Object.Instantiate(prefab, parent.transform);
         go.transform.position = CRMgrGame.Instance.seats[row][column].position;
         GIElement elem = go.GetComponent<GIElement>();
         if (elem.gElement != null)
@@ -1511,7 +1511,7 @@ public static class GUtils
 
     public static bool TutorialLevelNeedRemind()
     {
-        return CRMgrGame.Instance.tutorialStatus == 1 && CRMgrGame.Instance.remindList.Count > 0;
+        return CRMgrGame.Instance.tutorialStatus == TutorialStatus.T100 && CRMgrGame.Instance.remindList.Count > 0;
     }
 
     /// <summary>
@@ -1545,8 +1545,7 @@ public static class GUtils
     public static GameObject CreateTutorialObj()
     {
         Object res = DG.ABMgr.Load("JIaoCheng/tutorial", typeof(GameObject));
-        GameObject go = (GameObject)Object.Instantiate(res, CRMgrGame.Instance.CanvasRect.transform);
-        return go;
+        return (GameObject)Object.Instantiate(res, CRMgrGame.Instance.CanvasRect.transform);
     }
 
     /// <summary>

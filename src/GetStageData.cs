@@ -26,7 +26,7 @@ public static class GetStageData
     public static GameObject ItemPackageByPropId(BrPropId propId)
     {
         GameObject prefab = SaResourcesLoader.GetInstance().LoadAsset<GameObject>(SaConst.kAssetBundlePublicUI, kItemPackagePrefab);
-        GameObject go = Object.Instantiate(prefab) as GameObject;
+        GameObject go = Object.Instantiate(prefab);
         go.GetComponent<Image>().sprite = GetToolSpriteByPropId(propId);
         return go;
     }

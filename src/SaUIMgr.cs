@@ -179,7 +179,7 @@ public class SaUIMgr : MonoBehaviour
     IconFlyLinerAni NewFlyIcon(string prefabName)
     {
         GameObject prefab = SaResourcesLoader.GetInstance().LoadAsset<GameObject>(SaConst.kAssetBundlePublicUI, prefabName);
-        GameObject go = Instantiate(prefab) as GameObject;
+        GameObject go = Instantiate(prefab);
         go.transform.SetParent(CRScaleCanvas.Canvas, false);
         return go.GetComponent<IconFlyLinerAni>();
     }
@@ -244,7 +244,7 @@ public class SaUIMgr : MonoBehaviour
         panel.isUpdate = info.isUpdate;
         panel.hasLight = info.hasLight;
         panel.endObj = endObj;
-        panel.getItem = item != null ? Instantiate(item) as GameObject : null;
+        panel.getItem = item != null ? Instantiate(item) : null;
         panel.buttonOnClick = buttonOnClick;
     }
     #endregion

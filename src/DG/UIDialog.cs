@@ -24,7 +24,7 @@ namespace DG
 
         public static GameObject NewInstance(GameObject prefab, Transform parent = null, bool pop = true)
         {
-            GameObject go = Instantiate(prefab) as GameObject;
+            GameObject go = Instantiate(prefab);
             go.transform.SetParent(parent != null ? parent : currentParent, false);
             UIDialog dialog = go.GetComponent<UIDialog>();
             if (pop && dialog != null)
