@@ -30,12 +30,7 @@ public class CRGTrGrassCutter : GITransfer
 		Vector3 pos = transform.position;
 		// The grid cell is taken from the level position (a cell with no seat beside the board), as
 		// the fist glove does, and the pieces of its colour broken from now on charge it.
-		int r = 0;
-		int c = 0;
-		GUtils.CalcIndex(ref pos, out r, out c);
-
-		row = r;
-		column = c;
+		GUtils.CalcIndex(ref pos, out row, out column);
 		CRMgrGame.Instance.cutters.Add(this);
 
 		setGrassCutterPic ();
