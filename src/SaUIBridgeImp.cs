@@ -10,8 +10,6 @@ using DG;
 /// </summary>
 public class SaUIBridgeImp : IBridgeUI
 {
-    public const string kLobbyScene = "TaskMap";
-
     static SaUIBridgeImp sInstance = null;
 
     public static SaUIBridgeImp Instance
@@ -240,7 +238,7 @@ public class SaUIBridgeImp : IBridgeUI
     {
         // The map's music again, as the pet scene's way back plays it.
         SaSFX.Current.PlayBGM();
-        SaLoadingTransition.GetInstance().TransitionSceneAsync(kLobbyScene);
+        SaLoadingTransition.GetInstance().TransitionSceneAsync(SaAppMgr.kMapScene);
     }
 
     public void OnGameEvent(BrGameEvent gEvent, string param = null)
