@@ -23,4 +23,3 @@ namespace BridgeLib { }
 namespace TableTool { }
 namespace ArabicSupport { }
 namespace EventCoroutine { }
-namespace Sa { }
