@@ -31,8 +31,8 @@ public class UITaskUpdateBonus : UIEventTask
         {
             string version = DDJni.GetAppVersion();
             string lastVersion = GetLastVersion();
-            // Compares the version strings number by number.
-            if (CompareVersions(version, lastVersion) > 0)
+            // Compares the versions number by number, as SaCheckUpdate does.
+            if (DG.Utils.ConvertVersionStringToNumber(version) > DG.Utils.ConvertVersionStringToNumber(lastVersion))
             {
                 return true;
             }
@@ -46,7 +46,7 @@ public class UITaskUpdateBonus : UIEventTask
 
         string version = DDJni.GetAppVersion();
         string lastVersion = GetLastVersion();
-        if (CompareVersions(version, lastVersion) > 0)
+        if (DG.Utils.ConvertVersionStringToNumber(version) > DG.Utils.ConvertVersionStringToNumber(lastVersion))
         {
             SetLastVersion(version);
             SaUIMgr.Current.showUpdateCompletePanel(
@@ -57,25 +57,6 @@ public class UITaskUpdateBonus : UIEventTask
         {
             finishedCallback();
         }
-    }
-
-    private static int CompareVersions(string a, string b)
-    {
-        string[] pa = a.Split('.');
-        string[] pb = b.Split('.');
-        int n = Mathf.Max(pa.Length, pb.Length);
-        for (int i = 0; i < n; i++)
-        {
-            string sa = i < pa.Length ? pa[i] : "0";
-            string sb = i < pb.Length ? pb[i] : "0";
-            int na, nb;
-            int c = (int.TryParse(sa, out na) && int.TryParse(sb, out nb)) ? na.CompareTo(nb) : sa.CompareTo(sb);
-            if (c != 0)
-            {
-                return c;
-            }
-        }
-        return 0;
     }
 
     private void ShowAppLaunchNotificationUIFinished()
