@@ -154,7 +154,6 @@ public class GetChestPanel : MonoBehaviour
         Destroy(unlockItem);
         Destroy(unlockItemText);
         claimButtonText.GetComponent<Text>().text = Loc.ScriptLocalization.Get("Claim");
-        claimButton.GetComponent<Button>().onClick.RemoveListener(SureLevelUp);
         claimButton.GetComponent<Button>().onClick.AddListener(NextBox);
         BoxAni();
     }
@@ -282,7 +281,6 @@ public class GetChestPanel : MonoBehaviour
 
         videoStartPos = videoAwad.transform.localPosition;
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "onupdatetarget", gameObject, "onupdate", "VedeoImageChange", "easeType", "easeOutSine", "time", 0.2f, "oncomplete", "VideoButtonShow"));
-        claimButton.GetComponent<Button>().onClick.RemoveListener(NextBox);
         claimButton.GetComponent<Button>().onClick.AddListener(ClosePanel);
     }
     void VedeoImageChange(float t)
