@@ -43,9 +43,9 @@ public class LevelCollectorTests
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[0]);
         Level.Move();
         Assert.Equal(1, CRMgrGame.Instance.curPearNum);
-        Assert.Contains(Object.FindObjectsOfType<CRGDrinkBottle>(), d => d.dType == DrinkType.Pear && d.row > 0);
+        CRGDrinkBottle pear = Object.FindObjectsOfType<CRGDrinkBottle>().FirstOrDefault(d => d.dType == DrinkType.Pear && d.row > 0);
+        Assert.NotNull(pear);
         // The fruit, which has no landing animation, rests on its seat.
-        CRGDrinkBottle pear = Object.FindObjectsOfType<CRGDrinkBottle>().First(d => d.dType == DrinkType.Pear && d.row > 0);
         Assert.True(Vector3.Distance(CRMgrGame.Instance.seats[pear.row][pear.column].position, pear.transform.position) < 0.01f);
         // The match beside it broke the insect.
         Assert.Equal(1, CRMrgGameTask.Instance.getTaskElementNumFlag[2]);
