@@ -146,15 +146,15 @@ public class LeaderboardCrown : MonoBehaviour, ILeaderboard {
 
     void OnChapterLeaderBoard(SaRank[] ranks, int chapterId)
     {
+        // A reply for a chapter the player has already paged away from is dropped, so it cannot
+        // overwrite the current view or the cache.
+        if (chapterId != this.chapterId)
+            return;
+
         // The result is cached even when another tab is showing, so switching back needs no new
         // request.
         ranksData = ranks;
         if (tabIndex != leaderboard.uitabs.TabIndex)
-            return;
-
-        // A reply for a chapter the player has already paged away from is dropped, so it cannot
-        // overwrite the current view.
-        if (chapterId != this.chapterId)
             return;
 
         leaderboard.RanksData = ranks;
