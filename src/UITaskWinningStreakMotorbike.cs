@@ -8,7 +8,7 @@ public class UITaskWinningStreakMotorbike : UITaskLevelRush
     /// <summary>
     /// The value passed to SetConfig by default. The test config uses 560.
     /// </summary>
-    public const int kDefaultConfigTime = 600;
+    public const int kDefaultConfigTime = 10800;
 
     public UITaskWinningStreakMotorbike()
     {
