@@ -27,7 +27,7 @@ public enum BrPropId {
   ExFlip,
   ExDuplicate,
   MoveDown,
-  BuyLife,
+  BuyLife = 1002,
   Freeze,
   BuyCoin = 1001,
 
